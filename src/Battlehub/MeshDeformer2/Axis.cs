@@ -1,0 +1,12 @@
+namespace Battlehub.MeshDeformer2
+{
+    /// <summary>
+    /// A single axis, with no planes.
+    /// </summary>
+    public enum Axis
+    {
+        X,
+        Y,
+        Z,
+    }
+}

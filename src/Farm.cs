@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using Boomtown.SaveData;
+using DungeonArchitect.Builders.Grid;
+using DungeonArchitect.Utils;
+
+namespace Boomtown
+{
+    /// <summary>
+    /// Maintains Farm Data and Seasons
+    /// </summary>
+    public class Farm
+    {
+        public enum Season
+        {
+            Planting,
+            Growing,
+            Harvest
+        }
+
+        private Season m_season;
+        private List<FarmTile> m_tiles = new List<FarmTile>();
+
+        public Farm(Season startingSeason, int x, int y, int width, int height)
+        {
+            m_season = startingSeason;
+        }
+
+        public CircularIterator<FarmTile> GetRandom()
+        {
+            // Each call returns a new iterator over the same m_tiles list.
+            return new CircularIterator<FarmTile>(m_tiles);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Boomtown
+{
+    /// <summary>
+    /// Asset holding the prefabs that UsableManager instantiates.
+    /// </summary>
+    [System.Serializable]
+    public class UsablePrefabs : ScriptableObject
+    {
+        public Windpump m_windPump;
+    }
+}
