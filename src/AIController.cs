@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LOS;
-using self_actualization;
 using UnityEngine;
 
 namespace Boomtown
@@ -535,7 +534,7 @@ namespace Boomtown
             }
         }
 
-        public void Scan(float duration, float period, float angle)
+        public void Scan(float duration, float period = 5f, float angle = 15f)
         {
             m_scanDuration = duration;
             m_scanPeriod = period;

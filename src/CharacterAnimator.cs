@@ -1,4 +1,3 @@
-using BoomtownMapping;
 using System.Collections.Generic;
 using UnityEngine;
 

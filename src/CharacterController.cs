@@ -542,7 +542,7 @@ namespace Boomtown
         /// The stop, interrupt and cover cleanup run only in the TryPath callback, which is passed
         /// to TryPath. Calls made while diving or apparently dead are ignored.
         /// </summary>
-        public virtual void MoveTo(Vector3 worldPos, Action arrival = null, Action nearArrival = null, float distance = 0.1f)
+        public virtual void MoveTo(Vector3 worldPos, Action arrival = null, Action nearArrival = null, float stopDistance = 0.1f)
         {
             if (m_character.IsDiving || m_character.IsApparentlyDead)
             {
@@ -553,7 +553,7 @@ namespace Boomtown
                 {
                     StopFollowing();
                     InterruptInteraction();
-                    m_character.OnMove(arrival, nearArrival, distance);
+                    m_character.OnMove(arrival, nearArrival, stopDistance);
                     LeaveCover();
                     UnclaimCover();
                 });

@@ -33,7 +33,7 @@ namespace Boomtown
 	        }
 			ResourceItem resource = item as ResourceItem;
 			// A non-coal resource is only logged; it still loads and is destroyed below.
-			if(resource.m_type != ResourceType.Type.Coal)
+			if(resource.m_type != Item.Type.Coal)
 	        {
 				Debug.LogError("Attempted to load " + resource.m_type + " into a coal car");
 	        }

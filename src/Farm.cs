@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Boomtown.SaveData;
 using DungeonArchitect.Builders.Grid;
 using DungeonArchitect.Utils;
 

@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using TMPro;
 using UIWidgets;
-using Boomtown.ExtensionMethods;
 
 namespace Boomtown {
 

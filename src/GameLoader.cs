@@ -24,7 +24,7 @@ namespace Boomtown
             {
                 m_list.Clear();
             }
-            string[] saves = SaveSystem.GetSaves();
+            var saves = SaveSystem.GetSaves();
             foreach (string save in saves)
             {
                 m_list.DataSource.Add(save);

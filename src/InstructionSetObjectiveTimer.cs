@@ -15,7 +15,7 @@ namespace Boomtown
 		/// </summary>
 		public override void Execute()
 		{
-			Game.UI.ObjectiveTimer.Set(m_timerTitle, m_timeLimit);
+			Game.UI.ObjectiveTimer.Set(m_timerTitle, m_timeLimit, null);
 		}
 	}
 }

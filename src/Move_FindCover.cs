@@ -39,7 +39,7 @@ namespace Boomtown {
                 // against.
                 CoverNode best = cover[Random.Range(0, cover.Count)];
 
-                List<Character> threats = m_owner.AIController.Threat.GetThreats(threatLevel: ThreatLevel.Dangerous);
+                List<Character> threats = m_owner.AIController.Threat.GetThreats(minThreatLevel: ThreatLevel.Dangerous);
                 if (threats.Count > 0) {
                     float score = 0;
                     foreach (CoverNode c in cover) {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Type = Boomtown.Character.Type;
 
 namespace Boomtown {
     /// <summary>
@@ -55,7 +54,7 @@ namespace Boomtown {
         /// </summary>
         private void Arrived() {
             Game.Log(Game.DebugCategory.AI, m_owner, "Arrived at target");
-            m_owner.AIController.Scan(12, shortScansPerLongScan: 3);
+            m_owner.AIController.Scan(12, period: 3);
             m_completed = true;
         }
     }

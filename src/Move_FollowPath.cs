@@ -1,5 +1,4 @@
 using UnityEngine;
-using Type = Boomtown.Character.Type;
 
 namespace Boomtown {
     /// <summary>

@@ -38,7 +38,7 @@ namespace Boomtown {
                 if (stops.Count > 0) {
                     // Linear patrols start at the first stop; otherwise the iterator's default
                     // start is used.
-                    m_destination = m_owner.AIController.PatrolsLinearly ? new CircularIterator<Vector3>(stops, startIndex: 0) : new CircularIterator<Vector3>(stops);
+                    m_destination = m_owner.AIController.PatrolsLinearly ? new CircularIterator<Vector3>(stops, index: 0) : new CircularIterator<Vector3>(stops);
                     m_owner.ClearView();
                     m_owner.AIController.MoveTo(m_destination.Get());
                 }

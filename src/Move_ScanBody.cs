@@ -1,5 +1,4 @@
 using UnityEngine;
-using Type = Boomtown.Character.Type;
 
 namespace Boomtown {
     /// <summary>
@@ -36,7 +35,7 @@ namespace Boomtown {
         }
 
         private void ScanBody() {
-            m_owner.AIController.Scan(12, shortScansPerLongScan: 3);
+            m_owner.AIController.Scan(12, period: 3);
             m_completed = true;
         }
     }

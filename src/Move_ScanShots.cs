@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utilities;
 
 namespace Boomtown {
     /// <summary>
@@ -45,7 +44,7 @@ namespace Boomtown {
         }
 
         private void Arrive() {
-            m_owner.AIController.Scan(12, shortScansPerLongScan: 3);
+            m_owner.AIController.Scan(12, period: 3);
             m_completed = true;
         }
     }

@@ -49,7 +49,7 @@ namespace Boomtown
                 // timer fires.
                 Game.Time.SetTimer(3f, () =>
                 {
-                    m_owner.TransferItem(Item.Type.Water).Destroy();
+                    m_owner.TransferItem(Item.Type.Water, 1).Destroy();
                     m_targetCrop.m_watered = true;
                     m_isWatering = false;
                     // The move completes once the last water item is used, which lets the plan

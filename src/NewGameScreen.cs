@@ -106,6 +106,25 @@ namespace Boomtown
             // prompt keeps its width and the text does not shift as the cursor blinks.
             m_namePrompt.text += !underscorePing ? m_namePromptPostTextClear : m_namePromptPostText;
 
+            // Enter confirms the gang name: too short or taken by a save shows a warning,
+            // otherwise the founder is asked for next.
+            if (m_enteringName && Input.GetKeyDown(KeyCode.Return))
+            {
+                if (m_gangName.Length < m_minCharacterName)
+                {
+                    ShowWarning(m_nameTooShortTip);
+                }
+                else if (m_existingNames.Contains(m_gangName))
+                {
+                    ShowWarning(m_gangName + m_nameExistsTip);
+                }
+                else
+                {
+                    m_enteringName = false;
+                    InquireFirstMember();
+                }
+            }
+
             if (m_adjectiveChosen)
             {
                 m_adjective.captionText.color = m_adjectiveOnColor;
@@ -220,7 +239,7 @@ namespace Boomtown
             // The slide takes 0.25 seconds per list position, so the first candidate (index 0) has
             // a zero duration and elapsed / duration may divide by zero.
             float duration = m_availableCharacters.SelectedIndex * 0.25f;
-            Frontend.Time.SetTimer(duration, action: elapsed =>
+            Frontend.Time.SetTimer(duration, null, update: elapsed =>
             {
                 selected.transform.localPosition = Smooth.Lerp(
                     origin, destination,

@@ -137,6 +137,15 @@ namespace Boomtown
       m_names = names;
     }
 
+    /// <summary>
+    /// Rules draw from their shipped list, Resources/Data/Nicknames/ plus the class name without
+    /// "Rule" (KillerRule reads Killer).
+    /// </summary>
+    protected NicknameRule()
+    {
+      m_names = NameGenerator.LoadList("Data/Nicknames/" + GetType().Name.Replace("Rule", ""));
+    }
+
     public string GenerateName()
     {
       // The integer Random.Range excludes the maximum, so every index from 0 to Count - 1 can be

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Game.UI;
 
 namespace Boomtown
 {
@@ -168,7 +167,7 @@ namespace Boomtown
             //play a banner
             if (!m_passive)
             {
-                ObjectiveBanner.PlayCompletionBanner(this);
+                Game.UI.ObjectiveBanner.PlayCompletionBanner(this);
             }
 
             //invoke the event
@@ -188,7 +187,7 @@ namespace Boomtown
         private void MarkFailed()
         {
             //play a failure banner
-            ObjectiveBanner.PlayFailureBanner(this);
+            Game.UI.ObjectiveBanner.PlayFailureBanner(this);
 
             //invoke the event
             if (OnObjectiveFailed != null)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Frontend;
 using UnityEngine.UI;
 using TMPro;
 using UIWidgets;

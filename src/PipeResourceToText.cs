@@ -8,7 +8,7 @@ namespace Boomtown
     /// </summary>
     public class PipeResourceToText : MonoBehaviour
     {
-        public ResourceType m_type;
+        public Item.Type m_type;
 
         private void Update()
         {

@@ -169,7 +169,7 @@ namespace Boomtown
 		public void MoveTo( Vector3 worldPos )
 		{
 			base.MoveTo( worldPos, ClearDestinationMarker, null, 0.1f );
-            DestinationType              = Destination.Move;
+            DestinationType              = Destination.MoveTo;
 		}
 		public void MoveToCover( CoverNode coverNode) 
 		{

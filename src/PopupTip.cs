@@ -13,7 +13,7 @@ namespace Boomtown
         {
             base.Close();
             // Runs after base.Close so the frontend is notified only once the popup has closed.
-            Frontend.Frontend.Instance.OnPopupClose(this);
+            Frontend.Instance.OnPopupClose(this);
         }
 
         void Update()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Frontend;
 using UnityEngine.UI;
 using TMPro;
 using UIWidgets;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Frontend;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
@@ -147,11 +146,11 @@ namespace Boomtown
             {
                 m_nameSlideDesiredValue = 1.0f;
                 m_maskImage.raycastTarget = true;
-                Frontend.Frontend.Instance.Music.PlayZoomIn();
+                Frontend.Instance.Music.PlayZoomIn();
             }
             else
             {
-                Frontend.Frontend.Instance.Music.PlayHover();
+                Frontend.Instance.Music.PlayHover();
             }
         }
 
@@ -166,7 +165,7 @@ namespace Boomtown
                 // more than 75% open.
                 if (m_button.interactable && m_nameSlideProgress > 0.75f) // If the button is still like, enabled and the user it actively closing it
                 {
-                    Frontend.Frontend.Instance.Music.PlayZoomOut();
+                    Frontend.Instance.Music.PlayZoomOut();
                 }
             }
         }

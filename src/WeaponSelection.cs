@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Frontend;
 using UnityEngine.UI;
 using TMPro;
 using UIWidgets;
@@ -66,13 +65,13 @@ namespace Boomtown
 			switch (data.Value)
 			{
 				case 0:
-					Frontend.Frontend.Instance.Music.PlayRevolverSlot();
+					Frontend.Instance.Music.PlayRevolverSlot();
 					break;
 				case 1:
-					Frontend.Frontend.Instance.Music.PlayShotgunSlot();
+					Frontend.Instance.Music.PlayShotgunSlot();
 					break;
 				case 2:
-					Frontend.Frontend.Instance.Music.PlayRifleSlot();
+					Frontend.Instance.Music.PlayRifleSlot();
 					break;
 				default:
 					break;
@@ -96,7 +95,7 @@ namespace Boomtown
             {
                 // A successful drag out of the slot leaves it empty.
                 Clear();
-                Frontend.Frontend.Instance.Music.PlayUnslot();
+                Frontend.Instance.Music.PlayUnslot();
             }
 			base.Dropped(success);
 		}
@@ -112,7 +111,7 @@ namespace Boomtown
 
 		void IndicateDrop(ListViewIconsItemDescription data)
 		{
-			m_component.Icon.sprite = Frontend.Frontend.Icons.DottedWeapons[data.Value];
+			m_component.Icon.sprite = Frontend.Icons.DottedWeapons[data.Value];
 			m_component.Icon.SetNativeSize();
 			m_component.Icon.color = Color.white;
 			m_component.Icon.enabled = true;
@@ -132,7 +131,7 @@ namespace Boomtown
             if (eventData.button == PointerEventData.InputButton.Right)
             {
                 m_outfitter.ReleaseWeapon(this, eventData);
-                Frontend.Frontend.Instance.Music.PlayUnslot();
+                Frontend.Instance.Music.PlayUnslot();
             }
         }
     }

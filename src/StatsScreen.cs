@@ -1,0 +1,10 @@
+namespace Boomtown
+{
+    /// <summary>
+    /// The map's statistics screen; WorldScreen shows and hides it with TransitionIn and
+    /// TransitionOut.
+    /// </summary>
+    public class StatsScreen : MenuScreen
+    {
+    }
+}

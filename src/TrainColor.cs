@@ -1,0 +1,10 @@
+namespace Boomtown
+{
+    /// <summary>
+    /// Paint of a train; TrainAssets holds one sprite set per colour.
+    /// </summary>
+    public enum TrainColor
+    {
+        Red
+    }
+}

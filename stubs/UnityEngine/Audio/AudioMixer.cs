@@ -1,0 +1,23 @@
+// Stand-in for Unity's AudioMixer and AudioMixerSnapshot (UnityEngine.Audio): exposed parameters kept by name; no mixing.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> m_parameters = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            m_parameters[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) { return m_parameters.TryGetValue(name, out value); }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        public void TransitionTo(float timeToReach) { }
+    }
+}
