@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Boomtown;
@@ -83,7 +82,7 @@ namespace Host
 
         static NewGameScreen BuildNewGame(Transform canvas)
         {
-            var screen = (NewGameScreen)Host.Build.Object("NewGameScreen", canvas, typeof(Selectable), typeof(NewGameScreen)).GetComponent<NewGameScreen>();
+            var screen = Host.Build.Object("NewGameScreen", canvas, typeof(Selectable), typeof(NewGameScreen)).GetComponent<NewGameScreen>();
             var name = Rename(screen, "m_nameInput", "GangName").GetComponent<InputField>();
             name.onValueChanged.AddListener(text => screen.OnNameEdited());
 
@@ -104,8 +103,25 @@ namespace Host
 
         static WorldScreen BuildWorld(Transform canvas, Frontend frontend, GangScreen gang, StatsScreen stats)
         {
+            // The towns are made first so that they wake before the screen hides the map.
+            var towns = new List<Town>();
+            foreach (var entry in Towns) {
+                var image = Host.Build.Object(entry.Key.Replace(" ", ""), canvas, typeof(Image), typeof(Button), typeof(EventTrigger)).GetComponent<Image>();
+                var town = image.gameObject.AddComponent<Town>();
+                Rename(town, "m_nameMask", "NameMask").AddComponent<Image>();
+                Wire(town, "m_graphic", image);
+                Host.Build.Set(town, "m_filename", entry.Key);
+                Host.Build.Set(town, "m_missions", entry.Value.Select(m => Resources.Load<MissionData>(ResourcePath.MISSIONS + "/" + m)).ToArray());
+                towns.Add(town);
+            }
+            Host.Build.Set(frontend, "m_towns", towns);
+
             var screen = Host.Build.Add<WorldScreen>("WorldScreen", canvas);
             GameObject map = Rename(screen, "m_map", "Map");
+            foreach (Town town in towns) {
+                town.transform.SetParent(map.transform, false);
+                town.GetComponent<Button>().onClick.AddListener(() => screen.SelectTown(town));
+            }
             GameObject missions = Rename(screen, "m_missionsPanel", "MissionsPanel");
             missions.AddComponent<CanvasRenderer>();
             Move(screen, "m_missionTitle", missions);
@@ -130,19 +146,6 @@ namespace Host
                 NewButton("StatsButton", screen.transform, screen.ShowStats), NewButton("WorldBack", screen.transform, screen.Back),
                 Host.Build.Add<GangStatus>("GangStatus", screen.transform).gameObject };
             Host.Build.Set(screen, "m_startVisible", visible);
-
-            var towns = new List<Town>();
-            foreach (var entry in Towns) {
-                var image = Host.Build.Object(entry.Key.Replace(" ", ""), map.transform, typeof(Image), typeof(Button), typeof(EventTrigger)).GetComponent<Image>();
-                var town = image.gameObject.AddComponent<Town>();
-                Rename(town, "m_nameMask", "NameMask").AddComponent<Image>();
-                Wire(town, "m_graphic", image);
-                Host.Build.Set(town, "m_filename", entry.Key);
-                Host.Build.Set(town, "m_missions", entry.Value.Select(m => Resources.Load<MissionData>(ResourcePath.MISSIONS + "/" + m)).ToArray());
-                town.GetComponent<Button>().onClick.AddListener(() => screen.SelectTown(town));
-                towns.Add(town);
-            }
-            Host.Build.Set(frontend, "m_towns", towns);
             return screen;
         }
 
@@ -179,11 +182,15 @@ namespace Host
 
         static GangScreen BuildGang(Transform canvas)
         {
-            var screen = (GangScreen)Host.Build.Object("GangScreen", canvas, typeof(CanvasGroup), typeof(GangScreen)).GetComponent<GangScreen>();
+            // The camp stays laid out (its slots are counted on waking) and shows by fading in.
+            var screen = Host.Build.Object("GangScreen", canvas, typeof(CanvasGroup), typeof(GangScreen)).GetComponent<GangScreen>();
+            screen.GetComponent<CanvasGroup>().alpha = 0f;
+            Host.Build.Set(screen, "m_startEnabled", true);
 
-            // The figure copied into each slot; its click is wired per copy (see the report).
+            // The figure copied into each slot; a click selects that figure.
             GameObject template = Host.Build.Object("OutlawTemplate", screen.transform, typeof(Button), typeof(LineupAnimator));
             Wire(template.GetComponent<LineupAnimator>(), "m_button", template.GetComponent<Button>());
+            template.GetComponent<Button>().onClick.AddPersistentListener(screen, "SelectCharacter", template.GetComponent<LineupAnimator>());
             template.SetActive(false);
             Host.Build.Set(screen, "m_outlawTemplate", template.GetComponent<LineupAnimator>());
 
@@ -195,6 +202,8 @@ namespace Host
 
             GameObject outlawPanel = Rename(screen, "m_outlawPanel", "OutlawPanel");
             Host.Build.Set(screen, "m_lineupDetails", BuildLineupDetails(outlawPanel.transform, screen));
+            outlawPanel.SetActive(false);
+            Host.Build.Get<GameObject>(screen, "m_campFire").SetActive(false);
 
             GameObject banner = Host.Build.Object("RecruitBanner", screen.transform, typeof(RectTransform), typeof(CanvasGroup), typeof(ScreenReveal), typeof(RecruitBanner));
             Host.Build.Set(banner.GetComponent<RecruitBanner>(), "m_reveal", banner.GetComponent<ScreenReveal>());

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -13,7 +14,8 @@ namespace Host
     /// The start: plays Unity's part. Registers the data folder, the scenes and the prefabs,
     /// loads the front-end scene and runs frames, standing in for the keyboard, the mouse and the
     /// EventSystem through commands read one a line from standard input (see README).
-    /// Options: --dev (a development build), --data DIR (where saves and settings go).
+    /// Options: --dev (a development build), --data DIR (where saves and settings go),
+    /// --build-appearances (rebuilds the appearance cache from the sprite-sheet folders).
     /// </summary>
     public static class Program
     {
@@ -27,6 +29,12 @@ namespace Host
                 }
                 else if (args[i] == "--data" && i + 1 < args.Length) {
                     Application.persistentDataPath = args[++i];
+                }
+                else if (args[i] == "--build-appearances") {
+                    // The editor's menu command: rebuild the appearance cache from the sprite sheets.
+                    Boomtown.AppearanceData.Create();
+                    UnityEngine.Debug.Log("Appearance cache written to " + Application.dataPath + "/Resources/" + Boomtown.ResourcePath.APPEARANCE_CACHE);
+                    return 0;
                 }
             }
             Start();
@@ -117,6 +125,9 @@ namespace Host
             case "invoke":
                 Invoke(parts);
                 break;
+            case "pointer":
+                Pointer(FindObject(parts[0]), parts[1], parts.Length > 2 ? parts[2] : "left");
+                break;
             case "dialog":
                 UIWidgets.Dialog.Press(rest);
                 break;
@@ -156,8 +167,29 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// pointer OBJECT enter|exit|down|up|click [left|right|middle]: what the EventSystem sends
+        /// to the handlers on that object when the mouse acts on it.
+        /// </summary>
+        static void Pointer(GameObject go, string action, string button)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            data.button = (PointerEventData.InputButton)Enum.Parse(typeof(PointerEventData.InputButton), button, true);
+            data.position = Input.mousePosition;
+            switch (action) {
+            case "enter": ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler); break;
+            case "exit": ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler); break;
+            case "down": ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler); break;
+            case "up": ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler); break;
+            default: ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler); break;
+            }
+        }
+
         static object Argument(string text, Type type)
         {
+            if (text == "null") {
+                return null;
+            }
             if (text.StartsWith("@")) {
                 GameObject go = FindObject(text.Substring(1));
                 return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
@@ -181,13 +213,18 @@ namespace Host
             return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
         }
 
-        /// <summary>The live object of that name (an active one first), also inside inactive parents.</summary>
+        /// <summary>
+        /// The live object of that name (active ones first), also inside inactive parents;
+        /// NAME#N is the Nth (from 0) of several with that name.
+        /// </summary>
         public static GameObject FindObject(string name)
         {
+            string[] parts = name.Split('#');
             GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>(true)
                 .Select(t => t.gameObject)
-                .Where(g => g.name == name)
+                .Where(g => g.name == parts[0])
                 .OrderBy(g => g.activeInHierarchy ? 0 : 1)
+                .Skip(parts.Length > 1 ? int.Parse(parts[1]) : 0)
                 .FirstOrDefault();
             if (found == null) {
                 throw new ArgumentException("no object named " + name);

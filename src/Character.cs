@@ -211,7 +211,7 @@ namespace Boomtown
 			m_drawSeconds = 1f / profile.m_drawSpeed;
 			m_evasiveness = profile.m_evasiveness * 0.01f;
 			m_dexterity = 0f;
-			m_accuracy = profile.m_accuracy;
+			m_accuracy = profile.m_accuracy * 0.01f;
 
 			if (save != null) {
 				m_save = save;
@@ -425,7 +425,7 @@ namespace Boomtown
 					break;
 
 				case Pickup.Reward.Health:
-					m_money += amount;
+					Heal(amount);
 					break;
 			}
 		}
@@ -1793,7 +1793,7 @@ namespace Boomtown
 		{
 			// Difficulty scales max health and refills health; it runs after InitMods so
 			// FiringSpeedMod is not reset.
-			if (IsPlayerOwned()) {
+			if (IsPlayerOwned() || m_save != null) {
 				SetMaxHealth(Mathf.RoundToInt(m_maxHealth * Game.Difficulty.m_friendlyHealthScale)); 
 			} else if ((AIController != null) && AIController.IsHostileToPlayer()) {
 				SetMaxHealth(Mathf.RoundToInt(m_maxHealth * Game.Difficulty.m_hostileHealthScale));

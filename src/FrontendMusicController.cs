@@ -41,7 +41,7 @@ namespace Boomtown
             List<AudioSource> audioSources = new List<AudioSource>();
             for (int i = 0; i < 3; i++)
             {
-                audioSources.Add(Instantiate(m_sfxAudio, m_sfxAudio.transform));
+                audioSources.Add(Instantiate(m_sfxAudio, transform));
             }
             m_audioIterator = new CircularIterator<AudioSource>(audioSources);
             // The template only serves as a prototype.

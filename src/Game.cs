@@ -332,6 +332,7 @@ namespace Boomtown {
         {
 			InputManager.Update();
 			Time.Update();
+			TrainManager.Update();
 			CharacterVisibility.Update();
 
             // Checking IsGameEnded here keeps victory or defeat from firing more than once,

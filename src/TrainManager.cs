@@ -125,12 +125,14 @@ namespace Boomtown
         }
 
         /// <summary>
-        /// Clears the timer id, so GetNextTrainTime afterwards queries id 0.
+        /// Clears the timer id, so GetNextTrainTime afterwards queries id 0, and the schedule, so
+        /// the next train can be scheduled.
         /// </summary>
         public void RequestTrain()
         {
             m_train.Approach();
             m_nextTrainTimerId = 0;
+            m_trainSchedule = false;
         }
 
         public void SendAwayTrain()
@@ -195,8 +197,7 @@ namespace Boomtown
 
         public void ScheduleNextTrain(float time)
         {
-            // Ignores the call while m_trainSchedule is set. Nothing shown clears it, so only the
-            // first call schedules a train.
+            // Ignores the call while a train is already scheduled; RequestTrain clears it.
             if (m_trainSchedule) { return; }
 
             m_nextTrainTimerId = Game.Time.SetTimer(time, RequestTrain);

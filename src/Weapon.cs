@@ -187,18 +187,16 @@ namespace Boomtown {
 			// set transform
 			proj.transform.position = GetMuzzle();
 
-			// test hit for early bulleted transform collision
-			proj.TestHit(m_owner.GetCenter(), bulletDir);
-
 			// assign bullet params
 			proj.m_damage = m_data.m_damage;
-			// Parameters are assigned after TestHit, so TestHit runs with whatever values the
-			// pooled projectile still holds from its last use.
 			proj.m_damageType = m_data.m_damageType;
 			proj.m_speed = m_data.m_projectileSpeed;
 			proj.m_damageFalloff = m_data.m_damageFalloff;
 			proj.m_penetrationForce = m_data.m_penetrativeForce;
 			proj.m_batchId = m_batchId;
+
+			// test hit for early bulleted transform collision
+			proj.TestHit(m_owner.GetCenter(), bulletDir);
 
 			// fire bullet
 			proj.Fire();

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         static int s_buildDepth;
+        static readonly List<KeyValuePair<GameObject, Type>> s_adding = new List<KeyValuePair<GameObject, Type>>();
 
         // ---- frame ----
 
@@ -106,9 +107,13 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(go.m_transform is RectTransform)) SwapToRect(go);
                 return go.m_transform;
             }
+            // Two classes may require each other (Character, CharacterAnimator): one being added is not added again.
+            var adding = new KeyValuePair<GameObject, Type>(go, type);
+            s_adding.Add(adding);
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t, defaults);
+                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null && !s_adding.Contains(new KeyValuePair<GameObject, Type>(go, t))) AddComponent(go, t, defaults);
+            s_adding.Remove(adding);
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = go;
             go.m_components.Add(c);
