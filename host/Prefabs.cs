@@ -1,6 +1,5 @@
 using System;
 using Boomtown;
-using LOS;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

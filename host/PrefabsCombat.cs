@@ -57,6 +57,7 @@ namespace Host
             KnifeThrow.GetComponent<SphereCollider>().radius = 0.1f;
             Build.Set(KnifeThrow.GetComponent<Knife>(), "m_speed", 20f);
             Build.Set(KnifeThrow.GetComponent<Knife>(), "m_damage", 100);
+            Wire(KnifeThrow.GetComponent<Knife>(), "m_trail", Node("Trail", KnifeThrow.transform, typeof(TrailRenderer)));
             Effect(KnifeThrow);
             PocketSand = Effect(Node("PocketSand", null, typeof(ParticleSystem)));
         }

@@ -101,10 +101,10 @@ namespace Host
         {
             var screen = Panel<VictoryScreen>("VictoryScreen", canvas);
             Wire(screen, "m_reveal", screen.GetComponent<ScreenReveal>());
-            Host.Build.Set(screen, "m_bountyReveal", Host.Build.Add<ScreenReveal>("BountyReveal", screen.transform));
+            Host.Build.Set(screen, "m_bountyReveal", Reveal("BountyReveal", screen.transform));
             Transform participants = Host.Build.Object("Participants", screen.transform, typeof(RectTransform)).transform;
-            var card = Host.Build.Add<VictoryParticipant>("Participant", participants);
-            Host.Build.Set(card, "m_rankIncrease", Host.Build.Add<ScreenReveal>("RankIncrease", card.transform));
+            var card = Panel<VictoryParticipant>("Participant", participants);
+            Host.Build.Set(card, "m_rankIncrease", Reveal("RankIncrease", card.transform));
             Host.Build.Set(screen, "m_participantTemplate", card);
             Host.Build.Set(screen, "m_startVisible", screen.transform.Cast<Transform>().Select(child => child.gameObject).ToList());
         }
@@ -114,11 +114,11 @@ namespace Host
         {
             var screen = Panel<EndScreen>("EndScreen", canvas);
             Wire(screen, "m_reveal", screen.GetComponent<ScreenReveal>());
-            Host.Build.Set(screen, "m_theReveal", Host.Build.Add<ScreenReveal>("TheReveal", screen.transform));
-            Host.Build.Set(screen, "m_gangNameReveal", Host.Build.Add<ScreenReveal>("GangNameReveal", screen.transform));
+            Host.Build.Set(screen, "m_theReveal", Reveal("TheReveal", screen.transform));
+            Host.Build.Set(screen, "m_gangNameReveal", Reveal("GangNameReveal", screen.transform));
             Host.Build.Set(screen, "m_memberSlots", Enumerable.Range(0, Game.MaxPlayerControllers)
                 .Select(i => Host.Build.Add<RectTransform>("Slot" + i, screen.transform)).ToList());
-            var outlaw = Host.Build.Object("OutlawTemplate", templates, typeof(Button), typeof(ScreenReveal), typeof(LineupAnimator)).GetComponent<LineupAnimator>();
+            var outlaw = Host.Build.Object("OutlawTemplate", templates, typeof(RectTransform), typeof(Button), typeof(ScreenReveal), typeof(LineupAnimator)).GetComponent<LineupAnimator>();
             Wire(outlaw, "m_button", outlaw.GetComponent<Button>());
             Host.Build.Set(screen, "m_outlawTemplate", outlaw);
         }
@@ -127,6 +127,11 @@ namespace Host
         static T Panel<T>(string name, Transform parent) where T : Component
         {
             return Host.Build.Object(name, parent, typeof(RectTransform), typeof(ScreenReveal), typeof(T)).GetComponent<T>();
+        }
+
+        static ScreenReveal Reveal(string name, Transform parent)
+        {
+            return Host.Build.Object(name, parent, typeof(RectTransform), typeof(ScreenReveal)).GetComponent<ScreenReveal>();
         }
 
         static GameObject NewButton(string name, Transform parent, UnityAction action)

@@ -86,6 +86,9 @@ namespace Host
             GameObject bullet = Host.Build.Object("Bullet", handler.transform, typeof(Rigidbody), typeof(Projectile));
             bullet.SetActive(false);
             handler.bulletPrefab = bullet;
+            handler.intlBullets = 16;
+            handler.intlAudio = 8;
+            handler.intlOtherFx = 4;
         }
 
         /// <summary>
@@ -159,6 +162,14 @@ namespace Host
             door.gameObject.layer = Game.DoorLayer;
             door.transform.localPosition = new Vector3(0f, 1f, front);
             door.size = new Vector3(LotWidth * 0.2f, 2f, 0.2f);
+            if (type == typeof(SheriffsOffice)) {
+                // The cell's door, locked until the office is secured.
+                var jail = Host.Build.Object("JailDoor", building, typeof(BoxCollider), typeof(Door)).GetComponent<BoxCollider>();
+                jail.gameObject.layer = Game.DoorLayer;
+                jail.transform.localPosition = new Vector3(-2f, 1f, 0f);
+                jail.size = door.size;
+                Host.Build.Set(jail.GetComponent<Door>(), "m_locked", true);
+            }
 
             int seats = type == typeof(Saloon) || type == typeof(Church) ? 2 : type == typeof(Hotel) ? 1 : 0;
             for (int i = 0; i < seats; ++i) {
@@ -247,7 +258,7 @@ namespace Host
             var mission = Host.Build.Add<Mission>(name, null);
             Host.Build.Set(mission, "m_data", data);
             var objective = mission.gameObject.AddComponent<ObjectiveKill>();
-            string kill = data.Objectives.FirstOrDefault(line => line.StartsWith("Kill")) ?? data.Objectives.Last();
+            string kill = data.Objectives.FirstOrDefault(line => line.StartsWith("Kill")) ?? "Kill the outlaw";
             string target = spawns.Keys.FirstOrDefault(profile => kill.IndexOf(profile, StringComparison.OrdinalIgnoreCase) >= 0) ?? "Outlaw";
             var targets = new List<CharacterSpawn> { spawns[target] };
             Host.Build.Set(objective, "m_description", kill);

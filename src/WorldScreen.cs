@@ -363,9 +363,8 @@ namespace Boomtown
             // Setting alpha to 0 hides the panel's own graphic but keeps it active. UnsetMission
             // restores alpha 1.
             m_missionsPanel.GetComponent<CanvasRenderer>().SetAlpha(0f);
-            // The selected index is taken as the town's mission index, which assumes the list
-            // holds the same missions in the same order as GetAllMissions.
-            m_selectedMission = m_selectedTown.GetMission(m_missionList.SelectedIndex);
+            // The list leaves out missions not in the save, so the row is matched by name.
+            m_selectedMission = m_selectedTown.GetAllMissions().Find((m) => m.Name == m_missionList.SelectedItem.Name);
             UpdateMissionBriefing(m_selectedMission);
         }
         private void UnsetMission()
@@ -471,7 +470,7 @@ namespace Boomtown
             Frontend.Instance.Music.PlayHover();
             // The hover sound plays even when no town is selected.
             if (m_selectedTown == null) return;
-            MissionData mission = m_selectedTown.GetMission(index);
+            MissionData mission = index < m_missionList.GetItemsCount() ? m_selectedTown.GetAllMissions().Find((m) => m.Name == m_missionList.DataSource[index].Name) : null;
             if (mission != null) {
                 UpdateMissionBriefing(mission);
             }

@@ -17,7 +17,7 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
 
-        /// <summary>Default: $BOOMTOWN_DATA, else a "Boomtown" folder under the temp dir. Settable.</summary>
+        /// <summary>Default: $BOOMTOWN_DATA, else a "Boomtown" folder under the temp dir. Settable. It exists, as in Unity.</summary>
         public static string persistentDataPath
         {
             get
@@ -30,7 +30,7 @@ namespace UnityEngine
                 }
                 return s_persistentDataPath;
             }
-            set { s_persistentDataPath = value; }
+            set { s_persistentDataPath = value; Directory.CreateDirectory(value); }
         }
 
         /// <summary>Default: the first folder up from the app that holds src/Resources, as its src folder. Settable.</summary>

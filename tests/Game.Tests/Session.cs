@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Boomtown;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +61,45 @@ namespace Game.Tests
                 "text GangName " + gang, "key Return", "frames 10",
                 "invoke Founders ListViewIcons.Select 0", "wait 4",
                 "invoke Adjective Dropdown.set_value 2", "wait 2", "frames 5");
+        }
+
+        /// <summary>
+        /// A campaign of `members` outlaws (made as the game makes prospects) that has reached
+        /// `mission`, launched as the outfitter launches it: a manifest of the first members, each
+        /// with a revolver, and Frontend.LoadLevel into the town that holds the mission.
+        /// </summary>
+        public Session StartMission(string mission, int agents = 1, int members = 4)
+        {
+            Run("frames 2");
+            Boomtown.Game.NewSave();
+            GameSave save = Boomtown.Game.Save;
+            save.m_gang = "Test Gang";
+            save.m_money = 5000;
+            for (int i = 0; i < members; ++i) {
+                var member = new CharacterSave();
+                member.m_gender = Boomtown.Character.Gender.Male;
+                member.m_name = Boomtown.Game.NameGenerator.Generate(member.m_gender);
+                member.m_appearance = Boomtown.Game.AppearanceGenerator.GenerateOutlaw(member.m_gender);
+                member.m_perks = Boomtown.Game.GeneratePerks();
+                member.GiveXP(1000);
+                save.m_characters.Add(member);
+            }
+            foreach (MissionData data in Boomtown.Game.Campaign) {
+                save.m_missions.Add(new MissionSave { m_name = data.Name });
+                if (data.Name == mission) {
+                    break;
+                }
+            }
+            var manifest = new Manifest();
+            manifest.m_mission = mission;
+            manifest.m_town = Host.FrontendScene.Towns.First(t => t.Value.Any(m => m.EndsWith(" " + mission))).Key;
+            manifest.m_numAgents = agents;
+            foreach (CharacterSave member in save.m_characters.Take(agents)) {
+                manifest.m_agents.Add(new Manifest.Agent { m_id = member.m_id, m_weapon = 0 });
+            }
+            Frontend.Manifest = manifest;
+            Frontend.Instance.LoadLevel();
+            return Run("frames 5");
         }
 
         public void Dispose()
