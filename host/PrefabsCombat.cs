@@ -54,7 +54,9 @@ namespace Host
 
             KnifeThrow = Node("Knife", null, typeof(Rigidbody), typeof(SphereCollider), typeof(Knife));
             KnifeThrow.GetComponent<Rigidbody>().useGravity = false;
+            // The knife flies along the ground; its blade strikes at the height of a character's body.
             KnifeThrow.GetComponent<SphereCollider>().radius = 0.1f;
+            KnifeThrow.GetComponent<SphereCollider>().center = new Vector3(0f, Character.HalfHeight, 0f);
             Build.Set(KnifeThrow.GetComponent<Knife>(), "m_speed", 20f);
             Build.Set(KnifeThrow.GetComponent<Knife>(), "m_damage", 100);
             Wire(KnifeThrow.GetComponent<Knife>(), "m_trail", Node("Trail", KnifeThrow.transform, typeof(TrailRenderer)));
@@ -96,8 +98,19 @@ namespace Host
             Resources.Register(ResourcePath.WEAPONS + "/" + name, root);
         }
 
+        /// <summary>
+        /// Registers an effect. Its particles play once for a second when it is enabled, then
+        /// deactivate it, which returns it to WeaponHandler's pool.
+        /// </summary>
         static GameObject Effect(GameObject go)
         {
+            var particles = go.GetComponent<ParticleSystem>();
+            if (particles != null) {
+                ParticleSystem.MainModule main = particles.main;
+                main.loop = false;
+                main.duration = 1f;
+                main.stopAction = ParticleSystemStopAction.Disable;
+            }
             Resources.Register("Prefabs/Combat/Effects/" + go.name, go);
             return go;
         }

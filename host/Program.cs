@@ -110,6 +110,10 @@ namespace Host
             case "axis":
                 Input.SetAxis(parts[0], Float(parts[1]));
                 break;
+            case "scroll":
+                Input.SetScroll(Float(parts[0]));
+                Frames(1);
+                break;
             case "mouse":
                 Input.SetMousePosition(new Vector3(Float(parts[0]), Float(parts[1]), 0f));
                 break;
@@ -134,6 +138,9 @@ namespace Host
             case "gui":
                 GUILayout.Click(rest);
                 break;
+            case "slider":
+                GUILayout.Slide(Float(parts[0]));
+                break;
             case "quit":
                 Application.Quit();
                 break;
@@ -146,7 +153,7 @@ namespace Host
         /// <summary>
         /// invoke OBJECT COMPONENT.METHOD [ARG...]: calls a handler the editor would have wired,
         /// as a button or an event does. An argument is a number, true/false, @OBJECT (that object
-        /// or its component of the parameter's type) or text.
+        /// or its component of the parameter's type) or text. A value it returns is printed.
         /// </summary>
         static void Invoke(string[] parts)
         {
@@ -164,6 +171,9 @@ namespace Host
             object result = method.Invoke(component, values);
             if (result is System.Collections.IEnumerator) {
                 ((MonoBehaviour)component).StartCoroutine((System.Collections.IEnumerator)result);
+            }
+            else if (result != null) {
+                Console.WriteLine("[Host] " + result);
             }
         }
 
@@ -215,14 +225,23 @@ namespace Host
 
         /// <summary>
         /// The live object of that name (active ones first), also inside inactive parents;
-        /// NAME#N is the Nth (from 0) of several with that name.
+        /// NAME#N is the Nth (from 0) of several with that name; `_` stands for a space; NAME/CHILD
+        /// is a child of that object (Transform.Find).
         /// </summary>
         public static GameObject FindObject(string name)
         {
+            int slash = name.IndexOf('/');
+            if (slash > 0) {
+                Transform child = FindObject(name.Substring(0, slash)).transform.Find(name.Substring(slash + 1));
+                if (child == null) {
+                    throw new ArgumentException("no object named " + name);
+                }
+                return child.gameObject;
+            }
             string[] parts = name.Split('#');
             GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>(true)
                 .Select(t => t.gameObject)
-                .Where(g => g.name == parts[0])
+                .Where(g => g.name == parts[0] || g.name == parts[0].Replace('_', ' '))
                 .OrderBy(g => g.activeInHierarchy ? 0 : 1)
                 .Skip(parts.Length > 1 ? int.Parse(parts[1]) : 0)
                 .FirstOrDefault();

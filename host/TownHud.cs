@@ -15,7 +15,8 @@ namespace Host
     /// "Templates" object) the copies' templates. Buttons the editor wired carry their handlers as
     /// listeners; the host clicks them by name (Pause, Help, Restart, Quit, Draw, Holster, Reload,
     /// Stop, Dive, Tactics, Resume, Manual, CloseHelp; the squad cards Avatar0.. and perk buttons
-    /// Perk0PocketSand.. that AvatarManager makes).
+    /// Perk0PocketSand.. that AvatarManager makes). The help overlay's figures (HelpOutlaw, HelpLawman,
+    /// HelpTownsfolk) take the pointer.
     /// </summary>
     public static class TownHud
     {
@@ -36,8 +37,9 @@ namespace Host
             var help = Panel<HelpScreen>("HelpScreen", canvas);
             Wire(help, "m_reveal", help.GetComponent<ScreenReveal>());
             NewButton("Resume", pause.transform, pause.Disable);
-            NewButton("Manual", pause.transform, help.ManualPrompt);
+            NewButton("Manual", help.transform, help.ManualPrompt);
             NewButton("CloseHelp", help.transform, help.Disable);
+            BuildHelpFigures(help);
             BuildVictory(canvas);
             var defeat = Panel<DefeatScreen>("DefeatScreen", canvas);
             Wire(defeat, "m_reveal", defeat.GetComponent<ScreenReveal>());
@@ -57,6 +59,7 @@ namespace Host
             var tactical = Host.Build.Add<TacticalHUD>("TacticalHUD", hud.transform);
             Host.Build.Set(tactical, "m_fogEffect", camera.GetComponent<Desaturate>());
             Wire(tactical, "m_vignette", camera.GetComponent<CameraFilterPack_TV_Vignetting>());
+            Looks(tactical);
             Transform bar = Host.Build.Add<ActionBar>("ActionBar", hud.transform).transform;
             NewButton("Draw", bar, input.Draw);
             NewButton("Holster", bar, input.Holster);
@@ -86,6 +89,7 @@ namespace Host
                 Component banner = Host.Build.Object(type.Name, hud.transform, typeof(CanvasGroup), type).GetComponent(type);
                 Wire(banner, "m_canvasGroup", banner.GetComponent<CanvasGroup>());
             }
+            TownRenown.WireNicknameBanner(hud.GetComponentInChildren<NicknameBanner>());
 
             // Markers over the characters, and the wanted posters.
             var pois = Host.Build.Add<POIManager>("POIs", canvas);
@@ -94,6 +98,44 @@ namespace Host
             Host.Build.Set(widgets, "m_template", Host.Build.Object("WidgetTemplate", templates, typeof(RectTransform), typeof(CharacterWidget)).GetComponent<CharacterWidget>());
             var wanted = Host.Build.Add<WantedManager>("Wanted", canvas);
             Host.Build.Set(wanted, "m_template", Host.Build.Object("WantedTemplate", wanted.transform, typeof(RectTransform), typeof(CanvasGroup), typeof(WantedWidget)).GetComponent<WantedWidget>());
+        }
+
+        /// <summary>
+        /// The help overlay's figures: hovering one (CharacterHelp) shows its text in place of the
+        /// default line.
+        /// </summary>
+        static void BuildHelpFigures(HelpScreen help)
+        {
+            Host.Build.Set(help, "m_defaultCharacterHelpString", "Point at a figure to learn who they are.");
+            var figures = new[] {
+                new[] { "HelpOutlaw", "Your gang. Select them, move them into cover and mark their targets." },
+                new[] { "HelpLawman", "Sheriffs, deputies, marshals and posses fight the gang when they see a threat." },
+                new[] { "HelpTownsfolk", "Townsfolk flee, surrender or fetch the sheriff when they see a threat." },
+            };
+            foreach (string[] figure in figures) {
+                GameObject go = Host.Build.Object(figure[0], help.transform, typeof(Image), typeof(_2dxFX_Outline), typeof(CharacterHelp));
+                Host.Build.Set(go.GetComponent<CharacterHelp>(), "m_text", figure[1]);
+            }
+        }
+
+        /// <summary>
+        /// What the editor set on the HUD's looks: the pre-game line, the vignette off until tactics
+        /// mode is entered, the fog untinted out of tactics mode and tinted in it, and the interface
+        /// colours of the squad cards and objective rows.
+        /// </summary>
+        static void Looks(TacticalHUD tactical)
+        {
+            Host.Build.Get<TMPro.TMP_Text>(tactical, "m_preGameText").text = "Press <b>SPACEBAR</b> to begin";
+            Host.Build.Get<Behaviour>(tactical, "m_vignette").enabled = false;
+            Host.Build.Set(tactical, "m_normalFogColor", Color.white);
+            Host.Build.Set(tactical, "m_tacticalFogColor", new Color(0.6f, 0.7f, 0.9f, 1f));
+            var colors = Object.FindObjectOfType<SpriteRef>();
+            colors.m_friendlyFOVColor = new Color(0.3f, 0.8f, 1f, 1f);
+            colors.m_enabledUITextColor = Color.white;
+            colors.m_disabledUITextColor = Color.gray;
+            colors.m_completedUITextColor = new Color(1f, 0.8f, 0.3f, 1f);
+            colors.m_lowAmmoColor = Color.yellow;
+            colors.m_outOfAmmoColor = Color.red;
         }
 
         /// <summary>The victory screen with its reveals and the participant card it copies per agent.</summary>

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Boomtown {
     /// <summary>
     /// Makes the squad cards and talent buttons of the HUD: one card per player, and under it a
-    /// button for each talent the player has.
+    /// button for each active talent the player has.
     /// </summary>
     public class AvatarManager : MonoBehaviour {
 
@@ -28,7 +29,8 @@ namespace Boomtown {
             avatar.SetController(controller, possessed);
             m_perkContainers[index] = avatar.transform;
 
-            foreach (Perk perk in controller.GetCharacter().Perks) {
+            // Passive talents act on their own and get no button.
+            foreach (Perk perk in controller.GetCharacter().Perks.Where(perk => perk.IsActive)) {
                 AddPerk(index, perk);
             }
         }

@@ -99,9 +99,8 @@ namespace Boomtown
                 }
                 else
                 {
-                    // Losing line of sight removes only the LOS entry; the FOV entry is left as it
-                    // was.
                     m_charactersWithLOS.Remove( fovSource.Owner );
+                    m_charactersWithFOV.Remove( fovSource.Owner );
                 }
             }
         }

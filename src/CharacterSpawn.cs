@@ -11,6 +11,8 @@ namespace Boomtown
     {
         [SerializeField] private string m_profile;
         [SerializeField] private bool m_trainPassenger;
+        // The weapon the character is handed, by name; none when empty.
+        [SerializeField] private string m_weapon;
 
         // AI setup
         [SerializeField] private Transform[] m_patrolStops;
@@ -47,12 +49,16 @@ namespace Boomtown
         }
 
         /// <summary>
-        /// Spawns the character at the seat (position on the ground and rotation), sets up its AI,
-        /// raises OnSpawn, then runs this object's ExecuteOnSpawn instructions.
+        /// Spawns the character at the seat (position on the ground and rotation), arms it, sets up
+        /// its AI, raises OnSpawn, then runs this object's ExecuteOnSpawn instructions.
         /// </summary>
         public void Spawn(Transform seat)
         {
             Character character = Game.Spawn.Character(m_profile, seat);
+            if (!string.IsNullOrEmpty(m_weapon))
+            {
+                character.GiveWeapon(Game.Spawn.Weapon(m_weapon, character.GetPosition()));
+            }
             Setup(character.AIController);
 
             if (OnSpawn != null)

@@ -45,7 +45,8 @@ namespace Boomtown
             Manifest manifest = Frontend.Manifest;
             // init outlaws
             for (int i = 0; i < manifest.m_agents.Count; i++) {
-                CharacterSave characterSave = Game.Save.m_characters.Find((cs) => cs.m_id == manifest.m_agents[i].m_id);
+                CharacterSave characterSave = Game.Save.m_characters.Find((cs) => cs.m_id == manifest.m_agents[i].m_id)
+                    ?? Game.Save.m_inactive.Find((cs) => cs.m_id == manifest.m_agents[i].m_id);
                 LineupAnimator lineupAnimator = Instantiate(m_outlawTemplate, m_memberSlots[i]);
                 lineupAnimator.transform.localPosition = Vector3.zero;
                 lineupAnimator.Init(characterSave);

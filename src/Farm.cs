@@ -22,6 +22,13 @@ namespace Boomtown
         public Farm(Season startingSeason, int x, int y, int width, int height)
         {
             m_season = startingSeason;
+            for (int i = x; i < x + width; ++i)
+            {
+                for (int j = y; j < y + height; ++j)
+                {
+                    m_tiles.Add(new FarmTile(i, j));
+                }
+            }
         }
 
         public CircularIterator<FarmTile> GetRandom()

@@ -158,6 +158,18 @@ namespace Boomtown {
         public static UsablePrefabs UsablePrefabs { get { return Instance.m_usablePrefabs; } }
         private UsablePrefabs m_usablePrefabs;
 
+        /// <summary>The farm and the mines Start builds from the town's works; farmers and miners work them.</summary>
+        public static Farm Farm { get; private set; }
+        public static List<Mine> Mines { get; private set; }
+
+        // The town's works as laid out in the editor, in tiles (x, y: the corner; width, height):
+        // the farm, the mine and its entrance, the depot; and the windpump spots.
+        [SerializeField] private Rect m_farm;
+        [SerializeField] private Rect m_mine;
+        [SerializeField] private Vector2 m_mineEntrance;
+        [SerializeField] private Rect m_depot;
+        [SerializeField] private List<Vector3> m_windpumps = new List<Vector3>();
+
         //==============================================================================
 
         /** Awake
@@ -242,6 +254,18 @@ namespace Boomtown {
             Voice.Load();
         }
 
+        /// <summary>The tiles of a plot laid out in tiles.</summary>
+        private static List<Tile> Tiles(Rect plot)
+        {
+            var tiles = new List<Tile>();
+            for (int x = (int)plot.x; x < (int)plot.xMax; ++x) {
+                for (int z = (int)plot.y; z < (int)plot.yMax; ++z) {
+                    tiles.Add(new Tile(x, z));
+                }
+            }
+            return tiles;
+        }
+
         private bool m_forceVictory = false;
 
         // ==================================================================================
@@ -257,6 +281,10 @@ namespace Boomtown {
             ResourceManager.Init();
             ZoneManager.Init();
             UsableManager.Init(m_usablePrefabs);
+            ZoneManager.AddZoneTiles(ZoneType.Depot, Tiles(m_depot));
+            m_windpumps.ForEach(UsableManager.CreateWindpump);
+            Farm = new Farm(Farm.Season.Growing, (int)m_farm.x, (int)m_farm.y, (int)m_farm.width, (int)m_farm.height);
+            Mines = new List<Mine> { new Mine(new Tile((int)m_mineEntrance.x, (int)m_mineEntrance.y), Tiles(m_mine)) };
             PlayerInput.Init();
             AreaManager.Init(m_dungeon);
             PerkManager.Init();

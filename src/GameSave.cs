@@ -53,7 +53,8 @@ namespace Boomtown
             m_bounty += results.m_bounty;
             m_money += results.m_money;
 
-            List<CharacterSave> dead = Game.PlayerInput.GetPlayers().Where(player => player.IsDead).Select(player => player.m_save).ToList();
+            // The dead have left PlayerInput's controllers; their corpses keep their saves.
+            List<CharacterSave> dead = UnityEngine.Object.FindObjectsOfType<Character>().Where(character => character.IsDead).Select(character => character.m_save).ToList();
             foreach (Manifest.Agent agent in Frontend.Manifest.m_agents)
             {
                 CharacterSave member = m_characters.Find(cs => cs.m_id == agent.m_id);

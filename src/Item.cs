@@ -147,9 +147,14 @@ namespace Boomtown
             }
         }
 
+        /// <summary>
+        /// On the ground plane (y = 0), where characters walk: the sprite's depth is left out.
+        /// </summary>
         public Vector3 GetWorldPosition()
         {
-            return m_gameObject == null ? Vector3.zero : m_gameObject.transform.position;
+            Vector3 position = m_gameObject == null ? Vector3.zero : m_gameObject.transform.position;
+            position.y = 0;
+            return position;
         }
 
         public Inventory GetOwner()

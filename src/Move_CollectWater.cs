@@ -47,7 +47,7 @@ namespace Boomtown
 					Game.Time.SetTimer(5.0f, delegate ()
 					{
 						// take the water
-						var resourceItem = new ResourceItem(Item.Type.Water, 3);
+						m_owner.TakeItem(new ResourceItem(Item.Type.Water, 3).GetID());
 						m_windpump.Release(m_owner);
 						m_completed = true;
 					},

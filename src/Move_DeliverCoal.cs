@@ -27,6 +27,12 @@ namespace Boomtown
 		/// </summary>
 		public override void Think()
 		{
+			// Think runs every tick: a destination is picked only while the owner stands (at the
+			// start, or after a drop that failed).
+			if (m_owner.IsMoving)
+			{
+				return;
+			}
 			var depot = Game.ZoneManager.GetZone(ZoneType.Depot);
 			var coalItems = Database<Item>.Find(item => item.m_type == Item.Type.Coal && item.m_zone == depot && item as ResourceItem != null && !(item as ResourceItem).IsFull());
 			if (coalItems.Count() > 0)

@@ -19,9 +19,7 @@ namespace Boomtown {
 
         public override void Think() {
 
-            // This list starts empty and nothing is added, so no mine is ever selected from it
-            // here.
-            List<Mine> mines = new List<Mine>();
+            List<Mine> mines = Game.Mines;
 
             float closestMineValue = int.MaxValue;
             Mine closestMine = null;

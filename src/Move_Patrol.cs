@@ -65,6 +65,8 @@ namespace Boomtown {
                 // We do not need to check the position. Keep scanning
                 if (!m_stopped && m_owner.IsWithinPatrolRange(m_destination.Get())) {
                     Game.Log(Game.DebugCategory.AI, m_owner, "Arrived at patrol stop");
+                    // Marked at once, so later frames do not start a second stop.
+                    m_stopped = true;
                     m_owner.StartCoroutine(Stop());
                 }
             }
@@ -81,16 +83,16 @@ namespace Boomtown {
             float randomPreStopTime = Random.Range(0f, .5f);
 
             yield return new WaitForSeconds(randomPreStopTime);
-            m_stopped = true;
 
             if (m_owner != null && m_owner.AIController != null) {
                 m_owner.AIController.Scan(m_stopSeconds, 2f, 90f);
             }
             yield return new WaitForSeconds(m_stopSeconds);
             
-            // The owner may be destroyed or dead after the waits, so everything is checked again
-            // before moving on.
-            if (m_owner != null && m_owner.AIController != null && !m_owner.IsDead && m_destination != null) {
+            // The owner may be destroyed or dead after the waits, or on another plan, so
+            // everything is checked again before moving on.
+            if (m_owner != null && m_owner.AIController != null && !m_owner.IsDead && m_destination != null
+                && m_owner.AIController.CurrentPlan != null && m_owner.AIController.CurrentPlan.GetCurrentMove() == this) {
                 m_owner.AIController.MoveTo(m_destination.Next());
             }
 

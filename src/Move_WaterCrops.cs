@@ -26,11 +26,18 @@ namespace Boomtown
             Farming farm = m_owner.GetComponent<Farming>();
             if (farm != null && farm.m_currentTile != null)
             {
-                // Skips watered tiles; if every tile is already watered this loop never ends, so
-                // the farm must hold at least one unwatered tile.
+                // Skips watered tiles; once the cursor comes round to where it began, every tile
+                // is watered and the move fails.
+                FarmTile start = null;
                 while (m_targetCrop == null || m_targetCrop.m_watered)
                 {
                     m_targetCrop = farm.m_currentTile.Next();
+                    if (m_targetCrop == start)
+                    {
+                        m_failed = true;
+                        return;
+                    }
+                    start = start ?? m_targetCrop;
                 }
                 m_owner.Controller.MoveTo(m_targetCrop.m_position.ToWorld());
             }

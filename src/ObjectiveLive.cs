@@ -41,7 +41,7 @@ namespace Boomtown
 		{
 			get 
 			{
-				return m_vip.m_name.First + " has " + m_vip.GetHealth() + " HP";
+				return m_vip == null ? string.Empty : m_vip.m_name.First + " has " + m_vip.GetHealth() + " HP";
 			}
 		}
 

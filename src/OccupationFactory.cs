@@ -16,7 +16,7 @@ namespace Boomtown
                 case Occupation.Farmer:
                     // Farming is added before the controller so the component exists when the
                     // farmer's moves look it up.
-                    obj.AddComponent<Farming>();
+                    obj.AddComponent<Farming>().Init(Game.Farm);
                     obj.AddComponent<FarmerController>();
                     break;
                 case Occupation.Miner:

@@ -72,7 +72,7 @@ namespace Boomtown
 
         /// <summary>
         /// While the weapon is drawn, targets and fires at the nearest living marked character in
-        /// line of sight; otherwise the target is cleared.
+        /// line of sight; otherwise the target is cleared, unless it is an interaction's.
         /// </summary>
         void AcquireTarget()
         {
@@ -103,7 +103,8 @@ namespace Boomtown
                     ClearTarget();
                 }
             }
-            else
+            // Holstered, an unmarked target is the one being talked to (Interact) and is kept.
+            else if ( GetTarget() == null || Game.PlayerInput.IsMarked( GetTarget() ) )
             {
                 ClearTarget();
             }
@@ -169,17 +170,18 @@ namespace Boomtown
 		public void MoveTo( Vector3 worldPos )
 		{
 			base.MoveTo( worldPos, ClearDestinationMarker, null, 0.1f );
-            DestinationType              = Destination.MoveTo;
+            SetDestinationMarker( worldPos, Destination.MoveTo );
 		}
 		public void MoveToCover( CoverNode coverNode) 
 		{
 			base.MoveToCover( coverNode, ClearDestinationMarker);
-            DestinationType              = Destination.Cover;
+            SetDestinationMarker( coverNode.GetUsePosition(), Destination.Cover );
 		}
         public Destination DestinationType { get; private set; }
         void SetDestinationMarker( Vector3 worldPos, Destination type )
         {
             DestinationType = type;
+            Game.UI.MarkerManager.SetDestination( this, worldPos, type );
         }
         public void ClearDestinationMarker()
         {

@@ -643,6 +643,15 @@ namespace Boomtown {
             }
         }
 
+        public override void OnInputConfirm(InputManager.ButtonEvent buttonEvent) {
+            // The selected member walks up to the character under the cursor and talks to it.
+            Character c = GetCharacterUnderCursor();
+            if (SelectedController != null && c != null && !c.IsPlayerOwned()) {
+                SelectedController.SetTarget(c);
+                SelectedController.Interact();
+            }
+        }
+
         public override void OnInputFreeze(InputManager.ButtonEvent buttonEvent) {
             if (buttonEvent == InputManager.ButtonEvent.Press) {
                 ToggleTactics();

@@ -55,7 +55,10 @@ namespace Boomtown
         {
             if (m_successful)
             {
-                Game.PlayerInput.AddCharacter(m_client.GetCharacter(), true);
+                // Taken first: the client controller is replaced when the character joins.
+                Character recruit = m_client.GetCharacter();
+                Game.PlayerInput.AddCharacter(recruit, true);
+                recruit.Controller.SetPlayer();
             }
         }
     }

@@ -199,6 +199,7 @@ namespace Boomtown
 				// Because SkipIntro is static, it stays set for later loads of the tutorial.
 				SkipIntro = true; //only show the intro at the start of the tutorial
 				Game.PlayerInput.Unpause();
+				StartCoroutine(Sequence());
 			}, delegate(float elapsed)
 			{
 				float m = (elapsed / m_disembarkTime);

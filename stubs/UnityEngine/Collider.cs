@@ -183,7 +183,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force) { }
     }
 
-    /// <summary>Never sent (no simulation); the type exists for OnCollisionEnter handlers.</summary>
+    /// <summary>What OnCollisionEnter receives (Physics sends it when a moving body starts to touch a solid collider).</summary>
     public class Collision
     {
         public Collider collider;

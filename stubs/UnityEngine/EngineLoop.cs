@@ -28,9 +28,13 @@ namespace UnityEngine
         {
             Time.Advance(deltaTime);
             RunStarts();
-            Pass("FixedUpdate");
-            Physics.ProcessTriggers();
-            RunCoroutines(false, true);
+            // One physics step a frame; none while time stands still (timeScale 0), as in Unity.
+            if (Time.timeScale > 0f)
+            {
+                Pass("FixedUpdate");
+                Physics.ProcessTriggers();
+                RunCoroutines(false, true);
+            }
             Pass("Update");
             RunCoroutines(false);
             Pass("LateUpdate");

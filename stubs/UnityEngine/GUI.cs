@@ -1,7 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (UnityEngine): GUI, GUILayout, GUIStyle, GUISkin, TextAnchor. Nothing is drawn.
 // The host clicks a control with GUILayout.Click(label): the next GUILayout.Button with that label returns true
-// once, and the next GUILayout.Toggle with that label returns its value flipped once. Every other call is a no-op
-// that returns its input.
+// once, and the next GUILayout.Toggle with that label returns its value flipped once; GUILayout.Slide(value) moves
+// the next GUILayout.HorizontalSlider to that value. Every other call is a no-op that returns its input.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,6 +36,7 @@ namespace UnityEngine
     public static class GUILayout
     {
         private static readonly List<string> s_clicks = new List<string>();
+        private static float? s_slide;
 
         /// <summary>Queues a click on the control with this label, for the host.</summary>
         public static void Click(string label) { s_clicks.Add(label); }
@@ -44,7 +45,15 @@ namespace UnityEngine
 
         public static bool Toggle(bool value, string text) { return s_clicks.Remove(text) ? !value : value; }
 
-        public static float HorizontalSlider(float value, float leftValue, float rightValue) { return value; }
+        /// <summary>Drags the next slider to this value, for the host.</summary>
+        public static void Slide(float value) { s_slide = value; }
+
+        public static float HorizontalSlider(float value, float leftValue, float rightValue)
+        {
+            float result = s_slide.HasValue ? Mathf.Clamp(s_slide.Value, leftValue, rightValue) : value;
+            s_slide = null;
+            return result;
+        }
 
         public static void Box(string text) { }
 

@@ -67,7 +67,8 @@ namespace UnityEngine
                 s_mouseDeltaFrame = NextFrame;
             }
             s_mouseDelta += new Vector2(position.x - s_mousePosition.x, position.y - s_mousePosition.y);
-            s_mousePosition = position;
+            // Unity's mouse position has no depth: z is always 0.
+            s_mousePosition = new Vector3(position.x, position.y, 0f);
         }
 
         public static void SetScroll(float delta)

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Physics (UnityEngine): ray and overlap queries against the live box and sphere colliders, and trigger messages each frame; no forces or motion.
+// Stand-in for Unity's Physics (UnityEngine): ray and overlap queries against the live box and sphere colliders, and trigger and
+// collision-enter messages each frame; no forces or motion.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -209,6 +210,70 @@ namespace UnityEngine
             foreach (Pair p in now) {
                 Send(p, before.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
             }
+            ProcessCollisions(all, bodies);
+        }
+
+        private static HashSet<Pair> s_colliding = new HashSet<Pair>();
+
+        /// <summary>
+        /// OnCollisionEnter(Collision) for solid pairs that began to overlap, one side moving on a
+        /// non-kinematic Rigidbody, as in Unity (no contact response). The contact is the point of
+        /// the other collider's shape nearest the receiver's centre.
+        /// </summary>
+        private static void ProcessCollisions(List<Collider> all, List<Rigidbody> bodies)
+        {
+            var now = new HashSet<Pair>();
+            for (int i = 0; i < all.Count; i++) {
+                Rigidbody ri = bodies[i];
+                if (all[i].isTrigger || ri == null || ri.isKinematic) {
+                    continue;
+                }
+                for (int j = 0; j < all.Count; j++) {
+                    Rigidbody rj = bodies[j];
+                    if (j == i || all[j].isTrigger || rj == ri || (rj != null && !rj.isKinematic && j < i)) {
+                        continue;
+                    }
+                    if (all[i].bounds.Intersects(all[j].bounds) && Overlap(all[i], all[j])) {
+                        now.Add(new Pair { A = all[i], B = all[j] });
+                    }
+                }
+            }
+            HashSet<Pair> before = s_colliding;
+            s_colliding = now;
+            foreach (Pair p in now) {
+                if (!before.Contains(p)) {
+                    Collide(p.A, p.B);
+                    Collide(p.B, p.A);
+                }
+            }
+        }
+
+        private static void Collide(Collider self, Collider other)
+        {
+            if (self == null || other == null) {
+                return;
+            }
+            Vector3 center = self.bounds.center;
+            Vector3 point = other.ClosestPointShape(center);
+            var collision = new Collision { collider = other };
+            collision.contacts = new[] { new ContactPoint { point = point, normal = (center - point).normalized } };
+            Rigidbody body = self.attachedRigidbody;
+            foreach (GameObject go in new[] { self.gameObject, body != null && body.gameObject != self.gameObject ? body.gameObject : null }) {
+                if (go == null) {
+                    continue;
+                }
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) {
+                    MethodInfo method = mb == null ? null : FindMethod(mb.GetType(), "OnCollisionEnter", typeof(Collision));
+                    if (method == null) {
+                        continue;
+                    }
+                    try {
+                        method.Invoke(mb, method.GetParameters().Length == 1 ? new object[] { collision } : null);
+                    } catch (TargetInvocationException e) {
+                        Debug.LogException(e.InnerException ?? e);
+                    }
+                }
+            }
         }
 
         private static void Send(Pair p, string message)
@@ -257,9 +322,10 @@ namespace UnityEngine
             }
         }
 
-        // The message method (private or public, declared on the type or a base) taking a Collider or nothing.
-        private static MethodInfo FindMethod(Type type, string name)
+        // The message method (private or public, declared on the type or a base) taking the argument type (a Collider) or nothing.
+        private static MethodInfo FindMethod(Type type, string name, Type argument = null)
         {
+            argument = argument ?? typeof(Collider);
             var key = new KeyValuePair<Type, string>(type, name);
             MethodInfo found;
             if (s_methods.TryGetValue(key, out found)) {
@@ -269,7 +335,7 @@ namespace UnityEngine
             for (Type t = type; t != null && found == null; t = t.BaseType) {
                 foreach (MethodInfo m in t.GetMethods(flags)) {
                     ParameterInfo[] ps = m.GetParameters();
-                    if (m.Name == name && (ps.Length == 0 || (ps.Length == 1 && ps[0].ParameterType == typeof(Collider)))) {
+                    if (m.Name == name && (ps.Length == 0 || (ps.Length == 1 && ps[0].ParameterType == argument))) {
                         found = m;
                         break;
                     }

@@ -22,6 +22,13 @@ namespace Game.Tests
         public Session(bool development = false, string dataPath = null)
         {
             EngineLoop.Reset();
+            // The game's registries are static; it clears them when a mission returns to the
+            // front end (Game.Clear), and a session may end inside a mission.
+            Database<Character>.Reset();
+            Database<Seat>.Reset();
+            Database<Door>.Reset();
+            Database<Item>.Reset();
+            Database<CoverNode>.Reset();
             UnityEngine.Debug.SetDebugBuild(development);
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "boomtown-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
@@ -66,9 +73,10 @@ namespace Game.Tests
         /// <summary>
         /// A campaign of `members` outlaws (made as the game makes prospects) that has reached
         /// `mission`, launched as the outfitter launches it: a manifest of the first members, each
-        /// with a revolver, and Frontend.LoadLevel into the town that holds the mission.
+        /// with a revolver, and Frontend.LoadLevel into the town that holds the mission. Member i
+        /// has the talents perks[i] when given (else random ones).
         /// </summary>
-        public Session StartMission(string mission, int agents = 1, int members = 4)
+        public Session StartMission(string mission, int agents = 1, int members = 4, int xp = 1000, params string[][] perks)
         {
             Run("frames 2");
             Boomtown.Game.NewSave();
@@ -80,8 +88,8 @@ namespace Game.Tests
                 member.m_gender = Boomtown.Character.Gender.Male;
                 member.m_name = Boomtown.Game.NameGenerator.Generate(member.m_gender);
                 member.m_appearance = Boomtown.Game.AppearanceGenerator.GenerateOutlaw(member.m_gender);
-                member.m_perks = Boomtown.Game.GeneratePerks();
-                member.GiveXP(1000);
+                member.m_perks = i < perks.Length ? perks[i].Concat(new string[4]).Take(4).ToArray() : Boomtown.Game.GeneratePerks();
+                member.GiveXP(xp);
                 save.m_characters.Add(member);
             }
             foreach (MissionData data in Boomtown.Game.Campaign) {

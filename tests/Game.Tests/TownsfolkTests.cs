@@ -1,0 +1,209 @@
+using System.Collections.Generic;
+using System.Linq;
+using Boomtown;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// JOBS M7 (townsfolk: routines, perception, shared threats, shots, fights, civilians) and M20
+    /// (sight: line of sight, field of view, fog of war), in a mission begun from the manifest.
+    /// </summary>
+    public class TownsfolkTests
+    {
+        /// <summary>The mission, begun (Space leaves the pre-game), with one outlaw at the station.</summary>
+        static Session Begin(string mission = "Swift Silence")
+        {
+            var session = new Session();
+            session.StartMission(mission);
+            return session.Run("key Space", "frames 2");
+        }
+
+        static Character Npc(string occupation)
+        {
+            return Database<Character>.Dump().First(c => c.name.StartsWith(occupation + " "));
+        }
+
+        static Character Player()
+        {
+            return Database<Character>.Dump().First(c => c.IsPlayerOwned());
+        }
+
+        /// <summary>Puts a character somewhere, as the editor would have placed it.</summary>
+        static void Place(Character character, float x, float z, float facingX = 0f, float facingZ = 1f)
+        {
+            character.StopMoving();
+            character.transform.position = new Vector3(x, 0f, z);
+            character.ForceRotation(Quaternion.LookRotation(new Vector3(facingX, 0f, facingZ)));
+        }
+
+        /// <summary>Selects the gang's first member and orders it to walk there (right button).</summary>
+        static void Walk(Session session, float x, float z, float seconds)
+        {
+            session.Run("key Alpha1", string.Format("mouseworld {0} 0 {1}", x, z), "buttondown Secondary", "frames 2", "buttonup Secondary",
+                "wait " + seconds);
+        }
+
+        static int Watered()
+        {
+            CircularIterator<FarmTile> tiles = Boomtown.Game.Farm.GetRandom();
+            return Enumerable.Range(0, 24).Count(i => tiles.Next().m_watered);
+        }
+
+        [Fact]
+        public void TownsfolkKeepTheirRoutines()
+        {
+            using (var session = Begin()) {
+                Character sheriff = Npc("Sheriff");
+                var path = new List<float>();
+                for (int i = 0; i < 30; ++i) {
+                    session.Run("wait 1");
+                    path.Add(sheriff.GetPosition().x);
+                }
+                // The sheriff walks the street to a stop (x 10 or 54), looks around and heads on;
+                // the deputy sits in the saloon.
+                int stop = path.FindIndex(x => Mathf.Abs(x - 10f) < 1f || Mathf.Abs(x - 54f) < 1f);
+                Assert.True(stop >= 0);
+                Assert.True(Mathf.Abs(path.Last() - path[stop]) > 3f);
+                Assert.True(Npc("Deputy").IsSitting);
+                // The farmer fetched water at the windpump and watered crops; the miner mined coal
+                // and dropped it in the depot.
+                Assert.Single(Boomtown.Game.UsableManager.GetAllWindpumps());
+                Assert.True(Watered() >= 3);
+                Assert.NotEmpty(Boomtown.Game.ZoneManager.GetZone(ZoneType.Depot).FindItems(Item.Type.Coal));
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void ThreatRisesWithWhatALawmanSeesAndFallsOutOfSight()
+        {
+            using (var session = Begin()) {
+                Character player = Player();
+                Threat threat = Npc("Deputy").AIController.Threat;
+                // In at the saloon's door, near the seated deputy: suspicious; the gun drawn:
+                // dangerous.
+                Walk(session, 21f, 21f, 10f);
+                Walk(session, 21f, 25.5f, 3f);
+                Assert.Equal(ThreatLevel.Suspicious, threat.GetThreatLevel(player));
+                session.Run("key C", "wait 2");
+                Assert.Equal(ThreatLevel.Dangerous, threat.GetThreatLevel(player));
+                // Down the street, out of his sight, the player is soon out of mind, but remembered.
+                Walk(session, 21f, 21f, 2f);
+                Walk(session, 42f, 21f, 12f);
+                Assert.Equal(ThreatLevel.None, threat.GetWorstThreatLevel());
+                Assert.Equal(ThreatLevel.Dangerous, threat.GetMemory()[player].ThreatLevel);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void MinerLoadsDepotCoalOntoTheStationedTrain()
+        {
+            using (var session = new Session(development: true)) {
+                session.StartMission("Swift Silence");
+                // The railroad's train pulls a coal car; the developer menu calls it in.
+                Boomtown.Game.TrainManager.GetTrain().AddCar(TrainCar.Type.Coal);
+                session.Run("key Space", "key BackQuote", "gui Request Train", "wait 45");
+                Assert.True(Boomtown.Game.TrainManager.IsTrainStationed());
+                Assert.True(Boomtown.Game.TrainManager.GetFirstCoalCarWithCapacity().GetAvailableCapacity() < 1000);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void ShotsAreHeardAndInvestigated()
+        {
+            using (var session = Begin()) {
+                Character deputy = Npc("Deputy");
+                Character heir = Npc("Heir");
+                // The gang walks into the hotel and shoots the heir; the deputy, next door in the
+                // saloon, hears it without seeing it and goes to look.
+                Walk(session, 33f, 21f, 10f);
+                session.Run("key C");
+                Walk(session, 33f, 26f, 2f);
+                session.Run(string.Format("mouseworld {0} 0 {1}", heir.GetPosition().x, heir.GetPosition().z), "button Primary", "wait 1");
+                Assert.True(deputy.AIController.Threat.HasHeardShots());
+                Assert.Equal("Investigate Shot", deputy.AIController.CurrentPlan.Name);
+                Vector3 seat = deputy.GetPosition();
+                session.Run("wait 2");
+                Assert.True(deputy.IsWeaponDrawn);
+                Assert.True(deputy.GetPosition().x > seat.x + 1f);
+            }
+        }
+
+        [Fact]
+        public void LawmenAndOutlawsFightOnSight()
+        {
+            using (var session = Begin()) {
+                Character outlaw = Npc("Outlaw");
+                Character marshal = Npc("Marshal");
+                // The outlaw, gun drawn, walks into the marshal's patrol.
+                session.Run("wait 2");
+                Place(outlaw, marshal.GetPosition().x, marshal.GetPosition().z + 8f, 0f, -1f);
+                session.Run("wait 15");
+                Assert.Equal(ThreatLevel.Fatal, marshal.AIController.Threat.GetMemory()[outlaw].ThreatLevel);
+                Assert.True(outlaw.IsDead || marshal.IsDead);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void CiviliansSurrenderThenLowerTheirHands()
+        {
+            using (var session = Begin()) {
+                Character banker = Npc("Banker");
+                // At the bank's door the banker, facing it, raises his hands ...
+                Walk(session, 10f, 21f, 12f);
+                Walk(session, 9f, 24.5f, 2f);
+                Assert.True(banker.AIController.Surrendered);
+                Assert.Equal("Surrender", banker.AIController.CurrentPlan.Name);
+                // ... and lowers them once the gang has gone.
+                Walk(session, 30f, 21f, 12f);
+                Assert.False(banker.AIController.Surrendered);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void ACivilianFetchesTheSheriffAndTheThreatIsShared()
+        {
+            using (var session = Begin()) {
+                Character player = Player();
+                Character heir = Npc("Heir");
+                Character sheriff = Npc("Sheriff");
+                // The heir sees the gang come into the hotel and runs to the sheriff, who then
+                // knows the gang as deadly; so, through the shared memory, does the whole town.
+                Walk(session, 33f, 21f, 10f);
+                Walk(session, 33f, 25.5f, 1f);
+                Assert.Equal("Find Sheriff", heir.AIController.CurrentPlan.Name);
+                Assert.Same(sheriff, heir.GetTarget());
+                session.Run("wait 20");
+                Assert.Equal(ThreatLevel.Fatal, sheriff.AIController.Threat.GetMemory()[player].ThreatLevel);
+                Assert.Equal(ThreatLevel.Fatal, Threat.GetGlobalThreatLevel(player));
+            }
+        }
+
+        [Fact]
+        public void WallsAndRangeDecideWhoSeesWhom()
+        {
+            using (var session = Begin()) {
+                Character player = Player();
+                Character merchant = Npc("Merchant");
+                // Out in the street before the mercantile's door: the merchant, facing it, and the
+                // gang see each other.
+                Walk(session, 57f, 20f, 10f);
+                Assert.True(merchant.Visible);
+                Assert.True(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
+                // A few steps west the wall stands between them, though still in his view cone.
+                Walk(session, 53f, 20f, 2f);
+                Assert.False(merchant.Visible);
+                Assert.False(Boomtown.Game.CharacterVisibility.HasLOS(merchant, player));
+                Assert.False(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
+                // Far off at the station, out of range, nobody in the mercantile is seen.
+                Assert.False(Npc("Apothecary").Visible);
+            }
+        }
+    }
+}
