@@ -99,7 +99,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Registers an effect. Its particles play once for a second when it is enabled, then
+        /// Registers an effect. Its particles play once for half a second when it is enabled, then
         /// deactivate it, which returns it to WeaponHandler's pool.
         /// </summary>
         static GameObject Effect(GameObject go)
@@ -108,7 +108,7 @@ namespace Host
             if (particles != null) {
                 ParticleSystem.MainModule main = particles.main;
                 main.loop = false;
-                main.duration = 1f;
+                main.duration = 0.5f;
                 main.stopAction = ParticleSystemStopAction.Disable;
             }
             Resources.Register("Prefabs/Combat/Effects/" + go.name, go);

@@ -46,7 +46,7 @@ namespace Host
             { "Priest", Points(45, 30) }, { "Merchant", Points(57, 28) }, { "Apothecary", Points(9, 12) },
             { "Sheriff", Points(19, 12, 10, 20, 54, 20) }, { "Deputy", Points(24, 29) },
             { "Marshal", Points(52, 8, 52, 18, 60, 18) }, { "Posse", Points(32, 21, 6, 21, 58, 21) },
-            { "Farmer", Points(27, 37) }, { "Miner", Points(3, 37) }, { "Outlaw", Points(61, 37) },
+            { "Farmer", Points(27, 37) }, { "Miner", Points(60, 15) }, { "Outlaw", Points(61, 37) },
         };
 
         public static void Build(string town)
@@ -226,10 +226,12 @@ namespace Host
             var cover = Host.Build.Object(name, building, typeof(BoxCollider), typeof(Cover)).GetComponent<Cover>();
             cover.gameObject.layer = Game.CoverLayer;
             cover.transform.localPosition = position;
-            cover.GetComponent<BoxCollider>().size = new Vector3(width, 2f, 0.2f);
+            // A bullet's ray steps 0.1 past each surface it meets, so the thin cover stands inside
+            // the thicker glass: from either side the ray meets the glass, then the cover.
+            cover.GetComponent<BoxCollider>().size = new Vector3(width, 2f, 0.06f);
             var glass = Host.Build.Object("Glass", cover.transform, typeof(BoxCollider), typeof(Breakable)).GetComponent<Breakable>();
             glass.gameObject.layer = Game.BreakableLayer;
-            glass.GetComponent<BoxCollider>().size = new Vector3(width, 2f, 0.1f);
+            glass.GetComponent<BoxCollider>().size = new Vector3(width, 2f, 0.3f);
             var nodes = new List<CoverNode>();
             foreach (float side in new[] { -1f, 1f }) {
                 var node = Host.Build.Object(side < 0 ? "CoverSouth" : "CoverNorth", cover.transform, typeof(SpriteRenderer), typeof(BoxCollider), typeof(CoverNode)).GetComponent<CoverNode>();
@@ -261,18 +263,18 @@ namespace Host
         }
 
         /// <summary>
-        /// The town's works on the Game, in tiles, away from the gang's arrival at the station (the
-        /// townsfolk working them would spot it): the farm behind the saloon with its windpump west
-        /// of it, the mine in the north-west corner (entrance on its south side) and the depot
-        /// beside the track in the south-west.
+        /// The town's works on the Game, in tiles, out of the way of the gang's arrival at the
+        /// station (the townsfolk working them would spot it): the farm behind the saloon with its
+        /// windpump west of it; the mine in the south-east corner (entrance on its north side) and
+        /// the depot below it, beside the track east of the station where the coal cars stop.
         /// </summary>
         static void BuildWorks(Game game)
         {
             Host.Build.Set(game, "m_farm", new Rect(20f, 35f, 6f, 4f));
             Host.Build.Set(game, "m_windpumps", new List<Vector3> { new Vector3(17f, 0f, 37f) });
-            Host.Build.Set(game, "m_mine", new Rect(0f, 34f, 6f, 5f));
-            Host.Build.Set(game, "m_mineEntrance", new Vector2(3f, 33f));
-            Host.Build.Set(game, "m_depot", new Rect(2f, 5f, 4f, 2f));
+            Host.Build.Set(game, "m_mine", new Rect(58f, 9f, 5f, 5f));
+            Host.Build.Set(game, "m_mineEntrance", new Vector2(60f, 14f));
+            Host.Build.Set(game, "m_depot", new Rect(57f, 5f, 4f, 2f));
         }
 
         /// <summary>
@@ -367,10 +369,10 @@ namespace Host
         /// The objective for a line: "Kill the X" (on the townsperson named, else the outlaw),
         /// "Rob ..."/"Steal ..." (the mission's reward in money, robbed from the bank when the line
         /// names it), "Secure the X" (that building), "Free the prisoner" (secure the sheriff's
-        /// office, which unlocks the cell; then, once, the prisoner joins the gang: Jailbreak),
-        /// "Keep the X alive"/"Protect the X" (a passive live objective), "Survive ..."/"Hold ..."
-        /// (two minutes), "Escape town"/"Reach the edge of town" (the escape zone on the west edge,
-        /// with the one kept alive if any). Other lines get none.
+        /// office; see FreePrisoner), "Keep the X alive"/"Protect the X" (a passive live
+        /// objective), "Survive ..."/"Hold ..." (two minutes), "Escape town"/"Reach the edge of
+        /// town" (the escape zone at the street's west end, with the one kept alive if any). Other
+        /// lines get none.
         /// </summary>
         static Objective NewObjective(Mission mission, string line, Dictionary<string, CharacterSpawn> spawns, List<Area> areas)
         {
@@ -416,7 +418,7 @@ namespace Host
                 if (!line.EndsWith("town")) {
                     return null;
                 }
-                GameObject zone = GameObject.Find("EscapeZone") ?? NewZone<EscapeZone>("EscapeZone", new Vector3(2f, 0f, Depth / 2f), new Vector3(4f, 2f, Depth)).gameObject;
+                GameObject zone = GameObject.Find("EscapeZone") ?? NewZone<EscapeZone>("EscapeZone", new Vector3(3f, 0f, StreetZ), new Vector3(6f, 2f, 8f)).gameObject;
                 var live = go.GetComponent<ObjectiveLive>();
                 objective = live != null ? (Objective)go.AddComponent<ObjectiveEscapeEx>() : go.AddComponent<ObjectiveEscape>();
                 Host.Build.Set(objective, "m_escapeZone", zone);

@@ -100,7 +100,6 @@ namespace Boomtown
                 else
                 {
                     m_charactersWithLOS.Remove( fovSource.Owner );
-                    m_charactersWithFOV.Remove( fovSource.Owner );
                 }
             }
         }

@@ -39,6 +39,7 @@ namespace UnityEngine
             RunCoroutines(false);
             Pass("LateUpdate");
             Pass("OnGUI");
+            GUILayout.EndPass();
             RunCoroutines(true);
             ProcessDestroys();
             SceneManager.ProcessPending();

@@ -1,6 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (UnityEngine): GUI, GUILayout, GUIStyle, GUISkin, TextAnchor. Nothing is drawn.
-// The host clicks a control with GUILayout.Click(label): the next GUILayout.Button with that label returns true
-// once, and the next GUILayout.Toggle with that label returns its value flipped once; GUILayout.Slide(value) moves
+// The host clicks a control with GUILayout.Click(label): in the next OnGUI pass the GUILayout.Button with that
+// label returns true once, and the GUILayout.Toggle with that label returns its value flipped once; GUILayout.Slide(value) moves
 // the next GUILayout.HorizontalSlider to that value. Every other call is a no-op that returns its input.
 using System.Collections.Generic;
 
@@ -40,6 +40,9 @@ namespace UnityEngine
 
         /// <summary>Queues a click on the control with this label, for the host.</summary>
         public static void Click(string label) { s_clicks.Add(label); }
+
+        /// <summary>A click lasts one OnGUI pass: one on a control that is not drawn is lost, as in Unity.</summary>
+        internal static void EndPass() { s_clicks.Clear(); }
 
         public static bool Button(string text) { return s_clicks.Remove(text); }
 

@@ -22,24 +22,29 @@ namespace Game.Tests
             foreach (Character c in Database<Character>.Dump().Where(c => !c.IsPlayerOwned() && c != except)) {
                 c.AIController.enabled = false;
                 c.StopMoving();
+                c.PauseMoving();
                 c.StopFiring();
             }
         }
 
+        /// <summary>Scrolls the camera over (x, z), as the arrow keys would, so the mouse stays on screen.</summary>
+        static void Look(float x, float z) { G.PlayerInput.transform.position = new Vector3(x, G.PlayerInput.transform.position.y, z); }
+
         static string Mouse(Vector3 p) { return "mouseworld " + p.x + " 0 " + p.z; }
 
-        static string[] RightClick(float x, float z) { return new[] { "mouseworld " + x + " 0 " + z, "buttondown Secondary", "frames 2", "buttonup Secondary", "frames 1" }; }
+        static string[] RightClick(float x, float z) { return new[] { "mouseworld " + x + " 0 " + z, "frames 1", "buttondown Secondary", "frames 2", "buttonup Secondary", "frames 1" }; }
 
         [Fact]
         public void GangMarksDrawsShootsKillsReloadsAndHolsters()
         {
             using (var session = new Session()) {
-                session.StartMission("Rivalry Shootout", agents: 2);
+                session.StartMission("Rivalry Shootout", 2, 4, 1000, new[] { "Eagle Eye", "Perceptive", "Fast Secure" }, new[] { "Fortify", "Ricochet", "Eagle Eye" });
                 Character marshal = Npc(Occupation.Marshal), first = Player(0), second = Player(1);
+                marshal.transform.position = new Vector3(48f, 0f, 9f);
 
                 // In the opening tactics pause: both members selected, the marshal marked (Alt
                 // unmarks him again, then a plain click marks him), weapons drawn, then time runs.
-                session.Run("key Alpha1", "keydown LeftControl", "key Alpha2", "keyup LeftControl", "mouseworld 52 0 8",
+                session.Run("key Alpha1", "keydown LeftControl", "key Alpha2", "keyup LeftControl", "mouseworld 48 0 9", "frames 1",
                     "keydown LeftAlt", "button Primary", "keyup LeftAlt");
                 Assert.False(G.PlayerInput.IsMarked(marshal));
                 session.Run("button Primary", "click Draw");
@@ -102,10 +107,10 @@ namespace Game.Tests
 
                 // The marshal's rifle (70, full damage to 12) fires at the member running to and
                 // fro past him; a standing member never evades.
-                marshal.transform.position = new Vector3(52f, 0f, 9f);
+                marshal.transform.position = new Vector3(44f, 0f, 9f);
                 for (int i = 0; i < 60 && G.Stats[member].m_damageEvaded == 0; i++) {
                     if (!member.IsMoving) {
-                        session.Run(RightClick(i % 2 == 0 ? 60f : 44f, 6f));
+                        session.Run(RightClick(i % 2 == 0 ? 52f : 36f, 6f));
                     }
                     marshal.Controller.SetTarget(member);
                     marshal.Controller.ShootTarget();
@@ -126,11 +131,13 @@ namespace Game.Tests
                 // A right-click on a wall is refused; one on the cover marker outside the
                 // livery's window walks there and takes cover.
                 session.Run("key Space", "key Alpha1");
-                session.Run(RightClick(32f, 16f));
+                Look(36f, 14f);
+                member.transform.position = new Vector3(33f, 0f, 19f);
+                session.Run(RightClick(30f, 16f));
                 Assert.False(member.IsMoving);
                 session.Run(RightClick(36f, 16.6f));
                 Assert.True(member.Controller.IsMovingToCover);
-                session.Run("wait 8");
+                session.Run("wait 2");
                 Assert.True(member.Controller.IsInCover());
 
                 // The marshal fires from inside through the window: his rifle's 70 loses the
@@ -194,7 +201,8 @@ namespace Game.Tests
                 // reach him.
                 Still();
                 member.transform.position = new Vector3(21f, 0f, 24.8f);
-                session.Run("key Alpha1", Mouse(bartender.GetPosition()), "button Primary", "click Draw", "key Space");
+                Look(21f, 26f);
+                session.Run("key Alpha1", Mouse(bartender.GetPosition()), "frames 1", "button Primary", "click Draw", "key Space");
                 for (int i = 0; i < 40 && !bartender.IsDead; i++) {
                     session.Run("wait 0.25");
                 }
@@ -203,6 +211,174 @@ namespace Game.Tests
                 Assert.Equal("SaloonBottlesBroken", bottles.GetComponent<SpriteRenderer>().sprite.name);
                 Assert.True(bartender.IsDead);
                 Assert.Equal(0, G.Stats.GameStats.m_windowsBroken);
+            }
+        }
+        [Fact]
+        public void DualWieldFiresBothGunsInTurnAndReloadsThemOneAfterTheOther()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", 1, 4, 1000, new[] { "Dual Wield", "Bullet Cram", "Speed Load" });
+                Character member = Player(0), marshal = Npc(Occupation.Marshal);
+                var guns = Assert.IsType<ProxyWeapon>(member.Weapon);
+                // Bullet Cram loads a seventh round into each revolver.
+                Assert.Equal(14, guns.GetAmmo());
+
+                Still();
+                marshal.transform.position = new Vector3(44f, 0f, 10f);
+                session.Run("key Alpha1", "mouseworld 44 0 10", "frames 1", "button Primary", "click Draw", "key Space");
+                for (int i = 0; i < 120 && guns.GetAmmo() == 14; i++) {
+                    session.Run("frames 1");
+                }
+                Assert.Equal(new[] { 6, 7 }, new[] { guns.LeftWeapon.GetAmmo(), guns.RightWeapon.GetAmmo() });
+                session.Run("wait 0.2");
+                Assert.Equal(new[] { 6, 6 }, new[] { guns.LeftWeapon.GetAmmo(), guns.RightWeapon.GetAmmo() });
+
+                // Unmarked, the gang stops; Reload starts the left gun, the right a quarter second
+                // later, each in half the time with Speed Load (a gun reloads once it holds less
+                // than a plain magazine).
+                session.Run("wait 1", "keydown LeftAlt", "mouseworld 44 0 10", "frames 1", "button Primary", "keyup LeftAlt", "click Reload");
+                Assert.True(guns.LeftWeapon.IsReloading && !guns.RightWeapon.IsReloading);
+                session.Run("wait 0.3");
+                Assert.True(guns.RightWeapon.IsReloading);
+                session.Run("wait 1.5");
+                Assert.Equal(14, guns.GetAmmo());
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void KnifeThrowFliesAlongTheAimAndRicochetsOffAWall()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", 1, 4, 1000, new[] { "Knife Throw", "Ricochet", "Eagle Eye" });
+                Character member = Player(0), marshal = Npc(Occupation.Marshal);
+                Still();
+                // The livery's east wall runs along x = 38: aimed at (38, 12) from (42, 9), the
+                // knife glances off it toward the marshal at (42, 15).
+                member.transform.position = new Vector3(42f, 0f, 9f);
+                marshal.transform.position = new Vector3(42f, 0f, 14.9f);
+
+                // In the opening pause: prime the talent (its red line shows), cancel it with a
+                // right-click, prime it again and aim; it flies once time runs.
+                Look(42f, 12f);
+                session.Run("key Alpha1", "invoke Perk0KnifeThrow PipePerk.PointerEnter", "click Perk0KnifeThrow");
+                Assert.True(G.PerkManager.HasPrimedPerk);
+                session.Run(RightClick(42f, 12f));
+                Assert.False(G.PerkManager.HasPrimedPerk || member.Perks[0].IsUsed);
+                session.Run("click Perk0KnifeThrow", "mouseworld 38 0 12", "wait 1", "button Primary", "key Space", "wait 1");
+                Assert.True(member.Perks[0].IsUsed);
+                // Each bounce halves the knife's 100.
+                Assert.Equal(100, marshal.GetHealth());
+                Knife knife = Object.FindObjectOfType<Knife>();
+                Assert.Equal(marshal.GetSpriteTransform(), knife.transform.parent);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void AimedTalentsTakeTheirTargetFromPerkTargeting()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", 2, 4, 1000, new[] { "Pocket Sand", "Eagle Eye", "Perceptive" }, new[] { "Bribery", "Fortify", "Ricochet" });
+                Character sander = Player(0), briber = Player(1), deputy = Npc(Occupation.Deputy), posse = Npc(Occupation.Posse);
+                Still();
+                deputy.transform.position = new Vector3(44f, 0f, 10f);
+                posse.transform.position = new Vector3(46f, 0f, 8f);
+
+                // Pocket Sand blinds whoever stands in the cone the member turns to the cursor.
+                session.Run("key Space", "key Alpha1", "click Perk0PocketSand", "mouseworld 44 0 10", "wait 0.5", "button Primary", "frames 2");
+                Assert.True(deputy.IsBlind);
+                Assert.True(sander.Perks[0].IsUsed);
+
+                // Bribery takes only a hostile within 3 units: a click on the far deputy is
+                // ignored, one on the posse bribes her.
+                session.Run("key Alpha2", "click Perk1Bribery", "mouseworld 44 0 10", "frames 1", "button Primary");
+                Assert.False(briber.Perks[0].IsUsed);
+                session.Run("mouseworld 46 0 8", "frames 1", "button Primary", "frames 2");
+                Assert.True(posse.AIController.IsBribed);
+                Assert.False(posse.IsHostileToPlayer());
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void TalentButtonsHealRallyFeignAndLoot()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", 2, 4, 3000, new[] { "Remedy", "Adrenaline", "Eagle Eye", "Perceptive" }, new[] { "Play Dead", "Loot Corpse", "Fortify", "Ricochet" });
+                Character medic = Player(0), other = Player(1), deputy = Npc(Occupation.Deputy);
+                // Passive talents get no button.
+                Assert.Equal(new[] { "Perk0Adrenaline", "Perk0Remedy", "Perk1LootCorpse", "Perk1PlayDead" },
+                    Object.FindObjectsOfType<PipePerk>().Select(p => p.name).OrderBy(n => n));
+                session.Run("key Space");
+
+                // Remedy heals members within 5 units a tenth of their health each second, five times.
+                other.ApplyDamage(100, Vector3.zero, null, DamageType.Revolver);
+                int hurt = other.GetHealth();
+                session.Run("click Perk0Remedy", "wait 4.5");
+                Assert.Equal(System.Math.Min(other.GetMaxHealth(), hurt + 5 * Mathf.RoundToInt(other.GetMaxHealth() * 0.1f)), other.GetHealth());
+
+                // Adrenaline doubles the firing speed and halves damage taken for 15 seconds.
+                session.Run("click Perk0Adrenaline", "frames 2");
+                Assert.Equal(new[] { 2f, 0.5f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+                G.Time.SetScale(8f);
+                session.Run("wait 1.9");
+                G.Time.SetScale(1f);
+                Assert.Equal(new[] { 1f, 1f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+
+                // Play Dead drops the member; the same button, renamed, gets him back up.
+                session.Run("click Perk1PlayDead", "frames 2");
+                Assert.True(other.IsPlayingDead);
+                Assert.Equal("Get Back Up", Host.Build.Get<TMPro.TMP_Text>(Host.Program.FindObject("Perk1PlayDead").GetComponent<PipePerk>(), "m_name").text);
+                session.Run("click Perk1PlayDead", "frames 2");
+                Assert.False(other.IsPlayingDead);
+
+                // Loot Corpse takes the rifle of a body within 2 units.
+                Still();
+                deputy.transform.position = other.GetPosition() + new Vector3(1f, 0f, 1f);
+                deputy.ApplyDamage(1000, Vector3.zero, null, DamageType.Revolver);
+                Weapon rifle = deputy.Weapon;
+                session.Run("frames 2", "click Perk1LootCorpse", "frames 2");
+                Assert.Equal(other, rifle.GetOwner());
+                Assert.Equal(rifle, other.Weapon);
+
+                // The Apothecary's elixir heals 80 over two seconds from its own button.
+                medic.ApplyDamage(100, Vector3.zero, null, DamageType.Revolver);
+                hurt = medic.GetHealth();
+                medic.GiveElixir();
+                session.Run("frames 2", "click Perk0Elixir", "wait 3");
+                Assert.Equal(System.Math.Min(medic.GetMaxHealth(), hurt + 80), medic.GetHealth());
+                Assert.Empty(session.Errors);
+            }
+        }
+        [Fact]
+        public void PassiveTalentsChangeTheNumbersAndPenetrationShootsThrough()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", 2, 4, 3000, new[] { "Penetration", "Eagle Eye", "Speed Load", "Fast Secure" }, new[] { "Perceptive", "Fortify", "Ricochet", "Bullet Cram" });
+                Character piercer = Player(0), other = Player(1), marshal = Npc(Occupation.Marshal), deputy = Npc(Occupation.Deputy);
+                Assert.Equal(Character.StandardViewDistance + 3f, piercer.ViewDistance);
+                Assert.Equal(new[] { 0.5f, 2f }, new[] { piercer.ReloadTimeMod, piercer.SecureTimeMod });
+                Assert.Equal(new[] { 1f, 1f }, new[] { other.ReloadTimeMod, other.SecureTimeMod });
+                Assert.Equal(new[] { 0, 20 }, new[] { piercer.CoverMod, other.CoverMod });
+                Assert.True(other.Ricochet && piercer.Penetration && !other.Penetration);
+
+                // Perceptive senses townsfolk within 10 units.
+                Still();
+                marshal.transform.position = new Vector3(44f, 0f, 7.5f);
+                deputy.transform.position = new Vector3(44f, 0f, 8.7f);
+                Assert.True(G.CharacterVisibility.IsPerceived(deputy));
+                Assert.False(G.CharacterVisibility.IsPerceived(Npc(Occupation.Miner)));
+
+                // Penetration: each bullet goes through the marshal into the deputy behind him.
+                session.Run("key Alpha1", "mouseworld 44 0 7.5", "frames 1", "button Primary", "click Draw", "key Space");
+                for (int i = 0; i < 120 && marshal.GetHealth() == marshal.GetMaxHealth(); i++) {
+                    session.Run("frames 1");
+                }
+                session.Run("frames 2");
+                Assert.Equal(35, marshal.GetMaxHealth() - marshal.GetHealth());
+                Assert.Equal(35, deputy.GetMaxHealth() - deputy.GetHealth());
+                Assert.Empty(session.Errors);
             }
         }
     }

@@ -325,6 +325,13 @@ namespace Game.Tests
                 member.ApplyDamage(30, Vector3.zero, null, DamageType.Programmer);
                 session.Run("frames 1");
                 Assert.Equal(member.GetMaxHealth() - 30, Field<Slider>("Avatar1", "m_health").value);
+
+                // A dead member's card shows it and its talent buttons go.
+                Gang[0].GetCharacter().ApplyDamage(1000, Vector3.zero, null, DamageType.Programmer);
+                session.Run("frames 2");
+                Assert.True(Field<GameObject>("Avatar0", "m_dead").activeSelf);
+                Assert.False(Field<Slider>("Avatar0", "m_health").gameObject.activeSelf);
+                Assert.DoesNotContain(Object.FindObjectsOfType<PipePerk>(), perk => perk.transform.parent.name == "Avatar0");
                 Assert.Empty(session.Errors);
             }
         }

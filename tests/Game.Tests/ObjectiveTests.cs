@@ -118,7 +118,7 @@ namespace Game.Tests
                 session.Run("frames 3");
                 Assert.Equal("2 out of 3 members escaped", Row(1));
                 Assert.Equal(MissionState.Live, Mission.Check());
-                Put(merchant, 2f, 24f);
+                Put(merchant, 2f, 18f);
                 session.Run("frames 3");
                 Assert.Equal(MissionState.Complete, Mission.Check());
             }

@@ -3,7 +3,6 @@ using System.Linq;
 using Boomtown;
 using Facepunch.Steamworks;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -35,14 +34,20 @@ namespace Game.Tests
             session.Run("frames 1");
         }
 
-        /// <summary>A mission of Rattle Crossing, begun: the pre-game tactics mode left.</summary>
-        static Session Mission(int xp = 1000)
+        /// <summary>
+        /// A mission of Rattle Crossing, begun: the pre-game tactics mode left. `settings` runs in
+        /// the front end, before the launch.
+        /// </summary>
+        static Session Mission(int xp = 1000, System.Action settings = null)
         {
             // Achievements are kept for the whole run, as Steam keeps them; each test starts afresh.
             if (Client.Instance != null) {
                 Client.Instance.Dispose();
             }
             var session = new Session();
+            if (settings != null) {
+                settings();
+            }
             session.StartMission("Rivalry Shootout", agents: 1, xp: xp);
             return session.Run("key Space", "frames 2");
         }
@@ -217,13 +222,7 @@ namespace Game.Tests
         [Fact]
         public void MusicTurnsToCombatAndBackAndTheVictoryStingerEndsIt()
         {
-            if (Client.Instance != null) {
-                Client.Instance.Dispose();
-            }
-            using (var session = new Session()) {
-                Boomtown.Game.Settings.m_musicVolume = 0.25f;
-                Boomtown.Game.Settings.m_gameVolume = 0f;
-                session.StartMission("Rivalry Shootout").Run("key Space", "frames 2");
+            using (var session = Mission(settings: () => { Boomtown.Game.Settings.m_musicVolume = 0.25f; Boomtown.Game.Settings.m_gameVolume = 0f; })) {
                 GameMusicController music = Boomtown.Game.Music;
                 float musicVol, gameVol;
                 music.MasterMixer.GetFloat("musicVol", out musicVol);

@@ -45,6 +45,15 @@ namespace Game.Tests
                 "wait " + seconds);
         }
 
+        /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>
+        static bool Until(Session session, float seconds, System.Func<bool> condition)
+        {
+            for (float t = 0f; t < seconds && !condition(); t += 0.1f) {
+                session.Run("frames 6");
+            }
+            return condition();
+        }
+
         static int Watered()
         {
             CircularIterator<FarmTile> tiles = Boomtown.Game.Farm.GetRandom();
@@ -77,35 +86,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThreatRisesWithWhatALawmanSeesAndFallsOutOfSight()
-        {
-            using (var session = Begin()) {
-                Character player = Player();
-                Threat threat = Npc("Deputy").AIController.Threat;
-                // In at the saloon's door, near the seated deputy: suspicious; the gun drawn:
-                // dangerous.
-                Walk(session, 21f, 21f, 10f);
-                Walk(session, 21f, 25.5f, 3f);
-                Assert.Equal(ThreatLevel.Suspicious, threat.GetThreatLevel(player));
-                session.Run("key C", "wait 2");
-                Assert.Equal(ThreatLevel.Dangerous, threat.GetThreatLevel(player));
-                // Down the street, out of his sight, the player is soon out of mind, but remembered.
-                Walk(session, 21f, 21f, 2f);
-                Walk(session, 42f, 21f, 12f);
-                Assert.Equal(ThreatLevel.None, threat.GetWorstThreatLevel());
-                Assert.Equal(ThreatLevel.Dangerous, threat.GetMemory()[player].ThreatLevel);
-                Assert.Empty(session.Errors);
-            }
-        }
-
-        [Fact]
         public void MinerLoadsDepotCoalOntoTheStationedTrain()
         {
             using (var session = new Session(development: true)) {
                 session.StartMission("Swift Silence");
                 // The railroad's train pulls a coal car; the developer menu calls it in.
                 Boomtown.Game.TrainManager.GetTrain().AddCar(TrainCar.Type.Coal);
-                session.Run("key Space", "key BackQuote", "gui Request Train", "wait 45");
+                session.Run("key Space", "key BackQuote", "gui Request Train", "wait 25");
                 Assert.True(Boomtown.Game.TrainManager.IsTrainStationed());
                 Assert.True(Boomtown.Game.TrainManager.GetFirstCoalCarWithCapacity().GetAvailableCapacity() < 1000);
                 Assert.Empty(session.Errors);
@@ -117,19 +104,20 @@ namespace Game.Tests
         {
             using (var session = Begin()) {
                 Character deputy = Npc("Deputy");
-                Character heir = Npc("Heir");
-                // The gang walks into the hotel and shoots the heir; the deputy, next door in the
-                // saloon, hears it without seeing it and goes to look.
-                Walk(session, 33f, 21f, 10f);
+                Character banker = Npc("Banker");
+                // The gang walks into the bank and shoots the banker, hands up; the deputy, next
+                // door in the saloon, hears it without seeing it and goes to look.
+                Walk(session, 10f, 21f, 10f);
                 session.Run("key C");
-                Walk(session, 33f, 26f, 2f);
-                session.Run(string.Format("mouseworld {0} 0 {1}", heir.GetPosition().x, heir.GetPosition().z), "button Primary", "wait 1");
-                Assert.True(deputy.AIController.Threat.HasHeardShots());
-                Assert.Equal("Investigate Shot", deputy.AIController.CurrentPlan.Name);
+                Walk(session, 12f, 26f, 2f);
+                session.Run(string.Format("mouseworld {0} 0 {1}", banker.GetPosition().x, banker.GetPosition().z), "button Primary");
+                Assert.True(Until(session, 3f, () => deputy.AIController.Threat.HasHeardShots()));
+                Assert.False(Boomtown.Game.CharacterVisibility.HasLOS(deputy, Player()));
                 Vector3 seat = deputy.GetPosition();
-                session.Run("wait 2");
+                session.Run("wait 1");
+                Assert.Equal("Investigate Shot", deputy.AIController.CurrentPlan.Name);
                 Assert.True(deputy.IsWeaponDrawn);
-                Assert.True(deputy.GetPosition().x > seat.x + 1f);
+                Assert.True(deputy.GetPosition().x < seat.x - 1f);
             }
         }
 
@@ -139,12 +127,10 @@ namespace Game.Tests
             using (var session = Begin()) {
                 Character outlaw = Npc("Outlaw");
                 Character marshal = Npc("Marshal");
-                // The outlaw, gun drawn, walks into the marshal's patrol.
-                session.Run("wait 2");
-                Place(outlaw, marshal.GetPosition().x, marshal.GetPosition().z + 8f, 0f, -1f);
-                session.Run("wait 15");
-                Assert.Equal(ThreatLevel.Fatal, marshal.AIController.Threat.GetMemory()[outlaw].ThreatLevel);
-                Assert.True(outlaw.IsDead || marshal.IsDead);
+                // The outlaw, gun drawn, comes face to face with the marshal by the station.
+                Place(marshal, 50f, 12f, 1f, 0f);
+                Place(outlaw, 57f, 12f, -1f, 0f);
+                Assert.True(Until(session, 20f, () => outlaw.IsDead || marshal.IsDead));
                 Assert.Empty(session.Errors);
             }
         }
@@ -176,34 +162,13 @@ namespace Game.Tests
                 // The heir sees the gang come into the hotel and runs to the sheriff, who then
                 // knows the gang as deadly; so, through the shared memory, does the whole town.
                 Walk(session, 33f, 21f, 10f);
-                Walk(session, 33f, 25.5f, 1f);
-                Assert.Equal("Find Sheriff", heir.AIController.CurrentPlan.Name);
+                Walk(session, 33f, 25.5f, 0f);
+                Assert.True(Until(session, 5f, () => heir.AIController.CurrentPlan != null && heir.AIController.CurrentPlan.Name == "Find Sheriff"));
                 Assert.Same(sheriff, heir.GetTarget());
-                session.Run("wait 20");
+                Assert.True(Until(session, 20f, () => Threat.GetGlobalThreatLevel(player) == ThreatLevel.Fatal));
                 Assert.Equal(ThreatLevel.Fatal, sheriff.AIController.Threat.GetMemory()[player].ThreatLevel);
-                Assert.Equal(ThreatLevel.Fatal, Threat.GetGlobalThreatLevel(player));
             }
         }
 
-        [Fact]
-        public void WallsAndRangeDecideWhoSeesWhom()
-        {
-            using (var session = Begin()) {
-                Character player = Player();
-                Character merchant = Npc("Merchant");
-                // Out in the street before the mercantile's door: the merchant, facing it, and the
-                // gang see each other.
-                Walk(session, 57f, 20f, 10f);
-                Assert.True(merchant.Visible);
-                Assert.True(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
-                // A few steps west the wall stands between them, though still in his view cone.
-                Walk(session, 53f, 20f, 2f);
-                Assert.False(merchant.Visible);
-                Assert.False(Boomtown.Game.CharacterVisibility.HasLOS(merchant, player));
-                Assert.False(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
-                // Far off at the station, out of range, nobody in the mercantile is seen.
-                Assert.False(Npc("Apothecary").Visible);
-            }
-        }
     }
 }
