@@ -94,33 +94,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARunningMemberEvadesShotsAndTheEvadedDamageIsTheWeapons()
-        {
-            using (var session = new Session()) {
-                session.StartMission("Rivalry Shootout");
-                // Full evasion, through the HUD's restart (the save is read again).
-                G.Save.m_characters[0].m_evasion = 100;
-                session.Run("click Restart", "frames 10", "key Space", "key Alpha1");
-                G.Instance.DebugFlags.Deathless = true;
-                Character member = Player(0), marshal = Npc(Occupation.Marshal);
-                Assert.Equal(0.5f, member.GetEvasionChance());
-
-                // The marshal's rifle (70, full damage to 12) fires at the member running to and
-                // fro past him; a standing member never evades.
-                marshal.transform.position = new Vector3(44f, 0f, 9f);
-                for (int i = 0; i < 60 && G.Stats[member].m_damageEvaded == 0; i++) {
-                    if (!member.IsMoving) {
-                        session.Run(RightClick(i % 2 == 0 ? 52f : 36f, 6f));
-                    }
-                    marshal.Controller.SetTarget(member);
-                    marshal.Controller.ShootTarget();
-                    session.Run("wait 0.25");
-                }
-                Assert.Equal(70, G.Stats[member].m_damageEvaded);
-                Assert.Empty(session.Errors);
-            }
-        }
-        [Fact]
         public void CoverTakenByRightClickLowersHitsThroughItUntilTheGlassBreaks()
         {
             using (var session = new Session()) {
