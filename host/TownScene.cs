@@ -328,8 +328,8 @@ namespace Host
         /// editor gave one (NewObjective; with none, a kill objective on the outlaw), in line
         /// order; the escape stays locked until the first objective is done. "Flashback" hunts the
         /// two Rattle River brothers (the outlaw and a second one held at the sheriff's office) and
-        /// gets its Tutorial module; a prisoner to free waits in the sheriff's office; some
-        /// missions add their scripts (MissionScripts).
+        /// gets its Tutorial module, with no other townsfolk than the posse; a prisoner to free
+        /// waits in the sheriff's office; some missions add their scripts (MissionScripts).
         /// </summary>
         static void BuildMission(string name, Dictionary<string, CharacterSpawn> spawns, List<Area> areas, Transform folk)
         {
@@ -361,6 +361,11 @@ namespace Host
                 Host.Build.Set(tutorial, "m_firstBrotherSpawn", targets[0]);
                 Host.Build.Set(tutorial, "m_secondBrotherSpawn", targets[1]);
                 Host.Build.Set(tutorial, "m_posseSpawn", spawns["Posse"]);
+                // The flashback's town holds only whom the tutorial speaks of: the brothers and
+                // the posse it points out once the first brother is dead.
+                foreach (CharacterSpawn other in spawns.Values.Except(new[] { targets[0], spawns["Posse"] })) {
+                    other.gameObject.SetActive(false);
+                }
             }
             MissionScripts(mission, objectives, spawns, areas);
         }

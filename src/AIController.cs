@@ -374,7 +374,8 @@ namespace Boomtown
                 // A move type without that field would make name null.
                 var name = m_currentPlan.GetCurrentMove().GetType().GetField("Name");
                 content += "Plan: " + m_currentPlan.Name + " Move: " + name.GetValue(null);
-                if (Threat.HasThreat())
+                // The worst threats may all be dead, and not yet culled while the game is paused.
+                if (Threat.GetWorstThreat() != null)
                 {
                     content += " " + Threat.GetWorstThreatLevel().ToString() + ": " + Threat.GetWorstThreat().m_name.First;
                 }

@@ -100,6 +100,7 @@ namespace Boomtown
                 else
                 {
                     m_charactersWithLOS.Remove( fovSource.Owner );
+                    m_charactersWithFOV.Remove( fovSource.Owner );
                 }
             }
         }

@@ -9,6 +9,7 @@ namespace Game.Tests
     /// <summary>
     /// JOBS M4 gunfights, M5 cover and breakables, M6 talents, in "Rivalry Shootout" (Rattle
     /// Crossing). Members spawn by the station (44, 6), (46, 6); the marshal at (52, 8) walks north.
+    /// Each test seeds the random numbers, so its spread, evasion and choices repeat.
     /// </summary>
     public class CombatTests
     {
@@ -38,14 +39,17 @@ namespace Game.Tests
         public void GangMarksDrawsShootsKillsReloadsAndHolsters()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 2, 4, 1000, new[] { "Eagle Eye", "Perceptive", "Fast Secure" }, new[] { "Fortify", "Ricochet", "Eagle Eye" });
                 Character marshal = Npc(Occupation.Marshal), first = Player(0), second = Player(1);
                 marshal.transform.position = new Vector3(48f, 0f, 9f);
 
-                // In the opening tactics pause: both members selected, the marshal marked (Alt
-                // unmarks him again, then a plain click marks him), weapons drawn, then time runs.
-                session.Run("key Alpha1", "keydown LeftControl", "key Alpha2", "keyup LeftControl", "mouseworld 48 0 9", "frames 1",
-                    "keydown LeftAlt", "button Primary", "keyup LeftAlt");
+                // In the opening tactics pause: both members selected, Reload refused (the guns are
+                // full), the marshal marked (Alt unmarks him again, then a plain click marks him),
+                // weapons drawn, then time runs.
+                session.Run("key Alpha1", "keydown LeftControl", "key Alpha2", "keyup LeftControl", "click Reload",
+                    "mouseworld 48 0 9", "frames 1", "keydown LeftAlt", "button Primary", "keyup LeftAlt");
+                Assert.False(first.IsReloading);
                 Assert.False(G.PlayerInput.IsMarked(marshal));
                 session.Run("button Primary", "click Draw");
                 Assert.True(G.PlayerInput.IsMarked(marshal));
@@ -53,6 +57,17 @@ namespace Game.Tests
                 session.Run("key Space", "wait 1");
                 Assert.True(first.IsWeaponDrawn);
                 Assert.Equal(marshal, first.GetTarget());
+
+                // Once the first shot is gone, Reload refills the gun; the fight goes on.
+                for (int i = 0; i < 60 && first.GetAmmo() == 6; i++) {
+                    session.Run("frames 1");
+                }
+                session.Run("click Reload");
+                Assert.True(first.IsReloading);
+                for (int i = 0; i < 300 && first.IsReloading; i++) {
+                    session.Run("frames 1");
+                }
+                Assert.Equal(6, first.GetAmmo());
                 for (int i = 0; i < 20 && !marshal.IsDead; i++) {
                     session.Run("wait 0.5");
                 }
@@ -60,15 +75,8 @@ namespace Game.Tests
                 Assert.Equal(1, G.Stats[first].m_kills + G.Stats[second].m_kills);
                 Assert.True(G.Stats[first].m_bulletsLanded > 0 && G.Stats[first].m_damageDealt > 0);
 
-                // Reload what was fired (a second press while full does nothing), then holster.
-                session.Run("key Alpha1", "wait 1");
-                Assert.True(first.GetAmmo() < 6);
-                session.Run("click Reload");
-                Assert.True(first.IsReloading);
-                session.Run("wait 3", "click Reload");
-                Assert.Equal(6, first.GetAmmo());
-                Assert.False(first.IsReloading);
-                session.Run("click Holster", "wait 1");
+                // With the target down (and any reload done) the gang holsters.
+                session.Run("wait 3", "click Holster", "wait 1");
                 Assert.True(first.IsWeaponHolstered);
                 Assert.Empty(session.Errors);
             }
@@ -78,6 +86,7 @@ namespace Game.Tests
         public void DifficultyScalesHealthAndHostileFiringAndTraitsAreFractions()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout");
                 // Easy: friendly health x1.2, hostile health and firing speed x0.75. The member
                 // still holds the outlaw AI controller while it is set up, yet counts as friendly.
@@ -94,9 +103,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARunningMemberEvadesShotsAndTheEvadedDamageIsTheWeapons()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                session.StartMission("Rivalry Shootout");
+                // Full evasion, through the HUD's restart (the save is read again).
+                G.Save.m_characters[0].m_evasion = 100;
+                session.Run("click Restart", "frames 10", "key Space", "key Alpha1");
+                G.Instance.DebugFlags.Deathless = true;
+                Character member = Player(0), marshal = Npc(Occupation.Marshal);
+                Assert.Equal(0.5f, member.GetEvasionChance());
+
+                // The marshal's rifle (70, full damage to 12) fires at the member running to and
+                // fro past him until a bullet is evaded.
+                Still(marshal);
+                for (int i = 0; i < 60 && G.Stats[member].m_damageEvaded == 0; i++) {
+                    if (!member.IsMoving) {
+                        session.Run(RightClick(i % 2 == 0 ? 52f : 36f, 6f));
+                    }
+                    marshal.transform.position = new Vector3(44f, 0f, 9f);
+                    marshal.StopMoving();
+                    marshal.Controller.SetTarget(member);
+                    marshal.Controller.ShootTarget();
+                    session.Run("wait 0.25");
+                }
+                Assert.Equal(70, G.Stats[member].m_damageEvaded);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void CoverTakenByRightClickLowersHitsThroughItUntilTheGlassBreaks()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 1, 4, 1000, new[] { "Fortify", "Eagle Eye", "Perceptive" });
                 Character member = Player(0), marshal = Npc(Occupation.Marshal);
                 Breakable glass = Host.Program.FindObject("LiveryWindow").GetComponent<Cover>().GetWindow();
@@ -118,19 +159,20 @@ namespace Game.Tests
                 // it, which the stats do not count for a lawman.
                 Still(marshal);
                 int health = member.GetHealth();
+                G.Time.SetScale(4f);
                 for (int i = 0; i < 80 && !glass.IsBroken(); i++) {
                     marshal.transform.position = new Vector3(36f, 0f, 13f);
                     marshal.StopMoving();
                     marshal.Controller.SetTarget(member);
                     marshal.SetViewTarget(member.GetPosition());
                     marshal.Controller.ShootTarget();
-                    session.Run("wait 0.25");
+                    session.Run("wait 0.1");
                     if (member.GetHealth() != health) {
-                        Assert.True(21 == health - member.GetHealth(), (health - member.GetHealth()) + " " + string.Join(",", member.m_attackers.Select(kv => kv.Key.name + "=" + kv.Value)) + " i=" + i + " m=" + marshal.GetPosition() + " p=" + member.GetPosition() + " glass " + glass.IsBroken() + " hp " + member.GetHealth());
+                        Assert.Equal(21, health - member.GetHealth());
                         health = member.GetHealth();
                     }
                 }
-                Assert.True(glass.IsBroken(), string.Format("m={0} drawn={1} firing={2} target={3} approves={4} see={5} arc={6} hp={7} ammo={8} los={9}", marshal.GetPosition(), marshal.IsWeaponDrawn, marshal.IsFiring, marshal.GetTarget(), marshal.Controller.ApprovesFire(), marshal.Controller.CanSeeTarget(), marshal.Controller.InsideFiringArc(), member.GetHealth(), marshal.GetAmmo(), G.CharacterVisibility.HasLOS(marshal, member)));
+                Assert.True(glass.IsBroken());
                 Assert.False(glass.GetComponent<SpriteRenderer>().enabled);
                 Assert.Equal(0, G.Stats.GameStats.m_windowsBroken);
                 Assert.Empty(session.Errors);
@@ -141,6 +183,7 @@ namespace Game.Tests
         public void DiveGoesThroughTheNearestWindowBreakingItIntoCover()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout");
                 Character member = Player(0);
                 Cover window = Host.Program.FindObject("MercantileWindow").GetComponent<Cover>();
@@ -165,6 +208,7 @@ namespace Game.Tests
         public void ShotsBreakThePropInTheirWay()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout");
                 Character member = Player(0), bartender = Npc(Occupation.Bartender);
                 Breakable bottles = Host.Program.FindObject("SaloonBottles").GetComponent<Breakable>();
@@ -186,10 +230,12 @@ namespace Game.Tests
                 Assert.Equal(0, G.Stats.GameStats.m_windowsBroken);
             }
         }
+
         [Fact]
         public void DualWieldFiresBothGunsInTurnAndReloadsThemOneAfterTheOther()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 1, 4, 1000, new[] { "Dual Wield", "Bullet Cram", "Speed Load" });
                 Character member = Player(0), marshal = Npc(Occupation.Marshal);
                 var guns = Assert.IsType<ProxyWeapon>(member.Weapon);
@@ -223,6 +269,7 @@ namespace Game.Tests
         public void KnifeThrowFliesAlongTheAimAndRicochetsOffAWall()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 1, 4, 1000, new[] { "Knife Throw", "Ricochet", "Eagle Eye" });
                 Character member = Player(0), marshal = Npc(Occupation.Marshal);
                 Still();
@@ -252,6 +299,7 @@ namespace Game.Tests
         public void AimedTalentsTakeTheirTargetFromPerkTargeting()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 2, 4, 1000, new[] { "Pocket Sand", "Eagle Eye", "Perceptive" }, new[] { "Bribery", "Fortify", "Ricochet" });
                 Character sander = Player(0), briber = Player(1), deputy = Npc(Occupation.Deputy), posse = Npc(Occupation.Posse);
                 Still();
@@ -278,25 +326,26 @@ namespace Game.Tests
         public void TalentButtonsHealRallyFeignAndLoot()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 2, 4, 3000, new[] { "Remedy", "Adrenaline", "Eagle Eye", "Perceptive" }, new[] { "Play Dead", "Loot Corpse", "Fortify", "Ricochet" });
                 Character medic = Player(0), other = Player(1), deputy = Npc(Occupation.Deputy);
                 // Passive talents get no button.
                 Assert.Equal(new[] { "Perk0Adrenaline", "Perk0Remedy", "Perk1LootCorpse", "Perk1PlayDead" },
                     Object.FindObjectsOfType<PipePerk>().Select(p => p.name).OrderBy(n => n));
+                // Time runs four times as fast (as the tutorial's fast-forward does).
                 session.Run("key Space");
+                G.Time.SetScale(4f);
 
                 // Remedy heals members within 5 units a tenth of their health each second, five times.
                 other.ApplyDamage(100, Vector3.zero, null, DamageType.Revolver);
                 int hurt = other.GetHealth();
-                session.Run("click Perk0Remedy", "wait 4.5");
+                session.Run("click Perk0Remedy", "wait 1.2");
                 Assert.Equal(System.Math.Min(other.GetMaxHealth(), hurt + 5 * Mathf.RoundToInt(other.GetMaxHealth() * 0.1f)), other.GetHealth());
 
                 // Adrenaline doubles the firing speed and halves damage taken for 15 seconds.
                 session.Run("click Perk0Adrenaline", "frames 2");
                 Assert.Equal(new[] { 2f, 0.5f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
-                G.Time.SetScale(8f);
-                session.Run("wait 1.9");
-                G.Time.SetScale(1f);
+                session.Run("wait 3.8");
                 Assert.Equal(new[] { 1f, 1f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
 
                 // Play Dead drops the member; the same button, renamed, gets him back up.
@@ -306,7 +355,11 @@ namespace Game.Tests
                 session.Run("click Perk1PlayDead", "frames 2");
                 Assert.False(other.IsPlayingDead);
 
-                // Loot Corpse takes the rifle of a body within 2 units.
+                // Loot Corpse does nothing with no body near, then takes the rifle of one within
+                // 2 units.
+                Weapon own = other.Weapon;
+                session.Run("click Perk1LootCorpse", "frames 2");
+                Assert.Equal(own, other.Weapon);
                 Still();
                 deputy.transform.position = other.GetPosition() + new Vector3(1f, 0f, 1f);
                 deputy.ApplyDamage(1000, Vector3.zero, null, DamageType.Revolver);
@@ -315,19 +368,24 @@ namespace Game.Tests
                 Assert.Equal(other, rifle.GetOwner());
                 Assert.Equal(rifle, other.Weapon);
 
-                // The Apothecary's elixir heals 80 over two seconds from its own button.
+                // The Apothecary's elixir gets its own button; it is refused at full health and
+                // heals 80 over two seconds once hurt.
+                medic.GiveElixir();
+                session.Run("frames 2", "click Perk0Elixir", "frames 2");
+                Assert.False(medic.Perks.Last().IsUsed);
                 medic.ApplyDamage(100, Vector3.zero, null, DamageType.Revolver);
                 hurt = medic.GetHealth();
-                medic.GiveElixir();
-                session.Run("frames 2", "click Perk0Elixir", "wait 3");
+                session.Run("frames 2", "click Perk0Elixir", "wait 1.5");
                 Assert.Equal(System.Math.Min(medic.GetMaxHealth(), hurt + 80), medic.GetHealth());
                 Assert.Empty(session.Errors);
             }
         }
+
         [Fact]
         public void PassiveTalentsChangeTheNumbersAndPenetrationShootsThrough()
         {
             using (var session = new Session()) {
+                Random.InitState(1);
                 session.StartMission("Rivalry Shootout", 2, 4, 3000, new[] { "Penetration", "Eagle Eye", "Speed Load", "Fast Secure" }, new[] { "Perceptive", "Fortify", "Ricochet", "Bullet Cram" });
                 Character piercer = Player(0), other = Player(1), marshal = Npc(Occupation.Marshal), deputy = Npc(Occupation.Deputy);
                 Assert.Equal(Character.StandardViewDistance + 3f, piercer.ViewDistance);

@@ -36,6 +36,9 @@ namespace Game.Tests
             // The game keeps the settings path once it has asked for it, as its data folder never
             // changes while it runs; each session here has its own.
             typeof(Boomtown.Game).GetField("_filepath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // The tutorial's intro plays once a run (Tutorial.SkipIntro, static); each session is a
+            // new run.
+            Tutorial.SkipIntro = false;
             Application.logMessageReceived += Record;
             Host.Program.Start();
         }
@@ -67,7 +70,19 @@ namespace Game.Tests
                 "invoke Difficulties ListView.Select " + difficulty, "click ConfirmDifficulty", "frames 5",
                 "text GangName " + gang, "key Return", "frames 10",
                 "invoke Founders ListViewIcons.Select 0", "wait 4",
-                "invoke Adjective Dropdown.set_value 2", "wait 2", "frames 5");
+                "invoke Adjective Dropdown.set_value 2", "wait 2", "frames 5").Seeded();
+        }
+
+        const int Seed = 1;
+
+        /// <summary>
+        /// The game seeds its dice from the clock as a town loads; fixed once it has loaded, a
+        /// run plays out the same each time.
+        /// </summary>
+        Session Seeded()
+        {
+            UnityEngine.Random.InitState(Seed);
+            return this;
         }
 
         /// <summary>
@@ -107,7 +122,7 @@ namespace Game.Tests
             }
             Frontend.Manifest = manifest;
             Frontend.Instance.LoadLevel();
-            return Run("frames 5");
+            return Run("frames 5").Seeded();
         }
 
         public void Dispose()

@@ -86,6 +86,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThreatRisesWithWhatALawmanSeesAndFallsOutOfSight()
+        {
+            using (var session = Begin()) {
+                Character player = Player();
+                Threat threat = Npc("Deputy").AIController.Threat;
+                // In at the saloon's door, near the seated deputy: suspicious; the gun drawn:
+                // dangerous.
+                Walk(session, 21f, 21f, 10f);
+                Walk(session, 21f, 25.5f, 3f);
+                Assert.Equal(ThreatLevel.Suspicious, threat.GetThreatLevel(player));
+                session.Run("key C", "wait 2");
+                Assert.Equal(ThreatLevel.Dangerous, threat.GetThreatLevel(player));
+                // Gun away and down the street, out of his sight, the player is soon out of mind,
+                // but remembered.
+                session.Run("key V");
+                Walk(session, 21f, 21f, 2f);
+                Walk(session, 42f, 21f, 12f);
+                Assert.Equal(ThreatLevel.None, threat.GetWorstThreatLevel());
+                Assert.Equal(ThreatLevel.Dangerous, threat.GetMemory()[player].ThreatLevel);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void MinerLoadsDepotCoalOntoTheStationedTrain()
         {
             using (var session = new Session(development: true)) {
@@ -170,5 +194,54 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void WallsAndRangeDecideWhoSeesWhom()
+        {
+            using (var session = Begin()) {
+                Character player = Player();
+                Character merchant = Npc("Merchant");
+                // Out in the street before the mercantile's door: the merchant, facing it, and the
+                // gang see each other.
+                Walk(session, 57f, 20f, 10f);
+                Assert.True(merchant.Visible);
+                Assert.True(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
+                // A few steps west the wall stands between them, though still in his view cone.
+                Walk(session, 53f, 20f, 2f);
+                Assert.False(merchant.Visible);
+                Assert.False(Boomtown.Game.CharacterVisibility.HasLOS(merchant, player));
+                Assert.False(Boomtown.Game.CharacterVisibility.HasFOV(merchant, player));
+                // The apothecary, across town and out of range, is not seen at all.
+                Assert.False(Npc("Apothecary").Visible);
+            }
+        }
+
+        [Fact]
+        public void APatrolStopIsTakenOncePerArrival()
+        {
+            using (var session = Begin()) {
+                Character marshal = Npc("Marshal");
+                Boomtown.Game.Instance.ToggleDebug(Boomtown.Game.DebugCategory.AI);
+                // At his first stop he looks around once, then heads for the next one.
+                string arrived = "[" + marshal.name + "] Arrived at patrol stop";
+                Assert.True(Until(session, 10f, () => session.Log.Contains(arrived)));
+                session.Run("wait 6");
+                Assert.Single(session.Log, line => line == arrived);
+                Assert.True(marshal.IsMoving);
+            }
+        }
+
+        [Fact]
+        public void AFarmerWithEveryCropWateredGivesUpInsteadOfHanging()
+        {
+            using (var session = Begin()) {
+                CircularIterator<FarmTile> tiles = Boomtown.Game.Farm.GetRandom();
+                for (int i = 0; i < 24; ++i) {
+                    tiles.Next().m_watered = true;
+                }
+                Character farmer = Npc("Farmer");
+                Assert.True(Until(session, 20f, () => farmer.AIController.CheckLastFailedTime("Water Crops") > 0f));
+                Assert.True(farmer.HasItem(Item.Type.Water));
+            }
+        }
     }
 }
