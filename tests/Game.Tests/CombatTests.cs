@@ -111,6 +111,8 @@ namespace Game.Tests
                 // Full evasion, through the HUD's restart (the save is read again).
                 G.Save.m_characters[0].m_evasion = 100;
                 session.Run("click Restart", "frames 10", "key Space", "key Alpha1");
+                // The reload seeded the dice from the clock again.
+                Random.InitState(1);
                 G.Instance.DebugFlags.Deathless = true;
                 Character member = Player(0), marshal = Npc(Occupation.Marshal);
                 Assert.Equal(0.5f, member.GetEvasionChance());
