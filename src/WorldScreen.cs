@@ -363,9 +363,16 @@ namespace Boomtown
             // Setting alpha to 0 hides the panel's own graphic but keeps it active. UnsetMission
             // restores alpha 1.
             m_missionsPanel.GetComponent<CanvasRenderer>().SetAlpha(0f);
-            // The list leaves out missions not in the save, so the row is matched by name.
-            m_selectedMission = m_selectedTown.GetAllMissions().Find((m) => m.Name == m_missionList.SelectedItem.Name);
+            m_selectedMission = MissionInRow(m_missionList.SelectedIndex);
             UpdateMissionBriefing(m_selectedMission);
+        }
+        /// <summary>
+        /// The selected town's mission in a row of the list; the list leaves out missions not in
+        /// the save, so the row is matched by name.
+        /// </summary>
+        private MissionData MissionInRow(int row)
+        {
+            return row < m_missionList.GetItemsCount() ? m_selectedTown.GetAllMissions().Find((m) => m.Name == m_missionList.DataSource[row].Name) : null;
         }
         private void UnsetMission()
         {
@@ -470,7 +477,7 @@ namespace Boomtown
             Frontend.Instance.Music.PlayHover();
             // The hover sound plays even when no town is selected.
             if (m_selectedTown == null) return;
-            MissionData mission = index < m_missionList.GetItemsCount() ? m_selectedTown.GetAllMissions().Find((m) => m.Name == m_missionList.DataSource[index].Name) : null;
+            MissionData mission = MissionInRow(index);
             if (mission != null) {
                 UpdateMissionBriefing(mission);
             }
