@@ -257,23 +257,7 @@ namespace UnityEngine
             Vector3 point = other.ClosestPointShape(center);
             var collision = new Collision { collider = other };
             collision.contacts = new[] { new ContactPoint { point = point, normal = (center - point).normalized } };
-            Rigidbody body = self.attachedRigidbody;
-            foreach (GameObject go in new[] { self.gameObject, body != null && body.gameObject != self.gameObject ? body.gameObject : null }) {
-                if (go == null) {
-                    continue;
-                }
-                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) {
-                    MethodInfo method = mb == null ? null : FindMethod(mb.GetType(), "OnCollisionEnter", typeof(Collision));
-                    if (method == null) {
-                        continue;
-                    }
-                    try {
-                        method.Invoke(mb, method.GetParameters().Length == 1 ? new object[] { collision } : null);
-                    } catch (TargetInvocationException e) {
-                        Debug.LogException(e.InnerException ?? e);
-                    }
-                }
-            }
+            SendTo(self, collision, "OnCollisionEnter");
         }
 
         private static void Send(Pair p, string message)
@@ -287,29 +271,32 @@ namespace UnityEngine
             }
         }
 
-        // The message goes to the collider's object and to its Rigidbody's object if that is another one.
-        private static void SendTo(Collider self, Collider other, string message)
+        // The message, with the other Collider (a trigger message) or a Collision, goes to the collider's object and to
+        // its Rigidbody's object if that is another one.
+        private static void SendTo(Collider self, object argument, string message)
         {
             GameObject go = self.gameObject;
             Rigidbody body = self.attachedRigidbody;
-            Invoke(go, other, message);
+            Invoke(go, argument, message);
             if (body != null && body.gameObject != go) {
-                Invoke(body.gameObject, other, message);
+                Invoke(body.gameObject, argument, message);
             }
         }
 
-        private static void Invoke(GameObject go, Collider other, string message)
+        private static void Invoke(GameObject go, object argument, string message)
         {
+            // The other collider, which a handler may have destroyed.
+            Collider other = argument as Collider ?? ((Collision)argument).collider;
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) {
                 if (mb == null || other == null) {
                     continue;
                 }
-                MethodInfo method = FindMethod(mb.GetType(), message);
+                MethodInfo method = FindMethod(mb.GetType(), message, argument is Collision ? typeof(Collision) : typeof(Collider));
                 if (method == null) {
                     continue;
                 }
                 try {
-                    object result = method.Invoke(mb, method.GetParameters().Length == 1 ? new object[] { other } : null);
+                    object result = method.Invoke(mb, method.GetParameters().Length == 1 ? new object[] { argument } : null);
                     IEnumerator routine = result as IEnumerator;
                     if (routine != null) {
                         mb.StartCoroutine(routine);
@@ -322,10 +309,9 @@ namespace UnityEngine
             }
         }
 
-        // The message method (private or public, declared on the type or a base) taking the argument type (a Collider) or nothing.
-        private static MethodInfo FindMethod(Type type, string name, Type argument = null)
+        // The message method (private or public, declared on the type or a base) taking the argument type or nothing.
+        private static MethodInfo FindMethod(Type type, string name, Type argument)
         {
-            argument = argument ?? typeof(Collider);
             var key = new KeyValuePair<Type, string>(type, name);
             MethodInfo found;
             if (s_methods.TryGetValue(key, out found)) {
