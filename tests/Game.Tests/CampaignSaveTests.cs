@@ -88,7 +88,7 @@ namespace Game.Tests
 
                 foreach (MissionData data in Boomtown.Game.Campaign) {
                     // Recruits join as the notoriety makes room, as the gang camp allows.
-                    while (!data.HasMembers && save.Assess.CurrentNotoriety > save.m_characters.Count) {
+                    for (int i = 0; i < 24 && !data.HasMembers && save.Assess.CurrentNotoriety > save.m_characters.Count; i++) {
                         save.m_characters.Add(Outlaw(Boomtown.Character.Gender.Male));
                     }
                     Assert.Contains(save.m_missions, m => m.m_name == data.Name);

@@ -43,6 +43,7 @@ namespace Game.Tests
                 session.StartMission("Rivalry Shootout", 2, 4, 1000, new[] { "Eagle Eye", "Perceptive", "Fast Secure" }, new[] { "Fortify", "Ricochet", "Eagle Eye" });
                 Character marshal = Npc(Occupation.Marshal), first = Player(0), second = Player(1);
                 marshal.transform.position = new Vector3(48f, 0f, 9f);
+                Still(marshal);
 
                 // In the opening tactics pause: both members selected, Reload refused (the guns are
                 // full), the marshal marked (Alt unmarks him again, then a plain click marks him),

@@ -290,7 +290,9 @@ namespace Game.Tests
         public void SquadCardsShowEachMembersHealthAmmoProgressAndSelection()
         {
             using (var session = new Session()) {
-                session.StartMission("Rivalry Shootout", agents: 2).Run("key Space");
+                // Talents without Dual Wield, whose second gun would keep the ammo count up.
+                string[] perks = { "Eagle Eye", "Perceptive", "Fast Secure" };
+                session.StartMission("Rivalry Shootout", 2, 4, 1000, perks, perks).Run("key Space");
                 Character member = Gang[1].GetCharacter();
                 Assert.Equal(member.m_name.GetFullName(), Field<TMP_Text>("Avatar1", "m_name").text);
                 Assert.Equal(member.GetMaxHealth(), Field<Slider>("Avatar1", "m_health").maxValue);
@@ -311,7 +313,7 @@ namespace Game.Tests
                 Assert.Equal(Color.white, ammo.color);
 
                 // Few rounds left show the low colour, none the empty one; a reload its progress.
-                while (member.GetAmmo() > 1) {
+                for (int i = 0; i < 100 && member.GetAmmo() > 1; i++) {
                     member.Weapon.ConsumeAmmo();
                 }
                 session.Run("frames 1");

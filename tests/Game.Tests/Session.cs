@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Boomtown;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +42,13 @@ namespace Game.Tests
             // new run.
             Tutorial.SkipIntro = false;
             Application.logMessageReceived += Record;
+            // Dates and times are written as the machine's culture would; every run writes them alike.
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            // The dice start from the tick count, and each town reseeds them from the clock as it
+            // loads (Game.LoadFramework); fixed at the start and again as each scene has loaded,
+            // before anything in it plays, a run plays out the same each time.
+            UnityEngine.Random.InitState(Seed);
+            SceneManager.sceneLoaded += Seeded;
             Host.Program.Start();
         }
 
@@ -70,19 +79,14 @@ namespace Game.Tests
                 "invoke Difficulties ListView.Select " + difficulty, "click ConfirmDifficulty", "frames 5",
                 "text GangName " + gang, "key Return", "frames 10",
                 "invoke Founders ListViewIcons.Select 0", "wait 4",
-                "invoke Adjective Dropdown.set_value 2", "wait 2", "frames 5").Seeded();
+                "invoke Adjective Dropdown.set_value 2", "wait 2", "frames 5");
         }
 
         const int Seed = 1;
 
-        /// <summary>
-        /// The game seeds its dice from the clock as a town loads; fixed once it has loaded, a
-        /// run plays out the same each time.
-        /// </summary>
-        Session Seeded()
+        static void Seeded(Scene scene, LoadSceneMode mode)
         {
             UnityEngine.Random.InitState(Seed);
-            return this;
         }
 
         /// <summary>
@@ -122,7 +126,7 @@ namespace Game.Tests
             }
             Frontend.Manifest = manifest;
             Frontend.Instance.LoadLevel();
-            return Run("frames 5").Seeded();
+            return Run("frames 5");
         }
 
         public void Dispose()
