@@ -68,7 +68,8 @@ namespace Host
             StatsScreen stats = Host.Build.Add<StatsScreen>("StatsScreen", canvas);
             WorldScreen world = BuildWorld(canvas, frontend, gang, stats);
             Host.Build.Set(frontend, "m_worldScreen", world);
-            Host.Build.Set(stats, "m_startVisible", new List<GameObject> { NewButton("StatsBack", stats.transform, world.Back) });
+            Host.Build.Set(stats, "m_startVisible", new List<GameObject> {
+                NewButton("StatsBack", stats.transform, world.Back), Rename(stats, "m_stats", "Stats") });
 
             // Prompts, shown by Frontend
             Host.Build.Set(frontend, "m_difficultySelection", BuildDifficulty(canvas, frontend));
@@ -94,6 +95,9 @@ namespace Host
             var adjective = Rename(screen, "m_adjective", "Adjective").GetComponent<Dropdown>();
             adjective.gameObject.AddComponent<Image>();
             adjective.AddOptions(Adjectives.ToList());
+            // The dropdown starts on a caption entry after the adjectives, so choosing any adjective is a change.
+            adjective.AddOptions(new List<string> { "???" });
+            adjective.value = Adjectives.Length;
             adjective.onValueChanged.AddListener(value => screen.OnAdjectiveChosen());
 
             Host.Build.Set(screen, "m_startVisible", new List<GameObject> {

@@ -121,7 +121,13 @@ namespace Host
                 Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(parts[0]), Float(parts[1]), Float(parts[2]))));
                 break;
             case "click":
-                Find<Button>(rest).onClick.Invoke();
+                Button button = Find<Button>(rest);
+                if (button.IsActive() && button.IsInteractable()) {
+                    button.onClick.Invoke();
+                }
+                else {
+                    Console.WriteLine("[Host] " + rest + " is inactive or not interactable: the click does nothing");
+                }
                 break;
             case "text":
                 Find<InputField>(parts[0]).text = rest.Substring(parts[0].Length).Trim();

@@ -111,11 +111,11 @@ namespace UIWidgets
             return dataSource.Count - 1;
         }
 
-        /// <summary>Removes the first equal item; returns its former index or -1.</summary>
+        /// <summary>Removes the first equal item, deselecting it first; returns its former index or -1.</summary>
         public virtual int Remove(TItem item)
         {
             int index = DataSource.IndexOf(item);
-            if (index >= 0) dataSource.RemoveAt(index);
+            if (index >= 0) { Deselect(index); dataSource.RemoveAt(index); }
             return index;
         }
 

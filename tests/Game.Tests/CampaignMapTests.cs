@@ -133,5 +133,20 @@ namespace Game.Tests
                 Assert.True(Host.Program.FindObject("NewGame").activeInHierarchy);
             }
         }
+
+        [Fact]
+        public void StatsViewShowsTheKillsSavedByAMission()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout").Run("key Space", "frames 2");
+                Boomtown.Character player = Boomtown.Game.PlayerInput.GetPlayers().First();
+                Object.FindObjectsOfType<Boomtown.Character>().First(c => c.m_occupation == Occupation.Outlaw && !c.IsPlayerOwned())
+                    .ApplyDamage(1000, Vector3.zero, player, DamageType.Revolver);
+                session.Run("frames 1", "wait 20", "key Space", "frames 10", "pointer StatsButton click", "frames 2");
+                string stats = Host.Program.FindObject("Stats").GetComponent<Text>().text;
+                Assert.StartsWith("Kills: 1\n", stats);
+                Assert.Contains(player.m_save.m_name.GetFullName() + "</b>\nKills: 1  Deaths: 0", stats);
+            }
+        }
     }
 }

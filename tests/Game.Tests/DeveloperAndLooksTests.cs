@@ -69,7 +69,7 @@ namespace Game.Tests
             Appearance look;
             using (var session = new Session()) {
                 data = session.DataPath;
-                session.Run("frames 5", "click NewGame", "frames 2", "click ConfirmDifficulty", "frames 5",
+                session.Run("frames 5", "click NewGame", "frames 2", "invoke Difficulties ListView.Select 1", "click ConfirmDifficulty", "frames 5",
                     "text GangName Red River", "key Return", "frames 10");
                 var founders = Object.FindObjectOfType<NewGameScreen>().CharacterSaves;
                 Assert.Equal(new[] { "Male 0", "Male 1", "Female 0", "Female 1" },

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS F1, F2, F3, F8: the start, a new campaign, loading and deleting, options.</summary>
+    /// <summary>JOBS F1, F2, F3, F8: the start, a new campaign, loading and deleting, options; the host's click.</summary>
     public class FrontEndTests
     {
         [Fact]
@@ -47,6 +47,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ChoosingTheFirstAdjectiveLoadsTheTutorialWithTheFounderTougher()
+        {
+            using (var session = new Session()) {
+                session.Run("frames 5", "click NewGame", "frames 2", "invoke Difficulties ListView.Select 1", "click ConfirmDifficulty",
+                    "frames 5", "text GangName Red River", "key Return", "frames 10", "invoke Founders ListViewIcons.Select 0", "wait 4",
+                    "invoke Adjective Dropdown.set_value 0", "wait 2", "frames 5");
+                Assert.Equal("Rattle Crossing", SceneManager.GetActiveScene().name);
+                Assert.Equal(25, Assert.Single(Boomtown.Game.Save.m_characters).m_health);
+            }
+        }
+
+        [Fact]
+        public void ClickOnAButtonThatCannotBePressedDoesNothing()
+        {
+            using (var session = new Session()) {
+                session.Run("frames 5", "click NewGame", "frames 2", "click ConfirmDifficulty", "frames 5");
+                Assert.True(Host.Program.FindObject("DifficultySelection").activeSelf);
+                Assert.False(Host.Program.FindObject("GangName").activeInHierarchy);
+            }
+        }
+
+        [Fact]
         public void GangNameTooShortOrTakenShowsTheWarningAndWaits()
         {
             using (var session = new Session()) {
@@ -54,7 +76,7 @@ namespace Game.Tests
                 Boomtown.Game.Save.m_gang = "Red River";
                 Boomtown.Game.Save.Save();
 
-                session.Run("frames 5", "click NewGame", "click ConfirmDifficulty", "frames 5");
+                session.Run("frames 5", "click NewGame", "invoke Difficulties ListView.Select 1", "click ConfirmDifficulty", "frames 5");
                 var screen = Object.FindObjectOfType<NewGameScreen>();
                 var tip = Host.Build.Get<Text>(screen, "m_tip");
                 var founders = Host.Program.FindObject("Founders").GetComponent<ListViewIcons>();
@@ -93,6 +115,19 @@ namespace Game.Tests
                 Assert.Equal("Red River", Boomtown.Game.Save.m_gang);
                 Assert.Equal("Red River".Length, Boomtown.Game.Save.m_money);
                 Assert.True(Object.FindObjectOfType<WorldScreen>().isActiveAndEnabled);
+            }
+        }
+
+        [Fact]
+        public void DeletingTheSelectedSaveDisablesConfirmAndDelete()
+        {
+            using (var session = new Session()) {
+                Boomtown.Game.NewSave();
+                Boomtown.Game.Save.m_gang = "Red River";
+                Boomtown.Game.Save.Save();
+                session.Run("frames 5", "click LoadGame", "frames 2", "invoke Saves ListView.Select 0", "click DeleteSave", "dialog Yes", "frames 2");
+                Assert.False(Host.Program.FindObject("ConfirmLoad").GetComponent<Button>().interactable);
+                Assert.False(Host.Program.FindObject("DeleteSave").GetComponent<Button>().interactable);
             }
         }
 
