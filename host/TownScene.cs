@@ -327,9 +327,10 @@ namespace Host
         /// The mission the manifest names, with its MissionData and an objective for each line the
         /// editor gave one (NewObjective; with none, a kill objective on the outlaw), in line
         /// order; the escape stays locked until the first objective is done. "Flashback" hunts the
-        /// two Rattle River brothers (the outlaw and a second one held at the sheriff's office) and
-        /// gets its Tutorial module, with no other townsfolk than the posse; a prisoner to free
-        /// waits in the sheriff's office; some missions add their scripts (MissionScripts).
+        /// two Rattle River brothers (the outlaw and a second one held at the sheriff's office),
+        /// leaves from the EMBARK area and gets its Tutorial module, with no other townsfolk than
+        /// the posse; a prisoner to free waits in the sheriff's office; some missions add their
+        /// scripts (MissionScripts).
         /// </summary>
         static void BuildMission(string name, Dictionary<string, CharacterSpawn> spawns, List<Area> areas, Transform folk)
         {
@@ -357,6 +358,10 @@ namespace Host
                 targets[1].name = "Outlaw Brother";
                 Host.Build.Set(targets[1], "m_weapon", null);
                 Host.Build.Set(objectives[0], "m_targetSpawns", targets);
+                // Its escape leaves from the EMBARK area at the station, where the founder rode in.
+                Transform embark = Host.Build.Get<EscapeZone>(escape, "m_escapeZone").transform;
+                embark.name = "EMBARK";
+                embark.position = new Vector3(StationX, 0f, RailZ + 3f);
                 var tutorial = Host.Build.Add<Tutorial>("Tutorial", mission.transform);
                 Host.Build.Set(tutorial, "m_firstBrotherSpawn", targets[0]);
                 Host.Build.Set(tutorial, "m_secondBrotherSpawn", targets[1]);

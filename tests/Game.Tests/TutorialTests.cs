@@ -98,6 +98,9 @@ namespace Game.Tests
                 session.Run("wait 3").Run(RightClick(24, 13)).Run("wait 6").Run(LeftClick(19, 10)).Run("key C", "wait 6");
                 Assert.True(Spawned("m_secondBrother").IsDead);
                 Assert.Contains("<b>EMBARK</b>", Tip());
+                Assert.False(Boomtown.Game.IsGameEnded);
+                // The EMBARK area is at the station, where the founder rode in.
+                session.Run(RightClick(48, 6)).Run("wait 10");
                 Assert.True(Boomtown.Game.IsGameEnded);
                 Assert.Contains("Mission Complete", session.Log);
 
