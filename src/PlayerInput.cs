@@ -829,7 +829,7 @@ namespace Boomtown {
         }
 
         public void Stop() {
-            m_selectedGroup.ForEach(player => player.StopMoving());
+            m_selectedGroup.ForEach(player => { player.StopMoving(); player.ClearDestinationMarker(); });
         }
 
         public void Dive() {

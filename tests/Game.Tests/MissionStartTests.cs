@@ -227,6 +227,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StopOnTheWayTakesTheMarkerAway()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout").Run("key Space");
+                session.Run(Order(50f, 10f));
+                Assert.True(Marker(0).enabled);
+                session.Run("frames 10", "key F");
+                Assert.False(Gang[0].IsMoving || Marker(0).enabled);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void AGroupOrderSpreadsTheSelectedRoundTheDestination()
         {
             using (var session = new Session()) {
