@@ -659,9 +659,10 @@ namespace Boomtown
 
         public bool IsSafe()
         {
-            // This requires a Survival motivation. The dictionary indexer throws
-            // KeyNotFoundException without one.
-            return !m_motivations[Motivation.Type.Survival].IsTriggered();
+            // Without a Survival motivation (an outlaw), safe once no threat is worse than
+            // curious, the level above which Survival triggers.
+            Motivation survival;
+            return TryGetMotivation(Motivation.Type.Survival, out survival) ? !survival.IsTriggered() : Threat.GetWorstThreatLevel() <= ThreatLevel.Curious;
         }
 
         public override void SetTarget(Character target)

@@ -86,6 +86,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnUnarmedOutlawFleesTheShotsHeHeardAndThinksOn()
+        {
+            using (var session = new Session()) {
+                // The flashback (its lessons declined): the first brother, and the second, unarmed,
+                // held at the sheriff's office (19, 10).
+                session.StartMission("Flashback").Run("wait 14", "dialog No");
+                Random.InitState(1);
+                Character brother = Database<Character>.Dump().First(c => c.m_occupation == Occupation.Outlaw && c.Weapon == null);
+                Character first = Database<Character>.Dump().First(c => c.m_occupation == Occupation.Outlaw && c.Weapon != null && !c.IsPlayerOwned());
+                // Behind the office's back wall the member shoots the first brother (his brain
+                // off); the second hears it unseen. Then in the office, gun drawn, the member is
+                // seen, and the unarmed brother flees the shots and waits with raised hands.
+                first.AIController.enabled = false;
+                Place(first, 19f, 2f, 0f, -1f);
+                Place(Player(), 19f, 6f, 0f, -1f);
+                Boomtown.Game.PlayerInput.transform.position = new Vector3(19f, Boomtown.Game.PlayerInput.transform.position.y, 5f);
+                session.Run("key Alpha1", "mouseworld 19 0 2", "frames 1", "button Primary", "key C");
+                Assert.True(Until(session, 5f, () => brother.AIController.Threat.HasHeardShots()));
+                Place(Player(), 20f, 13f, 0f, -1f);
+                Assert.True(Until(session, 15f, () => brother.AIController.Surrendered));
+                Assert.Equal("Flee", brother.AIController.CurrentPlan.Name);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void ThreatRisesWithWhatALawmanSeesAndFallsOutOfSight()
         {
             using (var session = Begin()) {
