@@ -131,7 +131,8 @@ namespace Boomtown
 
         /// <summary>
         /// Gathers the ordered hits along the ray. Returns true when the chain ends on something
-        /// solid. Each step starts 0.1 further along, so it does not hit the same surface again.
+        /// solid or recorded hits on its way. Each step starts 0.1 further along, so it does not
+        /// hit the same surface again.
         /// </summary>
         private bool RecursiveRaycast(Vector3 origin, Vector3 direction, float maxDistance, HashSet<Character> exclude = null)
         {
@@ -213,7 +214,7 @@ namespace Boomtown
                 return true;
             }
 
-            return false;
+            return m_hits.Count > 0;
         }
 
         private void FixedUpdate()

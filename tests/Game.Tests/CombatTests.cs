@@ -414,5 +414,28 @@ namespace Game.Tests
                 Assert.Empty(session.Errors);
             }
         }
+
+        [Fact]
+        public void APenetratingShotWoundsATargetWithNothingBehindHim()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                session.StartMission("Rivalry Shootout", 1, 4, 3000, new[] { "Penetration", "Eagle Eye", "Speed Load", "Fast Secure" });
+                Character piercer = Player(0), marshal = Npc(Occupation.Marshal);
+                // In the street, the marshal 2 units east of the member; past him the ray meets nothing.
+                Still();
+                piercer.transform.position = new Vector3(30f, 0f, 20f);
+                piercer.ForceRotation(Quaternion.LookRotation(Vector3.right));
+                marshal.transform.position = new Vector3(32f, 0f, 20f);
+                Look(31f, 20f);
+                session.Run("key Alpha1", Mouse(marshal.GetPosition()), "frames 1", "button Primary", "click Draw", "key Space");
+                for (int i = 0; i < 120 && piercer.GetAmmo() == 6; i++) {
+                    session.Run("frames 1");
+                }
+                session.Run("frames 10");
+                Assert.Equal(35, marshal.GetMaxHealth() - marshal.GetHealth());
+                Assert.Empty(session.Errors);
+            }
+        }
     }
 }
