@@ -974,6 +974,8 @@ namespace Boomtown
             m_isInteracting = true;
             // Relies on both this controller and the target still being set.
             m_interactionId = Game.InteractionManager.InitiateInteraction(this, GetTarget().Controller);
+            // The receiver holds the same id, so an interruption from its side ends it too.
+            GetTarget().Controller.m_interactionId = m_interactionId;
             Game.Log(Game.DebugCategory.Interaction, this, "Begin interaction between" + name + " and " + GetTarget().name);
         }
 

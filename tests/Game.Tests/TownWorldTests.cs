@@ -191,6 +191,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOfferTheOutlawWalksAwayFromEndsOnBothSides()
+        {
+            using (var session = Begin("Swift Silence")) {
+                Character player = Player;
+                Character outlaw = Townsperson(Occupation.Outlaw);
+                Vector3 at = outlaw.GetPosition();
+                Go(session, at.x - 4f, at.z - 4f, 14f);
+                session.Run("key Alpha1", "key Alpha1", string.Format("mouseworld {0} 0 {1}", at.x, at.z), "frames 2", "button Confirm", "wait 3");
+                Assert.True(Host.Build.Get<bool>(player.Controller, "m_isInquiringMoney"));
+
+                // His side moves off while the offer is asked.
+                outlaw.Controller.MoveTo(at + new Vector3(3f, 0f, 0f));
+                session.Run("frames 5");
+                Assert.False(Host.Build.Get<bool>(player.Controller, "m_isInquiringMoney"));
+                Assert.False(Host.Build.Get<bool>(player.Controller, "m_isInteracting") || Host.Build.Get<bool>(outlaw.Controller, "m_isInteracting"));
+                Assert.Empty(Host.Build.Get<Dictionary<int, Interaction>>(Boomtown.Game.InteractionManager, "m_interactions"));
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void TheTrainArrivesLetsItsPassengerOffTakesCoalDepartsAndComesBackDaily()
         {
             // Early Arrival schedules the train for thirty seconds in; the member waits out of
