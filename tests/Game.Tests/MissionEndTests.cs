@@ -122,6 +122,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheManualThatHelpOpensIsThere()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout").Run("key F1", "wait 1", "click Manual", "frames 2", "dialog Yes");
+                string url = session.Log.Single(line => line.StartsWith("OpenURL file://"));
+                Assert.True(System.IO.File.Exists(url.Substring("OpenURL file://".Length)), url);
+            }
+        }
+
+        [Fact]
         public void FinalMissionWithPermadeathEndsWithTheGangAndVictimsThenTheTitle()
         {
             using (var session = new Session()) {
