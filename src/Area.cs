@@ -97,7 +97,10 @@ namespace Boomtown
 
         protected virtual void Start()
         {
-            m_boundary.colorGradient.mode = GradientMode.Fixed;
+            // colorGradient hands out a copy, so the fixed mode is set on it and assigned back.
+            Gradient gradient = m_boundary.colorGradient;
+            gradient.mode = GradientMode.Fixed;
+            m_boundary.colorGradient = gradient;
 
             m_boundary.startColor = Game.AreaAssets.NeutralColor;
             m_boundary.endColor = Game.AreaAssets.NeutralColor;
@@ -170,9 +173,9 @@ namespace Boomtown
                         // 1.0 per second.
                         m_ownership += m_secureSpeed * m_friendly.Max(player => player.SecureTimeMod) * Time.deltaTime;
 
-                        // Overshoot is clamped to 1 and completes the capture. canSecure needs
-                        // ownership below 1, so this runs once per capture.
-                        if (m_ownership > 1)
+                        // Reaching or overshooting 1 is clamped to 1 and completes the capture.
+                        // canSecure needs ownership below 1, so this runs once per capture.
+                        if (m_ownership >= 1)
                         {
                             m_ownership = 1;
 

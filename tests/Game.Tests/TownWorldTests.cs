@@ -75,6 +75,25 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Fifteen times as fast, a frame is a quarter second and takes an eighth of the capture,
+        /// so the capture lands exactly on full.
+        /// </summary>
+        [Fact]
+        public void ACaptureLandingExactlyOnFullSecuresTheBuilding()
+        {
+            using (var session = Begin("Rivalry Shootout")) {
+                var hotel = Scene<Hotel>();
+                Character madame = Townsperson(Occupation.Madame);
+                session.Run("click Draw", "wait 1");
+                Boomtown.Game.Time.SetScale(15f);
+                Player.transform.position = hotel.transform.position;
+                session.Run("frames 12");
+                Assert.Equal("Hotel secured", Host.Build.Get<TMPro.TMP_Text>(Scene<BonusBanner>(), "m_title").text);
+                Assert.True(madame.IsPlayerOwned());
+            }
+        }
+
         [Fact]
         public void EachBuildingGrantsItsBonus()
         {
