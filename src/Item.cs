@@ -84,6 +84,8 @@ namespace Boomtown
         public void SetState(State state)
         {
             m_state = state;
+            // Only an item lying in the world holds a tile; InWorld sets it again below.
+            m_tilePosition = Tile.Invalid;
 
             // The object is made on first use so items that only exist as data need no scene
             // object.
@@ -115,7 +117,7 @@ namespace Boomtown
                 }
                 else
                 {
-                    // A bumped item keeps its old tile so two items never claim the same tile for
+                    // A bumped item gets no tile so two items never claim the same tile for
                     // lookup.
                     m_tilePosition = tilePos;
                 }
@@ -168,6 +170,9 @@ namespace Boomtown
             {
                 m_owner.OnItemDestroyed(m_type);
             }
+
+            // A destroyed item no longer lies on its tile.
+            m_tilePosition = Tile.Invalid;
 
             Object.Destroy(m_gameObject);
         }

@@ -267,6 +267,34 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// A pile dropped and picked up again, then a pile taken into the stack a member holds:
+        /// neither is left on the tile, so the next drop there lies on it.
+        /// </summary>
+        [Fact]
+        public void AnItemPickedUpOrMergedAwayLeavesItsTileToTheNextDrop()
+        {
+            using (var session = Begin("Rivalry Shootout")) {
+                Character player = Player;
+                Tile tile = Tile.WorldToTile(player.GetPosition());
+                var coal = new ResourceItem(Item.Type.Coal, 2);
+                player.TakeItem(coal.GetID());
+                player.DropItem(Item.Type.Coal);
+                player.TakeItem(coal.GetID());
+                var pile = new ResourceItem(Item.Type.Water, 2);
+                player.TakeItem(pile.GetID());
+                Assert.Equal(Inventory.DropItemResult.Success, player.DropItem(Item.Type.Water));
+                Assert.Same(pile, ItemDatabase.FindItemOnTile(tile));
+
+                var water = new ResourceItem(Item.Type.Water, 3);
+                player.TakeItem(water.GetID());
+                Assert.True(player.TakeItem(pile.GetID()));
+                Assert.Equal(Inventory.DropItemResult.Success, player.DropItem(Item.Type.Water));
+                Assert.Same(water, ItemDatabase.FindItemOnTile(tile));
+                Assert.Empty(session.Errors);
+            }
+        }
+
         [Fact]
         public void TheTrainRunsOverWhoeverStandsOnTheTrackAndADueTrainIsNotRescheduled()
         {
