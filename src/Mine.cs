@@ -65,8 +65,9 @@ namespace Boomtown
             {
                 m_coalTiles.Remove(tile);
                 m_exposedTiles.Remove(tile);
-                // Mining a tile out exposes its neighbors.
-                m_exposedTiles.AddRange(tile.m_neighbors);
+                // Mining a tile out exposes those of its neighbors that still hold coal and are
+                // not exposed yet.
+                m_exposedTiles.AddRange(tile.m_neighbors.FindAll(neighbor => m_coalTiles.Contains(neighbor) && !m_exposedTiles.Contains(neighbor)));
             }
             
             return removedValue;

@@ -295,6 +295,22 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Two neighbouring coal tiles mined out, one after the other.</summary>
+        [Fact]
+        public void AMinedOutTileIsNotExposedAgain()
+        {
+            using (var session = Begin("Rivalry Shootout")) {
+                Mine mine = Boomtown.Game.Mines[0];
+                CoalTile first = mine.GetExposed().First(tile => tile.m_neighbors.Count > 0);
+                CoalTile second = first.m_neighbors[0];
+                mine.RemoveCoal(first, 1000);
+                mine.RemoveCoal(second, 1000);
+                Assert.DoesNotContain(first, mine.GetExposed());
+                Assert.DoesNotContain(second, mine.GetExposed());
+                Assert.Equal(mine.GetExposed().Distinct().Count(), mine.GetExposed().Count);
+            }
+        }
+
         [Fact]
         public void TheTrainRunsOverWhoeverStandsOnTheTrackAndADueTrainIsNotRescheduled()
         {
