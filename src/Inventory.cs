@@ -79,6 +79,9 @@ namespace Boomtown
                     if (m_slots[item.m_type].Get(out existingItem))
                     {
                         (existingItem as ResourceItem).Combine(item);
+                        // Combine leaves on item what the held stack could not absorb; a leftover
+                        // stays where it was, so the item was not wholly taken.
+                        return item.Count <= 0;
                     }
                 }
                 return true;
