@@ -110,12 +110,28 @@ namespace Boomtown
 
             data.m_gameTime = m_gameTime;
 
+            data.m_idSeed = m_idSeed;
+
+            data.m_timers = new Dictionary<uint, Timer>(m_timers);
+
+            data.m_timersToAdd = new List<KeyValuePair<uint, Timer>>(m_timersToAdd);
+
+            data.m_timersToRemove = new List<uint>(m_timersToRemove);
+
             return data;
         }
 
         public void Load(SaveData data)
         {
             m_gameTime = data.m_gameTime;
+
+            m_idSeed = data.m_idSeed;
+
+            m_timers = new Dictionary<uint, Timer>(data.m_timers);
+
+            m_timersToAdd = new List<KeyValuePair<uint, Timer>>(data.m_timersToAdd);
+
+            m_timersToRemove = new List<uint>(data.m_timersToRemove);
         }
 
         public void Clear()
