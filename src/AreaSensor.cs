@@ -33,7 +33,7 @@ namespace Boomtown
 			}
 
 			Character character = other.GetComponent<Character>();
-			if (character == m_target)
+			if (character != null && character == m_target)
 			{
 				Trigger();
 			}

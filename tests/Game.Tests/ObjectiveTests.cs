@@ -342,6 +342,27 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// A sensor over the bank's door waits for the merchant due on the train; the door's own
+        /// collider is there before him.
+        /// </summary>
+        [Fact]
+        public void AnAreaSensorIgnoresWhatIsNotItsCharacter()
+        {
+            using (var session = Play("Rivalry Shootout", 1, mission => {
+                GameObject sensor = Host.Build.Object("Sensor", null, typeof(BoxCollider), typeof(Rigidbody), typeof(AreaSensor), typeof(InstructionLockDoor));
+                sensor.transform.position = Find<Door>("BankDoor").transform.position;
+                sensor.GetComponent<BoxCollider>().isTrigger = true;
+                sensor.GetComponent<Rigidbody>().isKinematic = true;
+                Host.Build.Set(sensor.GetComponent<AreaSensor>(), "m_targetSpawn", Find<CharacterSpawn>("Passenger"));
+                Host.Build.Set(sensor.GetComponent<AreaSensor>(), "m_instructions", new Instruction[] { sensor.GetComponent<InstructionLockDoor>() });
+                Host.Build.Set(sensor.GetComponent<InstructionLockDoor>(), "m_lock", true);
+            })) {
+                session.Run("frames 3");
+                Assert.False(Find<Door>("BankDoor").HasLock);
+            }
+        }
+
         /// <summary>Completion instructions, one slot left empty by mistake.</summary>
         [Fact]
         public void ACompletedObjectiveCanFailAnother()
