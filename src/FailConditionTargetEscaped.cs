@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 namespace Boomtown
 {
@@ -16,6 +17,7 @@ namespace Boomtown
         [SerializeField]
         private List<CharacterSpawn> m_targetSpawns = new List<CharacterSpawn>();
         private List<Character> m_targets = new List<Character>();
+        private bool m_dependentsUnlocked;
         private void Awake()
         {
         }
@@ -41,6 +43,12 @@ namespace Boomtown
         }
         public override bool HasFailed()
         {
+            // Dependents unlock once, when every required objective is complete.
+            if (!m_dependentsUnlocked && m_objectives.All(objective => objective.IsComplete()))
+            {
+                UnlockDependents();
+                m_dependentsUnlocked = true;
+            }
             // Any single escape fails; the count is not compared to the target total.
             if (m_escapeZone.EscapedCount > 0)
             {

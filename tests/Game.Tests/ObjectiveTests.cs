@@ -235,6 +235,24 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The escape waits on the fail condition that guards the apothecary's flight.</summary>
+        [Fact]
+        public void TheApothecarysKillUnlocksTheEscapeHisFlightGuards()
+        {
+            using (var session = Play("Snakehead", 3, mission => {
+                var condition = mission.GetComponent<FailConditionTargetEscaped>();
+                Host.Build.Set(mission.GetComponent<ObjectiveKill>(), "m_dependents", new Objective[0]);
+                Host.Build.Set(condition, "m_objectives", new List<Objective> { mission.GetComponent<ObjectiveKill>() });
+                Host.Build.Set(condition, "m_dependents", new Objective[] { mission.GetComponent<ObjectiveEscape>() });
+            })) {
+                Assert.True(Objective(1).IsLocked());
+                Kill(Occupation.Apothecary);
+                session.Run("frames 3");
+                Assert.True(Objective(0).IsComplete());
+                Assert.False(Objective(1).IsLocked());
+            }
+        }
+
         [Fact]
         public void ThePrisonerIsFreedOnceByTheCellOrTheOfficeAndJoinsTheGang()
         {
