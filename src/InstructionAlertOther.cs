@@ -22,12 +22,12 @@ namespace Boomtown
             };
         }
         /// <summary>
-        /// Does nothing until both spawned and alive; then the other reacts to the alerter's worst
-        /// threat.
+        /// Does nothing until both spawned, alive and AI-controlled; then the other reacts to the
+        /// alerter's worst threat.
         /// </summary>
         public override void Execute()
         {
-            if (m_other == null || m_other.IsDead || m_alerter == null || m_alerter.IsDead || m_other.AIController == null)
+            if (m_other == null || m_other.IsDead || m_alerter == null || m_alerter.IsDead || m_alerter.AIController == null || m_other.AIController == null)
                 return;
 
             Character threat = m_alerter.AIController.Threat.GetWorstThreat();

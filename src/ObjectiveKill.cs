@@ -64,7 +64,7 @@ namespace Boomtown
 		{
 			// Each target must be null, dead or bribed. With no targets spawned yet, the objective
 			// is not complete.
-			return m_targets != null && m_targets.Count > 0 && m_targets.All(target => (target == null || target.IsDead || target.AIController.IsBribed )); 
+			return m_targets != null && m_targets.Count > 0 && m_targets.All(target => (target == null || target.IsDead || (target.AIController != null && target.AIController.IsBribed) )); 
 		}
 
 		public override bool UpdateFailed()

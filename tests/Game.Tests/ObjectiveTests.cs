@@ -68,6 +68,36 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The target is handed to the gang as he spawns, and alerts the banker when a member
+        /// steps onto the porch: neither his kill nor the alert asks a controller he no longer has.
+        /// </summary>
+        [Fact]
+        public void ATargetWithoutAnAIControllerStaysToBeKilledAndAlertsNoOne()
+        {
+            using (var session = Play("Rivalry Shootout", 1, mission => {
+                var possess = Find<CharacterSpawn>("Outlaw").gameObject.AddComponent<InstructionPossess>();
+                Host.Build.Set(possess, "m_targetSpawn", Find<CharacterSpawn>("Outlaw"));
+                Host.Build.Set(possess, "m_executeOnSpawn", true);
+                GameObject porch = Host.Build.Object("Porch", null, typeof(BoxCollider), typeof(Rigidbody), typeof(InstructionTrigger), typeof(InstructionAlertOther));
+                porch.transform.position = new Vector3(44f, 0f, 12f);
+                porch.GetComponent<BoxCollider>().isTrigger = true;
+                porch.GetComponent<Rigidbody>().isKinematic = true;
+                Host.Build.Set(porch.GetComponent<InstructionAlertOther>(), "m_alerterSpawn", Find<CharacterSpawn>("Outlaw"));
+                Host.Build.Set(porch.GetComponent<InstructionAlertOther>(), "m_otherSpawn", Find<CharacterSpawn>("Banker"));
+            })) {
+                Character outlaw = Object.FindObjectsOfType<Character>().First(c => c.m_occupation == Occupation.Outlaw && c.IsPlayerOwned() && c != Player(0));
+                Assert.Null(outlaw.AIController);
+                Put(Player(0), 44f, 12f);
+                session.Run("frames 3");
+                Assert.False(Objective(0).IsComplete());
+                Assert.Empty(session.Errors);
+                Die(outlaw);
+                session.Run("frames 3");
+                Assert.True(Objective(0).IsComplete());
+            }
+        }
+
         [Fact]
         public void HeistRobsTheBankUnlocksTheEscapeAndRelocksItWhenTheMoneyIsLost()
         {
