@@ -116,10 +116,10 @@ namespace Boomtown
             }
 
             //check for failure condition
-            if (UpdateFailed())
+            // A failed objective fails once, so the banner and event play once even if
+            // UpdateFailed stays true.
+            if (!m_failed && UpdateFailed())
             {
-                // Nothing stops Fail from running again, so an objective whose UpdateFailed stays
-                // true replays the failure banner and event every frame.
                 Fail();
             }
 
