@@ -294,13 +294,14 @@ namespace Boomtown {
             InputManager.Add(m_playerInput);
 
             // In the editor, a scene started without the frontend gets a spoofed save and a
-            // manifest from a ManifestSpoofer. If no spoofer exists, the error is logged and the
-            // next line then throws on the null.
+            // manifest from a ManifestSpoofer. If no spoofer exists, the error is logged and Start
+            // stops there, as there is no mission to set up.
             if (Application.isEditor && Frontend.Manifest == null) {
                 SpoofSave();
                 var debugCampaign = FindObjectOfType<ManifestSpoofer>();
                 if (debugCampaign == null) {
                     Debug.LogError("Loaded the game with neither the Frontend nor the Manifest Spoofer.");
+                    yield break;
                 }
                 Frontend.Manifest = debugCampaign.CreateManifest();
             }
@@ -1029,10 +1030,16 @@ namespace Boomtown {
                 readerSettings.XmlResolver = null;
                 XmlReader reader = XmlReader.Create(stream, readerSettings);
                 // The as cast leaves Settings null if the file does not hold a GameSettings. A
-                // malformed file throws before the streams are closed.
-                Settings = serializer.Deserialize(reader) as GameSettings;
-                reader.Close();
-                stream.Close();
+                // malformed file throws, after the streams are closed.
+                try
+                {
+                    Settings = serializer.Deserialize(reader) as GameSettings;
+                }
+                finally
+                {
+                    reader.Close();
+                    stream.Close();
+                }
             }
             else
             {

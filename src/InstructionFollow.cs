@@ -48,6 +48,7 @@ namespace Boomtown
             // The distance must be set before FollowTarget starts following.
             m_follower.AIController.SetFollowDistance(m_followDistance);
             m_follower.AIController.FollowTarget(m_target, null, true);
+            m_executed = true;
             Game.Log(Game.DebugCategory.AI, this, m_follower.m_name.First + " starts following " + m_target.m_name.First);
         }
     }

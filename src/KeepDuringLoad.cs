@@ -6,14 +6,14 @@ namespace Boomtown
     {
         void Awake()
         {
-            // Keeps this component alive through exactly one scene load, then destroys it on the
-            // next.
+            // Keeps this object alive through exactly one scene load, then destroys it once that
+            // load is done.
             DontDestroyOnLoad(this);
         }
 
         void OnLevelWasLoaded(int level)
         {
-            Destroy(this);
+            Destroy(gameObject);
         }
     }
 }

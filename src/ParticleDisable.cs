@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Boomtown
 {
     /// <summary>
-    /// Stops a particle system once it is no longer playing.
+    /// Disables a particle system's object once it is no longer playing.
     /// </summary>
     public class ParticleDisable : MonoBehaviour
     {
@@ -20,7 +20,7 @@ namespace Boomtown
         {
             if (!particle.isPlaying)
             {
-                particle.Stop();
+                gameObject.SetActive(false);
             }
         }
     }
