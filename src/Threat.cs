@@ -417,8 +417,8 @@ namespace Boomtown
         }
         public static void SetGlobalThreatLevel(Character player, ThreatLevel level)
         {
-            // Dictionary.Add throws if the character already has a shared entry.
-            m_sharedMemory.Add(player, new ThreatInfo(level, player.GetPosition()));
+            // Replaces any shared entry the character already has.
+            m_sharedMemory[player] = new ThreatInfo(level, player.GetPosition());
         }
         public static void UpdateSharedMemory(Character threat, ThreatInfo info)
         {
@@ -589,13 +589,13 @@ namespace Boomtown
             float weight = 0.0f;
             foreach (var kvp in m_heardShotMemory)
             {
-                // Older shots weigh more: a 9 s old shot counts nine times a 1 s old one.
-                float coeff = (time - kvp.Key) / m_heardShotRememberDuration;
+                // Recent shots weigh more: a shot heard now counts ten times a 9 s old one.
+                float coeff = 1.0f - (time - kvp.Key) / m_heardShotRememberDuration;
                 pos += coeff * kvp.Value;
                 weight += coeff;
             }
-            // With no remembered shots, or only shots from this instant, weight is 0 and the
-            // result is NaN; check HasHeardShots first.
+            // With no remembered shots, weight is 0 and the result is NaN; check HasHeardShots
+            // first.
             pos /= weight;
 
             return pos;
