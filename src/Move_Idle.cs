@@ -49,7 +49,6 @@ namespace Boomtown {
                             if (didSeat) {
                                 m_seat = seat;
                                 m_owner.SitDown(seat);
-                                m_completed = true;
                                 Game.Log(Game.DebugCategory.AI, m_owner, "Sat on an empty seat");
                             }
                         });
