@@ -86,6 +86,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASeatedTownsmanIdlesOutHisTimeBeforeLookingAround()
+        {
+            using (var session = Begin()) {
+                Character deputy = Npc("Deputy");
+                // The deputy walks to a free seat in the saloon; sitting down does not end his 10
+                // seconds of idling, which he spends seated.
+                Assert.True(Until(session, 5f, () => deputy.AIController.CurrentPlan != null && !deputy.IsSitting));
+                Move idle = deputy.AIController.CurrentPlan.GetCurrentMove();
+                Assert.True(Until(session, 5f, () => deputy.IsSitting));
+                Assert.False(idle.Completed);
+                Assert.True(Until(session, 10f, () => idle.Completed));
+                Assert.True(deputy.IsSitting);
+            }
+        }
+
+        [Fact]
         public void AnUnarmedOutlawFleesTheShotsHeHeardAndThinksOn()
         {
             using (var session = new Session()) {
@@ -172,6 +188,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShotJustHeardIsPlacedWhereItWasFired()
+        {
+            using (var session = Begin()) {
+                Character deputy = Npc("Deputy");
+                Character banker = Npc("Banker");
+                // As above, the deputy hears the shot at the banker; asked at once, he places it
+                // at the gun.
+                Walk(session, 10f, 21f, 10f);
+                session.Run("key C");
+                Walk(session, 12f, 26f, 2f);
+                session.Run(string.Format("mouseworld {0} 0 {1}", banker.GetPosition().x, banker.GetPosition().z), "button Primary");
+                for (int i = 0; i < 180 && !deputy.AIController.Threat.HasHeardShots(); ++i) {
+                    session.Run("frames 1");
+                }
+                Vector3 heard = deputy.AIController.Threat.GetCalculatedShotPosition();
+                Assert.True(Vector3.Distance(Player().Weapon.transform.position, heard) < 0.1f);
+            }
+        }
+
+        [Fact]
         public void LawmenAndOutlawsFightOnSight()
         {
             using (var session = Begin()) {
@@ -217,6 +253,22 @@ namespace Game.Tests
                 Assert.Same(sheriff, heir.GetTarget());
                 Assert.True(Until(session, 20f, () => Threat.GetGlobalThreatLevel(player) == ThreatLevel.Fatal));
                 Assert.Equal(ThreatLevel.Fatal, sheriff.AIController.Threat.GetMemory()[player].ThreatLevel);
+            }
+        }
+
+        [Fact]
+        public void AThreatLevelSetForTheTownReplacesWhatItKnew()
+        {
+            using (var session = new Session()) {
+                // In Surrounded the posse closes in after 10 seconds, the gang made a combat threat
+                // town-wide, though the town already knows a member as deadly.
+                session.StartMission("Surrounded").Run("key Space", "frames 2");
+                Character posse = Npc("Posse");
+                Threat.UpdateSharedMemory(Player(), new ThreatInfo(ThreatLevel.Fatal, Player().GetPosition()));
+                session.Run("wait 10.2");
+                Assert.Equal(ThreatLevel.Combat, Threat.GetGlobalThreatLevel(Player()));
+                Assert.True(posse.AIController.IsWeaponDrawnOrBeingDrawn);
+                Assert.Empty(session.Errors);
             }
         }
 
