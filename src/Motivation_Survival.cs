@@ -92,8 +92,9 @@ namespace Boomtown
 			plans.Add(FindRefuge);
 			plans.Add(Flee);
 
-			// Otherwise surrender is the last resort after every escape plan has recently failed.
-			if (!surrenderFirst)
+			// Otherwise, or under a Fatal threat, surrender is the last resort after every escape
+			// plan has recently failed.
+			if (!plans.Contains(Surrender))
 			{
 				plans.Add(Surrender);
 			}
