@@ -24,8 +24,10 @@ namespace Boomtown {
             float closestMineValue = int.MaxValue;
             Mine closestMine = null;
             foreach (Mine m in mines) {
-                if (Tile.GetManhattanDistance(m_owner.GetCurrentTilePosition(), m.Entrance) < closestMineValue) {
+                float distance = Tile.GetManhattanDistance(m_owner.GetCurrentTilePosition(), m.Entrance);
+                if (distance < closestMineValue) {
                     closestMine = m;
+                    closestMineValue = distance;
                 }
             }
 
