@@ -17,12 +17,25 @@ namespace Boomtown
 			m_agentSpawn.OnSpawn += AgentSpawned;
 		}
 
+		private void OnDestroy()
+		{
+			m_agentSpawn.OnSpawn -= AgentSpawned;
+			if (m_agent != null)
+			{
+				m_agent.OnThreatDetected -= ThreatDetected;
+			}
+		}
+
 		/// <summary>
-		/// The listener is attached when the agent spawns. Threats at or above the minimum level in
-		/// enum order fire the sensor.
+		/// The listener is attached when the agent spawns, and moved from an agent spawned before.
+		/// Threats at or above the minimum level in enum order fire the sensor.
 		/// </summary>
 		private void AgentSpawned(Character character)
 		{
+			if (m_agent != null)
+			{
+				m_agent.OnThreatDetected -= ThreatDetected;
+			}
 			m_agent = character.AIController;
 			m_agent.OnThreatDetected += ThreatDetected;
 		}
