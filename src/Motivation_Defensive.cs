@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Boomtown
@@ -15,14 +16,14 @@ namespace Boomtown
         public override PlanData FindBestPlan()
         {
             PlanData defenseResponse = null;
-            // Cover-and-shoot only when told to eliminate and the worst threat is in line of
-            // sight. Otherwise there is no plan.
+            // Cover-and-shoot only when told to eliminate, the worst threat is in line of sight
+            // and the plan can run and has not just failed. Otherwise there is no plan.
             if (m_response == Response.Eliminate)
             {
                 Character worstThreat = m_controller.Threat.GetWorstThreat();
                 if (Game.CharacterVisibility.HasLOS(m_controller.GetCharacter(), worstThreat))
                 {
-                    defenseResponse = CoverShoot;
+                    defenseResponse = FirstNonRecentlyFailedPlan(new List<PlanData> { CoverShoot });
                 }
             }
 
