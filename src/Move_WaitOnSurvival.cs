@@ -35,6 +35,7 @@ namespace Boomtown {
                 } else {
                     // Raise hands and log as Surrendered
                     m_owner.RaiseHands();
+                    m_owner.AIController.Fleeing = false;
                     m_owner.AIController.Surrendered = true;
                 }
             } else {
