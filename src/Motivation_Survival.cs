@@ -60,8 +60,9 @@ namespace Boomtown
 
 						// compare to current target
 						var currentTarget = m_controller.GetTarget();
-						// Assumes the current target is set while Find Sheriff runs.
-						float sqrDistToCurrentTarget = Vector3.SqrMagnitude(currentTarget.GetPosition() - ourPos);
+						// A target cleared on the way (fallen or lost from sight) counts as
+						// infinitely far.
+						float sqrDistToCurrentTarget = currentTarget != null ? Vector3.SqrMagnitude(currentTarget.GetPosition() - ourPos) : float.PositiveInfinity;
 						// Retargets only when the visible lawman is strictly closer and not
 						// already the target.
 						if (closestSqrDist < sqrDistToCurrentTarget && closestSheriff != currentTarget)

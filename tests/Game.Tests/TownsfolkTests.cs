@@ -273,6 +273,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACivilianWhoseSheriffFallsRunsToTheLawmanInSight()
+        {
+            using (var session = Begin()) {
+                Character heir = Npc("Heir");
+                Character deputy = Npc("Deputy");
+                // As above the heir runs for the sheriff, who falls on the way; the deputy,
+                // standing by the heir, is the lawman he turns to.
+                Walk(session, 33f, 21f, 10f);
+                Walk(session, 33f, 25.5f, 0f);
+                Assert.True(Until(session, 5f, () => heir.AIController.CurrentPlan != null && heir.AIController.CurrentPlan.Name == "Find Sheriff"));
+                Npc("Sheriff").ApplyDamage(10000, Vector3.zero, null, DamageType.Programmer);
+                deputy.AIController.enabled = false;
+                Place(deputy, heir.GetPosition().x + 2f, heir.GetPosition().z);
+                session.Run("frames 3");
+                Assert.Same(deputy, heir.GetTarget());
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void WallsAndRangeDecideWhoSeesWhom()
         {
             using (var session = Begin()) {
