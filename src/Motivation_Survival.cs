@@ -60,8 +60,9 @@ namespace Boomtown
 
 						// compare to current target
 						var currentTarget = m_controller.GetTarget();
-						// Assumes the current target is set while Find Sheriff runs.
-						float sqrDistToCurrentTarget = Vector3.SqrMagnitude(currentTarget.GetPosition() - ourPos);
+						// A target cleared on the way (fallen or lost from sight) counts as
+						// infinitely far.
+						float sqrDistToCurrentTarget = currentTarget != null ? Vector3.SqrMagnitude(currentTarget.GetPosition() - ourPos) : float.PositiveInfinity;
 						// Retargets only when the visible lawman is strictly closer and not
 						// already the target.
 						if (closestSqrDist < sqrDistToCurrentTarget && closestSheriff != currentTarget)
@@ -92,8 +93,9 @@ namespace Boomtown
 			plans.Add(FindRefuge);
 			plans.Add(Flee);
 
-			// Otherwise surrender is the last resort after every escape plan has recently failed.
-			if (!surrenderFirst)
+			// Otherwise, or under a Fatal threat, surrender is the last resort after every escape
+			// plan has recently failed.
+			if (!plans.Contains(Surrender))
 			{
 				plans.Add(Surrender);
 			}
