@@ -134,9 +134,9 @@ namespace Boomtown {
 					return true;
 				} else {
 					if (m_autoReload) {
-						// Auto reload needs either some starting ammo or infinite magazines, the
+						// Auto reload needs either some ammo in reserve or infinite magazines, the
 						// same test Reload applies.
-						if (m_data.m_startingAmmo > 0 || m_data.m_infiniteMagazines) {
+						if (m_totalAmmoCount > 0 || m_data.m_infiniteMagazines) {
 							m_reloadCoroutine = StartCoroutine(Reload());
 						}
 					}
@@ -291,9 +291,8 @@ namespace Boomtown {
 				yield break;
 			}
 
-			// Checks the configured starting ammo, not the remaining reserve, so a weapon with an
-			// empty reserve can still refill.
-			if (m_data.m_startingAmmo > 0 || m_data.m_infiniteMagazines) {
+			// A weapon with an empty reserve and finite magazines cannot refill.
+			if (m_totalAmmoCount > 0 || m_data.m_infiniteMagazines) {
 				m_reloading = true;
 				m_reloadStartTime = Game.Time.GetGameTime();
 				float reloadTime = GetReloadSpeed();
@@ -305,14 +304,13 @@ namespace Boomtown {
 					// wait reload
 					yield return new WaitForSeconds(reloadTime);
 
-					// Loads a full magazine, capped by starting ammo rather than by the reserve;
-					// any rounds still loaded are overwritten, not kept.
-					int ammoToLoad = m_data.m_infiniteMagazines ? m_data.m_magazineSize : Mathf.Min(m_data.m_startingAmmo, m_data.m_magazineSize);
-					ammoToLoad += m_owner.ExtraBulletsMod;
+					// Tops the magazine up, keeping the rounds still loaded; finite magazines load
+					// no more than the reserve holds.
+					int ammoToLoad = m_data.m_magazineSize + m_owner.ExtraBulletsMod - m_loadedAmmoCount;
+					ammoToLoad = m_data.m_infiniteMagazines ? ammoToLoad : Mathf.Min(ammoToLoad, m_totalAmmoCount);
 
-					// Reserve can go negative here because it is never checked before subtracting.
 					m_totalAmmoCount -= m_data.m_infiniteMagazines ? 0 : ammoToLoad;
-					m_loadedAmmoCount = ammoToLoad;
+					m_loadedAmmoCount += ammoToLoad;
 				} else {
 					// Per-bullet loading keeps a tail for the recock sound: 2 s gives 1.5 s of
 					// loading and 0.5 s of recock; 0.8 s splits into 0.4 s each.
@@ -324,7 +322,7 @@ namespace Boomtown {
 					// partial reload takes proportionally less: 6 rounds over 1.5 s is 0.25 s
 					// each, and 2 missing take 0.5 s.
 					float timePerBullet = allottedLoadingSoundTime / magazineSize;
-					int bulletsToReload = magazineSize - m_loadedAmmoCount;
+					int bulletsToReload = m_data.m_infiniteMagazines ? magazineSize - m_loadedAmmoCount : Mathf.Min(magazineSize - m_loadedAmmoCount, m_totalAmmoCount);
 
 					m_reloadTotalTime = bulletsToReload * timePerBullet + reloadRecockTime;
 
@@ -332,8 +330,9 @@ namespace Boomtown {
 						WeaponHandler.Instance.PlayAudio(this, AudioHelper.Random(m_data.m_loadAudio));
 						m_owner.OnLoadBullet(timePerBullet);
 						yield return new WaitForSeconds(timePerBullet);
-						// Per-bullet loading adds rounds without touching the reserve count.
+						// Each round loaded comes out of the reserve, unless magazines are infinite.
 						m_loadedAmmoCount++;
+						m_totalAmmoCount -= m_data.m_infiniteMagazines ? 0 : 1;
 						bulletsToReload--;
 					}
 

@@ -84,6 +84,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGunWithAFiniteReserveRunsDry()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                // A revolver set up as Weapon.Data allows (the host's guns have endless
+                // magazines): loaded round by round from a reserve of three beyond its six.
+                var revolver = Resources.Load<GameObject>(ResourcePath.WEAPONS + "/Revolver").GetComponent<Weapon>();
+                var data = Host.Build.Get<Weapon.Data>(revolver, "m_data");
+                data.m_infiniteMagazines = false;
+                data.m_startingAmmo = 9;
+                data.m_loadPerBullet = true;
+                Host.Build.Set(revolver, "m_data", data);
+                session.StartMission("Rivalry Shootout");
+                G.Instance.DebugFlags.Deathless = true;
+                Character member = Player(0), marshal = Npc(Occupation.Marshal);
+                Still();
+                marshal.transform.position = new Vector3(48f, 0f, 9f);
+
+                // The member fires at the marshal (who cannot die): six rounds, a reload of the
+                // three in reserve, three more, and then no reload is left.
+                session.Run("key Alpha1", "mouseworld 48 0 9", "frames 1", "button Primary", "click Draw", "key Space");
+                for (int i = 0; i < 40 && (G.Stats[member].m_bulletsFired < 9 || member.GetAmmo() > 0); i++) {
+                    session.Run("wait 0.5");
+                }
+                session.Run("wait 3");
+                Assert.Equal(9, G.Stats[member].m_bulletsFired);
+                Assert.Equal(0, member.GetAmmo());
+                Assert.False(member.IsReloading);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void DifficultyScalesHealthAndHostileFiringAndTraitsAreFractions()
         {
             using (var session = new Session()) {
