@@ -187,6 +187,8 @@ namespace Boomtown
             }
             // m_targetSet is not reset here, so a perk reused without Refresh skips this wait.
             yield return new WaitUntil(() => m_targetSet);
+            // Priming is over, so the owner's death no longer cancels it.
+            m_primeRoutine = null;
             Game.SFX.Play(m_targetSetSFX);
             Game.PlayerInput.ClearPrimedPerk();
             Game.PerkManager.SetPrimedPerk(null);

@@ -19,20 +19,16 @@ namespace Boomtown
         }
         protected override void Activate_Internal()
         {
-            // The previous modifiers are captured so they can be restored when the effect ends
-            // instead of being divided back out.
-            float oldFiringSpeed            = m_owner.FiringSpeedMod;
-            float oldDamageReduction        = m_owner.DamageReductionMod;
             // Firing speed doubles and incoming damage halves, for 15 seconds.
             m_owner.FiringSpeedMod         *= m_firingSpeedBoost;
             m_owner.DamageReductionMod     *= m_damageReduction;
             m_owner.StartAdrenalineFX();
             Game.Time.SetTimer( m_duration, ()=>
             {
-                // Restores the captured values, which overwrites any other change made to these
-                // modifiers during the 15 seconds.
-                m_owner.FiringSpeedMod     = oldFiringSpeed;
-                m_owner.DamageReductionMod = oldDamageReduction;
+                // The boosts are divided back out, so an activation while another still runs
+                // leaves the modifiers as they were before both.
+                m_owner.FiringSpeedMod     /= m_firingSpeedBoost;
+                m_owner.DamageReductionMod /= m_damageReduction;
                 m_owner.StopAdrenalineFX();
             } );
         }

@@ -32,6 +32,8 @@ namespace Boomtown
             m_healPerTick   = 0.1f;
             // The first tick fires immediately, then the repeating timer fires every second.
             Tick();
+            // A heal still ticking from an earlier activation stops, so only one timer runs.
+            Game.Time.CancelTimer( m_timerId );
             m_timerId       = Game.Time.SetTimer( m_tickRate, Tick, null, true );
         }
         public override void ShowEffect()
@@ -52,11 +54,12 @@ namespace Boomtown
         }
         void Tick()
         {
-            // Once the five ticks are spent, a further timer call only fades the ring; the
-            // repeating timer itself is not cancelled here.
+            // Once the five ticks are spent, a further timer call fades the ring and cancels the
+            // repeating timer.
             if ( m_tickLeft <= 0 )
             {
                 m_owner.RangeFinder.FadeOut();
+                Game.Time.CancelTimer( m_timerId );
                 return;
             }
             Game.SFX.Play(Game.PerkAssets.Sounds.RemedyPour);

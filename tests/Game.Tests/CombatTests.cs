@@ -418,6 +418,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TalentsGivenBackWhileStillRunningWearOffAndStop()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                session.StartMission("Rivalry Shootout", 1, 4, 3000, new[] { "Remedy", "Adrenaline", "Eagle Eye", "Perceptive" });
+                Character medic = Player(0);
+                Still();
+                // In the mercantile, gun drawn, the member uses both talents; securing it gives
+                // them back, and Adrenaline goes again while the first still runs.
+                medic.transform.position = Object.FindObjectOfType<Mercantile>().transform.position;
+                session.Run("key Space", "key Alpha1", "click Draw", "click Perk0Remedy", "click Perk0Adrenaline");
+                G.Time.SetScale(4f);
+                for (int i = 0; i < 40 && medic.Perks.Any(perk => perk.IsUsed); i++) {
+                    session.Run("frames 5");
+                }
+                session.Run("click Perk0Adrenaline", "frames 2");
+                Assert.Equal(new[] { 4f, 0.25f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+                // Both have worn off 15 seconds after the second.
+                session.Run("wait 4");
+                Assert.Equal(new[] { 1f, 1f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+
+                // Remedy's ticks are long over: pointed at again, its ring stays up.
+                G.Time.SetScale(1f);
+                session.Run("invoke Perk0Remedy PipePerk.PointerEnter", "wait 1.2");
+                Assert.True(medic.RangeFinder.GetComponent<SpriteRenderer>().enabled);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void PassiveTalentsChangeTheNumbersAndPenetrationShootsThrough()
         {
             using (var session = new Session()) {
