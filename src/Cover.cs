@@ -78,10 +78,10 @@ namespace Boomtown
         public CoverNode GetAdjacentNode(CoverNode instigator)
         {
             // Returns the first enabled, active node other than the caller; node order decides
-            // when several qualify.
+            // when several qualify. Empty slots are skipped, as in Awake.
             foreach (CoverNode node in m_nodes)
             {
-                if (node.gameObject.activeInHierarchy && node.enabled && node != instigator)
+                if (node != null && node.gameObject.activeInHierarchy && node.enabled && node != instigator)
                 {
 
                     return node;

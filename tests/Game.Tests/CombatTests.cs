@@ -223,6 +223,8 @@ namespace Game.Tests
                 session.StartMission("Rivalry Shootout");
                 Character member = Player(0);
                 Cover window = Host.Program.FindObject("MercantileWindow").GetComponent<Cover>();
+                // The window's cover lists an empty slot before its nodes, as Cover allows.
+                Host.Build.Set(window, "m_nodes", new CoverNode[] { null }.Concat(Host.Build.Get<CoverNode[]>(window, "m_nodes")).ToArray());
 
                 // Far from any window the Dive button does nothing.
                 session.Run("key Space", "key Alpha1", "click Dive", "frames 2");
