@@ -64,8 +64,8 @@ namespace Boomtown
             }
 
             // The manual distance check catches a wall that a fast knife could pass through
-            // between physics steps.
-            if (m_maxDistance > 0 && m_traveledDistance >= m_maxDistance)
+            // between physics steps. A stuck knife has landed and is left where it is.
+            if (!m_stuck && m_maxDistance > 0 && m_traveledDistance >= m_maxDistance)
             {
                 if (m_thrower.Ricochet && m_bounces < MAX_BOUNCE)
                 {
