@@ -112,8 +112,9 @@ namespace Boomtown
         }
         private bool IsClaimedForAI(Character user)
         {
-            // AI respect claims of characters that aren't hostile to them.
-            return m_incomingUser.Any(other => !other.IsHostileTo(user));
+            // AI respect claims of characters that aren't hostile to them; their own claim never
+            // blocks them.
+            return m_incomingUser.Any(other => other != user && !other.IsHostileTo(user));
         }
         
 

@@ -107,9 +107,10 @@ namespace Boomtown
                 m_willHit = RecursiveRaycast(origin, direction, m_maxTravelDistance);
             }
             
-            // Distances are measured from the projectile's own position, which can differ from the
-            // origin passed in after a ricochet.
+            // Distances, and the distance travelled, are measured from the projectile's own
+            // position, which can differ from the origin passed in after a ricochet.
             m_origin = transform.position;
+            m_traveledDistance = 0;
             transform.forward = direction;
             
             // Flyby sound plays 15 units along a missed shot after half a second.
@@ -158,7 +159,7 @@ namespace Boomtown
                     // from the rest of this ray.
                     if (character.IsPlayerOwned() && character.TryEvade())
                     {
-                        Vector3 delta = origin - hit.point;
+                        Vector3 delta = transform.position - hit.point;
                         delta.y = 0.0f;
 
                         Game.Stats.RecordEvasion(character, CalculateDamage(character, delta.magnitude));

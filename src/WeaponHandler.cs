@@ -213,8 +213,7 @@ namespace Boomtown {
 			if (sfx != null) {
 				sfx.Play();
 			}
-			// Reads the particle system from the handler itself, not from the spawned effect.
-			ParticleSystem particle = GetComponent<ParticleSystem>();
+			ParticleSystem particle = gameObj.GetComponent<ParticleSystem>();
 			if (particle != null) {
 				particle.Play();
 			}
