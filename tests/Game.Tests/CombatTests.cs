@@ -84,6 +84,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGunWithAFiniteReserveRunsDry()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                // A revolver set up as Weapon.Data allows (the host's guns have endless
+                // magazines): loaded round by round from a reserve of three beyond its six.
+                var revolver = Resources.Load<GameObject>(ResourcePath.WEAPONS + "/Revolver").GetComponent<Weapon>();
+                var data = Host.Build.Get<Weapon.Data>(revolver, "m_data");
+                data.m_infiniteMagazines = false;
+                data.m_startingAmmo = 9;
+                data.m_loadPerBullet = true;
+                Host.Build.Set(revolver, "m_data", data);
+                session.StartMission("Rivalry Shootout");
+                G.Instance.DebugFlags.Deathless = true;
+                Character member = Player(0), marshal = Npc(Occupation.Marshal);
+                Still();
+                marshal.transform.position = new Vector3(48f, 0f, 9f);
+
+                // The member fires at the marshal (who cannot die): six rounds, a reload of the
+                // three in reserve, three more, and then no reload is left.
+                session.Run("key Alpha1", "mouseworld 48 0 9", "frames 1", "button Primary", "click Draw", "key Space");
+                for (int i = 0; i < 40 && (G.Stats[member].m_bulletsFired < 9 || member.GetAmmo() > 0); i++) {
+                    session.Run("wait 0.5");
+                }
+                session.Run("wait 3");
+                Assert.Equal(9, G.Stats[member].m_bulletsFired);
+                Assert.Equal(0, member.GetAmmo());
+                Assert.False(member.IsReloading);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void DifficultyScalesHealthAndHostileFiringAndTraitsAreFractions()
         {
             using (var session = new Session()) {
@@ -190,6 +223,8 @@ namespace Game.Tests
                 session.StartMission("Rivalry Shootout");
                 Character member = Player(0);
                 Cover window = Host.Program.FindObject("MercantileWindow").GetComponent<Cover>();
+                // The window's cover lists an empty slot before its nodes, as Cover allows.
+                Host.Build.Set(window, "m_nodes", new CoverNode[] { null }.Concat(Host.Build.Get<CoverNode[]>(window, "m_nodes")).ToArray());
 
                 // Far from any window the Dive button does nothing.
                 session.Run("key Space", "key Alpha1", "click Dive", "frames 2");
@@ -380,6 +415,36 @@ namespace Game.Tests
                 hurt = medic.GetHealth();
                 session.Run("frames 2", "click Perk0Elixir", "wait 1.5");
                 Assert.Equal(System.Math.Min(medic.GetMaxHealth(), hurt + 80), medic.GetHealth());
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
+        public void TalentsGivenBackWhileStillRunningWearOffAndStop()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                session.StartMission("Rivalry Shootout", 1, 4, 3000, new[] { "Remedy", "Adrenaline", "Eagle Eye", "Perceptive" });
+                Character medic = Player(0);
+                Still();
+                // In the mercantile, gun drawn, the member uses both talents; securing it gives
+                // them back, and Adrenaline goes again while the first still runs.
+                medic.transform.position = Object.FindObjectOfType<Mercantile>().transform.position;
+                session.Run("key Space", "key Alpha1", "click Draw", "click Perk0Remedy", "click Perk0Adrenaline");
+                G.Time.SetScale(4f);
+                for (int i = 0; i < 40 && medic.Perks.Any(perk => perk.IsUsed); i++) {
+                    session.Run("frames 5");
+                }
+                session.Run("click Perk0Adrenaline", "frames 2");
+                Assert.Equal(new[] { 4f, 0.25f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+                // Both have worn off 15 seconds after the second.
+                session.Run("wait 4");
+                Assert.Equal(new[] { 1f, 1f }, new[] { medic.FiringSpeedMod, medic.DamageReductionMod });
+
+                // Remedy's ticks are long over: pointed at again, its ring stays up.
+                G.Time.SetScale(1f);
+                session.Run("invoke Perk0Remedy PipePerk.PointerEnter", "wait 1.2");
+                Assert.True(medic.RangeFinder.GetComponent<SpriteRenderer>().enabled);
                 Assert.Empty(session.Errors);
             }
         }
