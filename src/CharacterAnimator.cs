@@ -165,7 +165,7 @@ namespace Boomtown {
 				m_highlightFX._ColorX = attentionColor;
 			}
 			else {
-				Color attentionColor = m_owner.IsPlayerOwned() ? SpriteRef.HostileWorldColor : SpriteRef.FriendlyWorldColor;
+				Color attentionColor = m_owner.IsPlayerOwned() ? SpriteRef.FriendlyWorldColor : SpriteRef.HostileWorldColor;
 				m_outlines.ForEach(c => { c._ColorX = attentionColor; });
 				m_highlightFX._ColorX = attentionColor;
 			}

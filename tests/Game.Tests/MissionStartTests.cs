@@ -254,6 +254,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHostileInSightOfTheSelectedMemberIsOutlinedInTheHostileColour()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout");
+                SpriteRef colours = Object.FindObjectOfType<SpriteRef>();
+                colours.m_friendlyWorldColor = Color.green;
+                colours.m_hostileWorldColor = Color.red;
+                Character marshal = Database<Character>.Dump().First(c => c.m_occupation == Occupation.Marshal);
+                marshal.transform.position = new Vector3(44f, 0f, 9f);
+
+                // In the opening tactics pause the member, selected, looks north at the marshal;
+                // then the mouse leaves him.
+                session.Run("mouseworld 44 0 9", "frames 1", "keydown LeftShift", "frames 2", "keyup LeftShift", "mouseworld 40 0 4", "frames 2");
+                CharacterAnimator animator = Host.Build.Get<CharacterAnimator>(marshal, "m_animator");
+                Assert.True(Host.Build.Get<SpriteRenderer>(animator, "m_highlight").enabled);
+                Assert.Equal(Color.red, Host.Build.Get<_2dxFX_PlasmaShield>(animator, "m_highlightFX")._ColorX);
+                Assert.All(Host.Build.Get<System.Collections.Generic.List<_2dxFX_Outline>>(animator, "m_outlines"), o => Assert.Equal(Color.red, o._ColorX));
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void TheCameraPansZoomsAtTheMouseIsGrabbedEdgeScrollsAndStaysInTheMap()
         {
             using (var session = new Session()) {
