@@ -944,8 +944,7 @@ namespace Boomtown {
                 return false;
             }
 
-            // A controller that is already the only one selected is not added again. If more than
-            // one is selected, the group can end up holding duplicates.
+            // A controller that is already the only one selected is not added again.
             if (SelectedController == controller) {
                 return false;
             }
@@ -954,6 +953,11 @@ namespace Boomtown {
             // it.
             if (deselectPrevious && !m_isControlHeld) {
                 DeselectAll();
+            }
+
+            // Nor is one already in the group that is kept (Ctrl, or a box over the selection).
+            if (m_selectedGroup.Contains(controller)) {
+                return false;
             }
 
             m_selectedGroup.Add(controller);

@@ -184,6 +184,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACtrlBoxOverTheSelectionAddsNobodyTwiceSoAnAltClickLeavesTheOrdersToTheOther()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", agents: 2).Run("key Space");
+                Assert.Equal(new[] { 0, 1 }, Selected);
+                // A Ctrl box over both keeps each once; an Alt click takes the second out, and an
+                // order then moves the first alone.
+                session.Run("keydown LeftControl", "mouseworld 43 0 4", "frames 1", "buttondown Primary", "frames 1", "mouseworld 47 0 8", "wait 0.3",
+                    "buttonup Primary", "keyup LeftControl", "frames 1");
+                session.Run("keydown LeftAlt", "mouseworld 46 0 6.3", "frames 1", "button Primary", "keyup LeftAlt", "frames 1");
+                Assert.Equal(new[] { 0 }, Selected);
+
+                session.Run(Order(40f, 8f));
+                Assert.True(Gang[0].IsMoving);
+                Assert.False(Gang[1].IsMoving);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void OrdersMoveTakeCoverDiveLookAndStopWithTheirMarkers()
         {
             using (var session = new Session()) {
