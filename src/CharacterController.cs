@@ -577,7 +577,7 @@ namespace Boomtown
             {
                 LeaveCover();
                 UnclaimCover();
-                m_character.DiveThroughWindow(coverNode, null, true);
+                m_character.DiveThroughWindow(coverNode, callback, true);
                 ClaimCover(coverNode);
                 return true;
             }
