@@ -254,7 +254,7 @@ namespace Boomtown
         /// <summary>
         /// Takes over the character. Any other controller already on it is destroyed at once, so a
         /// character never keeps two controllers. Possessed is raised only when the owner actually
-        /// changes, but the death handler is added on every call.
+        /// changes; the death handler moves from the character held before to this one.
         /// </summary>
         public virtual void Possess(Character character)
         {
@@ -264,6 +264,7 @@ namespace Boomtown
                 return;
             }
 
+            UnsubscribeAll();
             m_character = character;
 
             if (character.Controller != this)
@@ -281,14 +282,19 @@ namespace Boomtown
 
         public void Unpossess()
         {
-            // Unsubscribe only while we are still the recorded controller, then drop the
-            // reference. The think timer is cancelled in every case.
+            // Unsubscribe from the death only while we are still the recorded controller, from
+            // the target's death in any case, then drop the reference. The think timer is
+            // cancelled in every case.
             if (m_character != null)
             {
                 if (m_character.Controller != null)
                 {
                     m_character.Controller = null;
                     UnsubscribeAll();
+                }
+                if (GetTarget() != null)
+                {
+                    GetTarget().OnDeath -= TargetDied;
                 }
                 m_character = null;
             }
