@@ -1138,7 +1138,7 @@ namespace Boomtown
 					Weapon.OnHolstered();
 					IsWeaponDrawn = false;
 					IsWeaponBeingHolstered = false;
-					m_drawTimerId = 0;
+					m_holsterTimerId = 0;
 				});
 			} else if (IsWeaponBeingDrawn) {
 				// Holstering during a draw cancels the draw timer instead, leaving the weapon
