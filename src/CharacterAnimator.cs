@@ -243,13 +243,14 @@ namespace Boomtown {
 			localPosition.z = (m_facing != Facing.Left) ? handDepth : 0.0f;
 			m_rightHand.transform.localPosition = localPosition;
 
-			// The hand on the far side is shrunk for perspective; only the far hand's scale is set
-			// here, the other one keeps whatever the last facing left it with.
+			// The hand on the far side is shrunk for perspective; the near one is full size.
 			if (m_facing == Facing.Left) {
 				m_rightHand.transform.localScale = Vector3.one * 0.85f;
+				m_leftHand.transform.localScale = Vector3.one;
 			}
 			else if (m_facing == Facing.Right) {
 				m_leftHand.transform.localScale = Vector3.one * 0.85f;
+				m_rightHand.transform.localScale = Vector3.one;
 			}
 			else {
 				m_leftHand.transform.localScale = Vector3.one;
@@ -436,10 +437,10 @@ namespace Boomtown {
 		}
 
 		public void OnDive( Vector3 diveDirection ) {
-			// A roll plays only when the sideways part of the direction exceeds 0.25; the roll
-			// direction needs x over 0.5, so x between 0.25 and 0.5 rolls left.
+			// A roll plays only when the sideways part of the direction exceeds 0.25; it rolls
+			// the way the dive goes.
 			bool roll = Mathf.Abs(diveDirection.x) > BLOWBACK_TIME;
-			bool goingRight = diveDirection.x > 0.5f;
+			bool goingRight = diveDirection.x > 0f;
 			float desiredTilt = goingRight ? -360.0f : 360.0f;
 			// straighten
 			m_leftHandOffset.y = 0.5f;
