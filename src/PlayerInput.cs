@@ -597,9 +597,9 @@ namespace Boomtown {
                 return;
             }
 
-            // The order is issued on Held, not on Press, so holding the button keeps re-issuing
-            // the move while the mouse moves. The Press check inside can never be true here.
-            if (buttonEvent == InputManager.ButtonEvent.Held) {
+            // The order is issued on Press and again on each Held, so holding the button keeps
+            // re-issuing the move while the mouse moves; the cover click plays on Press alone.
+            if (buttonEvent == InputManager.ButtonEvent.Press || buttonEvent == InputManager.ButtonEvent.Held) {
                 if (m_secondaryInputBlocked) {
                     return;
                 }
@@ -782,9 +782,8 @@ namespace Boomtown {
             averagePosition /= m_selectedGroup.Count;
 
             float firstAngle = float.PositiveInfinity;
-            // The sort key is the running minimum of the angles seen so far, not each member's own
-            // angle, so the resulting order depends on the order of m_selectedGroup. After the
-            // sort, firstAngle holds the smallest angle from the centroid to any member.
+            // Members are sorted by their own angle from the centroid. After the sort, firstAngle
+            // holds the smallest angle from the centroid to any member.
             List<PlayerController> orderedGroup = m_selectedGroup.OrderBy(player => {
 				Vector3 diff = averagePosition - player.GetPosition();
 				// A member standing on the centroid would give Atan2(0, 0); it is given a forward
@@ -797,7 +796,7 @@ namespace Boomtown {
                 if (firstAngle > angle) {
                     firstAngle = angle;
                 }
-                return firstAngle;
+                return angle;
             }).ToList();
 
             // Members are placed on a circle of radius m_moveGroupRadius around the click, one
@@ -1027,17 +1026,17 @@ namespace Boomtown {
         }
 
         private void PlayViewSFX() {
-            if (Game.Time.GetGameTime() > m_viewSoundUnlock) {
+            if (Time.unscaledTime > m_viewSoundUnlock) {
                 Game.SFX.PlayView();
             }
-            m_viewSoundUnlock = Game.Time.GetGameTime() + m_viewSoundTimeout;
+            m_viewSoundUnlock = Time.unscaledTime + m_viewSoundTimeout;
         }
 
         private void PlaySelectSFX(PlayerController selected) {
-            // The select sound uses game time, not unscaled time, and is rate-limited to once per
-            // 0.03 s.
-            if (Game.Time.GetGameTime() > m_selectSoundUnlock && !m_selectedLastFrame.Contains(selected)) {
-                m_selectSoundUnlock = Game.Time.GetGameTime() + m_selectSoundTimeout;
+            // The select sound uses unscaled time, so it still plays while tactics mode freezes the
+            // game's clock, and is rate-limited to once per 0.03 s.
+            if (Time.unscaledTime > m_selectSoundUnlock && !m_selectedLastFrame.Contains(selected)) {
+                m_selectSoundUnlock = Time.unscaledTime + m_selectSoundTimeout;
                 Game.SFX.PlaySelect();
             }
         }
