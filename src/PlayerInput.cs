@@ -597,9 +597,9 @@ namespace Boomtown {
                 return;
             }
 
-            // The order is issued on Press and again on each Held, so holding the button keeps
-            // re-issuing the move while the mouse moves; the cover click plays on Press alone.
-            if (buttonEvent == InputManager.ButtonEvent.Press || buttonEvent == InputManager.ButtonEvent.Held) {
+            // The order is issued on Held, not on Press, so holding the button keeps re-issuing
+            // the move while the mouse moves. The Press check inside can never be true here.
+            if (buttonEvent == InputManager.ButtonEvent.Held) {
                 if (m_secondaryInputBlocked) {
                     return;
                 }
