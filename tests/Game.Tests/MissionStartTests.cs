@@ -184,6 +184,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACtrlBoxOverTheSelectionAddsNobodyTwiceSoAnAltClickLeavesTheOrdersToTheOther()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout", agents: 2).Run("key Space");
+                Assert.Equal(new[] { 0, 1 }, Selected);
+                // A Ctrl box over both keeps each once; an Alt click takes the second out, and an
+                // order then moves the first alone.
+                session.Run("keydown LeftControl", "mouseworld 43 0 4", "frames 1", "buttondown Primary", "frames 1", "mouseworld 47 0 8", "wait 0.3",
+                    "buttonup Primary", "keyup LeftControl", "frames 1");
+                session.Run("keydown LeftAlt", "mouseworld 46 0 6.3", "frames 1", "button Primary", "keyup LeftAlt", "frames 1");
+                Assert.Equal(new[] { 0 }, Selected);
+
+                session.Run(Order(40f, 8f));
+                Assert.True(Gang[0].IsMoving);
+                Assert.False(Gang[1].IsMoving);
+                Assert.Empty(session.Errors);
+            }
+        }
+
+        [Fact]
         public void OrdersMoveTakeCoverDiveLookAndStopWithTheirMarkers()
         {
             using (var session = new Session()) {
@@ -250,6 +270,28 @@ namespace Game.Tests
                 Vector3 target = new Vector3(45f, 0f, 10f);
                 Assert.All(Gang, c => Assert.InRange(Vector3.Distance(c.GetPosition(), target), 0.4f, 0.6f));
                 Assert.InRange(Vector3.Distance(Gang[0].GetPosition(), Gang[1].GetPosition()), 0.9f, 1.1f);
+            }
+        }
+
+        [Fact]
+        public void AHostileInSightOfTheSelectedMemberIsOutlinedInTheHostileColour()
+        {
+            using (var session = new Session()) {
+                session.StartMission("Rivalry Shootout");
+                SpriteRef colours = Object.FindObjectOfType<SpriteRef>();
+                colours.m_friendlyWorldColor = Color.green;
+                colours.m_hostileWorldColor = Color.red;
+                Character marshal = Database<Character>.Dump().First(c => c.m_occupation == Occupation.Marshal);
+                marshal.transform.position = new Vector3(44f, 0f, 9f);
+
+                // In the opening tactics pause the member, selected, looks north at the marshal;
+                // then the mouse leaves him.
+                session.Run("mouseworld 44 0 9", "frames 1", "keydown LeftShift", "frames 2", "keyup LeftShift", "mouseworld 40 0 4", "frames 2");
+                CharacterAnimator animator = Host.Build.Get<CharacterAnimator>(marshal, "m_animator");
+                Assert.True(Host.Build.Get<SpriteRenderer>(animator, "m_highlight").enabled);
+                Assert.Equal(Color.red, Host.Build.Get<_2dxFX_PlasmaShield>(animator, "m_highlightFX")._ColorX);
+                Assert.All(Host.Build.Get<System.Collections.Generic.List<_2dxFX_Outline>>(animator, "m_outlines"), o => Assert.Equal(Color.red, o._ColorX));
+                Assert.Empty(session.Errors);
             }
         }
 
