@@ -200,7 +200,9 @@ namespace Host
 
             GameObject panner = Rename(screen, "m_panner", "Panner");
             foreach (string group in new[] { "m_memberSlotGroup", "m_prospectSlotGroup" }) {
-                GameObject slots = Move(screen, group, panner);
+                // The slot groups are UI objects, as all on the camp's canvas.
+                GameObject slots = Host.Build.Object(group, panner.transform, typeof(RectTransform));
+                Wire(screen, group, slots.transform);
                 Many<RectTransform>(group == "m_memberSlotGroup" ? "MemberSlot" : "ProspectSlot", slots.transform, SlotCount);
             }
 

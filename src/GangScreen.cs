@@ -50,10 +50,10 @@ namespace Boomtown
 
             m_canvasGroup = GetComponent<CanvasGroup>();
 
-            // Slots are indexed in hierarchy order as GetComponentsInChildren returns them, which
-            // also lists the group's own RectTransform if it has one.
-            m_memberSlots = m_memberSlotGroup.GetComponentsInChildren<RectTransform>().ToList();
-            m_prospectSlots = m_prospectSlotGroup.GetComponentsInChildren<RectTransform>().ToList();
+            // Slots are indexed in hierarchy order as GetComponentsInChildren returns them, less
+            // the group's own RectTransform if it has one.
+            m_memberSlots = m_memberSlotGroup.GetComponentsInChildren<RectTransform>().Where(slot => slot != m_memberSlotGroup).ToList();
+            m_prospectSlots = m_prospectSlotGroup.GetComponentsInChildren<RectTransform>().Where(slot => slot != m_prospectSlotGroup).ToList();
         }
 
         public override void TransitionIn()
@@ -97,12 +97,12 @@ namespace Boomtown
 
         public bool BackOverride()
         {
-            // Back is ignored while an animation runs. True means the press was used: first to
-            // leave the focus view, then to pan back from recruiting; false leaves it to the
-            // default back handling.
+            // Back is ignored while an animation runs. True means the press was used (or
+            // ignored): first to leave the focus view, then to pan back from recruiting; false
+            // leaves it to the default back handling.
             if (!m_backButton.interactable)
             {
-                return false;
+                return true;
             }
 
             if (m_currentSelected != null) 

@@ -50,6 +50,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachFigureStandsInASlotOfItsGroup()
+        {
+            using (var session = CampaignMapTests.Load()) {
+                session.Run("pointer LineupButton click", "wait 1");
+                var gang = Object.FindObjectOfType<GangScreen>();
+                Assert.Equal(new[] { "MemberSlot0", "MemberSlot1" },
+                    Host.Build.Get<System.Collections.Generic.List<LineupAnimator>>(gang, "m_memberOutlaws").Select(f => f.transform.parent.name));
+                Assert.All(Host.Build.Get<System.Collections.Generic.List<LineupAnimator>>(gang, "m_prospectOutlaws"),
+                    f => Assert.StartsWith("ProspectSlot", f.transform.parent.name));
+            }
+        }
+
+        [Fact]
+        public void BackWhileAFigureMovesIsIgnored()
+        {
+            using (var session = CampaignMapTests.Load()) {
+                session.Run("pointer LineupButton click", "wait 1", "pointer OutlawTemplate(Clone)#0 click", "frames 2",
+                    "pointer WorldBack click", "wait 1");
+                Assert.True(Host.Program.FindObject("GangBack").activeInHierarchy);
+                Assert.Equal(6, Object.FindObjectsOfType<LineupAnimator>().Length);
+            }
+        }
+
+        [Fact]
         public void AProspectIsRecruitableOnlyWithItsCostInHandAndAFreeSpot()
         {
             // Notoriety 3 and two members: one spot; a rank One prospect costs 1000.
