@@ -34,7 +34,8 @@ namespace Boomtown
         private Button m_playButton;
 
         private bool m_locked;
-        private bool m_inventoryEnabled;
+        // The inventory is shown enabled until Init dims it.
+        private bool m_inventoryEnabled = true;
 
         public void Init(MissionData mission)
         {
@@ -54,13 +55,19 @@ namespace Boomtown
             // member has a weapon.
             m_playButton.interactable = m_locked && m_outfits.All(outfit => outfit.Value.Weapon != -1);
 
-            // If the roster size changes while the panel is open, all selections are dropped and
-            // the list is rebuilt.
+            // If the roster size changes while the panel is open, all selections are dropped, their
+            // weapons go back to the inventory and the list is rebuilt.
             if (m_characterList.GetItemsCount() != Game.Save.m_characters.Count)
             {
+                foreach (var outfit in m_outfits.Values)
+                {
+                    CreateWeapon(outfit.Weapon);
+                    outfit.StopOutfitting();
+                }
                 m_outfits.Clear();
                 m_characterList.OnEnable();
                 LoadCharacters();
+                SelectionChanged(-1);
             }
         }
 
@@ -252,6 +259,7 @@ namespace Boomtown
             // Returns early when the state is unchanged, which prevents the background from being
             // re-sorted and the alpha from being reset every time.
             if (m_inventoryEnabled == value) { return; }
+            m_inventoryEnabled = value;
             if (value)
             {
                 m_weaponInventoryLabel.color = Frontend.Colors.LightActiveText;

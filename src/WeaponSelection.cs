@@ -60,18 +60,17 @@ namespace Boomtown
 			m_component.Text.enabled = true;
 			m_tip.SetActive(false);
 
-			// The sound cases go 0 revolver, 1 shotgun, 2 rifle; WeaponNames puts rifle at 1 and
-			// shotgun at 2.
+			// The sound cases follow WeaponNames: 0 revolver, 1 rifle, 2 shotgun.
 			switch (data.Value)
 			{
 				case 0:
 					Frontend.Instance.Music.PlayRevolverSlot();
 					break;
 				case 1:
-					Frontend.Instance.Music.PlayShotgunSlot();
+					Frontend.Instance.Music.PlayRifleSlot();
 					break;
 				case 2:
-					Frontend.Instance.Music.PlayRifleSlot();
+					Frontend.Instance.Music.PlayShotgunSlot();
 					break;
 				default:
 					break;

@@ -105,6 +105,51 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARifleInASlotPlaysTheRifleSound()
+        {
+            using (var session = Load()) {
+                session.Run("pointer DryGulch click", "wait 1", "invoke Missions ListViewIcons.Select 0", "frames 2",
+                    "invoke Toggle#0 Toggle.set_isOn true", "frames 1", "pointer Weapon(Clone)#2 down right", "frames 1");
+                FrontendMusicController music = Frontend.Instance.Music;
+                Assert.Contains(music.GetComponentsInChildren<AudioSource>(), a => a.clip == Host.Build.Get<AudioClip>(music, "m_rifleSlot"));
+            }
+        }
+
+        [Fact]
+        public void RecruitingWhileOutfittingReturnsTheWeaponsAndPlayWaits()
+        {
+            using (var session = Load()) {
+                session.Run("pointer DryGulch click", "wait 1", "invoke Missions ListViewIcons.Select 0", "frames 2",
+                    "invoke Toggle#0 Toggle.set_isOn true", "invoke Toggle#1 Toggle.set_isOn true", "frames 1",
+                    "invoke Weapon(Clone)#0 ListViewIconsDragSupport.DragTo @WeaponSlot#0 null", "frames 2",
+                    "pointer Weapon(Clone)#1 down right", "frames 2");
+                var play = Host.Program.FindObject("Play").GetComponent<Button>();
+                Assert.True(play.interactable);
+
+                session.Run("pointer LineupButton click", "wait 1", "pointer GoRecruit click", "wait 1",
+                    "pointer OutlawTemplate(Clone)#2 click", "wait 1", "pointer Recruit click", "wait 2");
+                Assert.Equal(3, Boomtown.Game.Save.m_characters.Count);
+                var inventory = Host.Program.FindObject("Inventory").GetComponent<ListViewIcons>();
+                Assert.Equal(new[] { "Revolver", "Revolver", "Rifle" }, inventory.DataSource.Select(w => w.Name).OrderBy(n => n));
+                Assert.False(play.interactable);
+            }
+        }
+
+        [Fact]
+        public void TheInventoryIsDimmedWhileNoMemberIsChosen()
+        {
+            using (var session = Load()) {
+                session.Run("pointer DryGulch click", "wait 1", "invoke Missions ListViewIcons.Select 0", "frames 2");
+                var label = Host.Build.Get<Text>(Object.FindObjectOfType<OutfittingPanel>(), "m_weaponInventoryLabel");
+                Assert.Equal(Frontend.Colors.LightDisabledText, label.color);
+                session.Run("invoke Toggle#0 Toggle.set_isOn true", "frames 1");
+                Assert.Equal(Frontend.Colors.LightActiveText, label.color);
+                session.Run("invoke Toggle#0 Toggle.set_isOn false", "frames 1");
+                Assert.Equal(Frontend.Colors.LightDisabledText, label.color);
+            }
+        }
+
+        [Fact]
         public void RightClickOnASlotReturnsItsWeaponToTheInventory()
         {
             using (var session = Load()) {
