@@ -236,10 +236,10 @@ namespace Boomtown
 
             var origin = selected.transform.localPosition;
             var destination = new Vector3(-540f, -60f, 0f);
-            // The slide takes 0.25 seconds per list position, so the first candidate (index 0) has
-            // a zero duration and elapsed / duration may divide by zero.
+            // The slide takes 0.25 seconds per list position; the first candidate (index 0) has a
+            // zero duration, so only the completion runs and puts it at the destination at once.
             float duration = m_availableCharacters.SelectedIndex * 0.25f;
-            Frontend.Time.SetTimer(duration, null, update: elapsed =>
+            Frontend.Time.SetTimer(duration, () => selected.transform.localPosition = destination, update: elapsed =>
             {
                 selected.transform.localPosition = Smooth.Lerp(
                     origin, destination,

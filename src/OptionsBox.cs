@@ -30,6 +30,8 @@ namespace Boomtown
         private Toggle m_autoTargeting;
 
         private List<GameResolution> m_availableResolutions = new List<GameResolution>();
+        // The dropdown entry Init showed; Apply changes the resolution only when another is chosen.
+        private int m_shownResolution;
         private List<string> m_availableAA = new List<string>() { "Off", "2x", "4x", "8x" };
         private Dictionary<int,int> m_aaLookup = new Dictionary<int, int>()
         {
@@ -63,8 +65,9 @@ namespace Boomtown
             m_resolution.ClearOptions();
             m_resolution.AddOptions(m_availableResolutions.Select(res => res.width + " x " + res.height).ToList<string>());
             // FindIndex gives -1 when the current size is not in the list, for instance a height
-            // outside the filtered range.
+            // outside the filtered range; the dropdown then shows its first entry.
             m_resolution.value = m_availableResolutions.FindIndex(res => res.height == Screen.height && res.width == Screen.width);
+            m_shownResolution = m_resolution.value;
 
             m_antialiasing.ClearOptions();
             m_antialiasing.AddOptions(m_availableAA);
@@ -84,7 +87,7 @@ namespace Boomtown
         public void Apply()
         {
             GameResolution res = m_availableResolutions[m_resolution.value];
-            if (Screen.width != res.width || Screen.height != res.height)
+            if (m_resolution.value != m_shownResolution && (Screen.width != res.width || Screen.height != res.height))
             {
                 // Setting fullscreen true here is then overridden by the toggle two lines later.
                 Screen.SetResolution(res.width, res.height, true);

@@ -59,6 +59,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstFounderAlsoSlidesToItsPlace()
+        {
+            using (var session = new Session()) {
+                session.Run("frames 5", "click NewGame", "frames 2", "invoke Difficulties ListView.Select 1", "click ConfirmDifficulty",
+                    "frames 5", "text GangName Red River", "key Return", "frames 10", "invoke Founders ListViewIcons.Select 0", "wait 1");
+                Assert.Equal(new Vector3(-540f, -60f, 0f), Host.Program.FindObject("NewGameScreen/Founder(Clone)").transform.localPosition);
+            }
+        }
+
+        [Fact]
         public void ClickOnAButtonThatCannotBePressedDoesNothing()
         {
             using (var session = new Session()) {
@@ -145,6 +155,21 @@ namespace Game.Tests
             using (var session = new Session(dataPath: data)) {
                 Assert.Equal(0.25f, Boomtown.Game.Settings.m_musicVolume);
                 Assert.False(Boomtown.Game.Settings.m_edgeScrolling);
+            }
+        }
+
+        [Fact]
+        public void ApplyKeepsAScreenSizeThatTheListDoesNotOffer()
+        {
+            using (var session = new Session()) {
+                Screen.SetResolution(2560, 1440, true);
+                try {
+                    session.Run("frames 5", "click Options", "frames 2", "click ApplyOptions", "frames 2");
+                    Assert.Equal(new[] { 2560, 1440 }, new[] { Screen.width, Screen.height });
+                }
+                finally {
+                    Screen.SetResolution(1920, 1080, true);
+                }
             }
         }
     }
