@@ -38,6 +38,8 @@ namespace Boomtown
 
             m_renderer.color = color;
             m_fadeInTimer = m_fadeInTime;
+            // A fade-out still running from before would hide the ring once the fade-in ends.
+            m_fadeOutTimer = 0.0f;
             m_renderer.enabled = true;
         }
 
@@ -48,6 +50,7 @@ namespace Boomtown
         public void Timer(float size, Color color, float minAlpha, float maxAlpha, float duration, float rampUp)
         {
             Game.Time.CancelTimer(m_timer);
+            transform.localScale = new Vector3(size, size, 1.0f);
             color.a = minAlpha;
 
             float rampDown = duration - rampUp;            
@@ -75,6 +78,7 @@ namespace Boomtown
         public void FadeOut()
         {
             m_fadeOutTimer = m_fadeOutTime;
+            m_fadeInTimer = 0.0f;
             m_fadeStartAlpha = m_renderer.color.a;
         }
 
@@ -87,8 +91,8 @@ namespace Boomtown
         {
             if (m_renderer.enabled)
             {
-                // Fade-in takes priority, so a fade-out requested during it only starts once the
-                // fade-in finishes.
+                // A fade-out ends a running fade-in (FadeOut clears its timer), and Set ends a
+                // running fade-out.
                 if (m_fadeInTimer > 0f)
                 {
                     m_fadeInTimer -= Time.unscaledDeltaTime;
