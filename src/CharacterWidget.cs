@@ -195,6 +195,7 @@ namespace Boomtown {
 			    m_inspectorRefs.m_weapon.sprite = weapon.Icon;
 			    m_inspectorRefs.m_weapon.enabled = true;
 			    m_inspectorRefs.m_ammoCount.enabled = true;
+                m_blipWeapon.sprite = weapon.Icon;
                 m_blipWeapon.enabled = true;
 		    };
 	    }
@@ -564,8 +565,8 @@ namespace Boomtown {
             m_emote.enabled = true;
             m_emote.color = SpriteRef.FriendlyWorldColor;
 			m_emote.text = "+ KILL";
-			// The popup fades out over two seconds; it is not disabled, so later text appears at
-			// whatever alpha remains.
+			// The popup shows at full alpha and fades out over two seconds; it is not disabled.
+			m_emote.canvasRenderer.SetAlpha( 1.0f );
 			m_emote.CrossFadeAlpha( 0.0f, 2.0f, false );
 		}
 
@@ -575,6 +576,7 @@ namespace Boomtown {
 	        m_emote.enabled = true;
             m_emote.color = SpriteRef.HostileUILightColor;
             m_emote.text = "NEED RELOAD";
+            m_emote.canvasRenderer.SetAlpha( 1.0f );
             m_emote.CrossFadeAlpha( 0.0f, 2.0f, false );
 	    }
 

@@ -159,7 +159,10 @@ namespace Boomtown
                     m_rankIncrease.Reveal();
                     Game.SFX.PlayNewRank();
                     yield return new WaitForSecondsRealtime(1);
-                    m_xpFill.Max = m_save.Assess.NextLevelXP - m_save.Assess.CurrentLevelXP;
+                    // The save already holds the whole award, so the span is read for the xp at
+                    // this rank-up, not the final rank's.
+                    var reached = new CharacterSave { m_xp = m_save.m_xp - xpToGain + availableXpInCurrentRank }.Assess;
+                    m_xpFill.Max = reached.NextLevelXP - reached.CurrentLevelXP;
                     m_xpFill.Value = 0;
                     m_xpFill.Refresh();
                     m_xpGain.Max = m_xpFill.Max;

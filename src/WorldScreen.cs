@@ -241,8 +241,9 @@ namespace Boomtown
                 float zoom = m_townZoom;
                 m_map.localScale = new Vector3(zoom, zoom, 1f);
                 m_map.position = m_mapDestination;
-                // Completion callback: it snaps to the final scale and position so frame timing
-                // cannot leave the map slightly short.
+                // Completion callback: it snaps to the final progress, scale, position and colour
+                // so frame timing cannot leave the map slightly short.
+                m_zoomProgress = 1f;
                 m_mapImage.color = Color.Lerp(Color.white, WorldScreen.HALF_TRANSPARENT, m_zoomProgress);
             }, (elapsed) => {
                 m_zoomProgress = (alreadyElapsed + elapsed) / m_selectTownTime;
@@ -265,6 +266,7 @@ namespace Boomtown
                 // m_mapDestination is kept after this, and it is still the lerp target if a
                 // zoom-in is later cut short.
                 m_map.position = m_mapOrigin;
+                m_zoomProgress = 0f;
                 m_mapImage.color = Color.Lerp(Color.white, WorldScreen.HALF_TRANSPARENT, m_zoomProgress);
             }, (elapsed) => {
                 m_zoomProgress = 1f - ((alreadyElapsed + elapsed) / m_selectTownTime);
