@@ -450,6 +450,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRangeRingShowsAgainOnAQuickReturnAndTakesEachTalentsSize()
+        {
+            using (var session = new Session()) {
+                Random.InitState(1);
+                session.StartMission("Rivalry Shootout", 1, 4, 3000, new[] { "Remedy", "Bribery", "Eagle Eye", "Perceptive" }).Run("key Space", "frames 2");
+                RangeFinder ring = Player(0).RangeFinder;
+                // Back onto the Remedy button while its ring fades out: the ring stays.
+                session.Run("invoke Perk0Remedy PipePerk.PointerEnter", "frames 2", "invoke Perk0Remedy PipePerk.PointerExit", "frames 2",
+                    "invoke Perk0Remedy PipePerk.PointerEnter", "wait 0.5");
+                Assert.True(ring.GetComponent<SpriteRenderer>().enabled);
+                // Bribery's ring (3 units) shown while Remedy heals: Remedy's next pulse is 5 units again.
+                session.Run("click Perk0Remedy", "invoke Perk0Remedy PipePerk.PointerExit", "invoke Perk0Bribery PipePerk.PointerEnter", "wait 1.1");
+                Assert.Equal(5f, ring.transform.localScale.x);
+            }
+        }
+
+        [Fact]
         public void PassiveTalentsChangeTheNumbersAndPenetrationShootsThrough()
         {
             using (var session = new Session()) {
