@@ -124,6 +124,13 @@ namespace Boomtown
                             if (m_slots[splitResource.m_type].Get(out existingItem))
                             {
                                 (existingItem as ResourceItem).Combine(splitResource);
+                                // What the held stack could not absorb goes back to the stack it
+                                // was split from, so the count was not wholly taken.
+                                if (splitResource.Count > 0)
+                                {
+                                    resourceItem.Combine(splitResource);
+                                    return false;
+                                }
                             }
                         }
                         return true;
