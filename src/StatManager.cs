@@ -15,7 +15,7 @@ namespace Boomtown
     /// </summary>
     private const float CLOSE_SQR_DISTANCE = 3f * 3f;
     private const float FAR_SQR_DISTANCE = 6f * 6f;
-    private const float TRANSCONINENTAL_SQR_DISTANCE = 15f * 15f;
+    private const float TRANSCONTINENTAL_SQR_DISTANCE = 15f * 15f;
     private static readonly List<string> m_normalKillTags = new List<string>()
       {
         "Gifted bullets",
@@ -209,7 +209,7 @@ namespace Boomtown
       // added only when fewer than 2 apply.
       int distanceScore = 0;
 
-      List<string> readonTags = new List<string>();
+      List<string> reasonTags = new List<string>();
       List<string> during = new List<string>();
 
       switch(damageType)
@@ -224,16 +224,16 @@ namespace Boomtown
           m_playerStats[player].m_rifleKills++;
           break;
         case DamageType.Knife:
-          readonTags.AddRange(m_knifeKillTags);
+          reasonTags.AddRange(m_knifeKillTags);
           break;
         case DamageType.Train:
-          readonTags.AddRange(m_trainKillTags);
+          reasonTags.AddRange(m_trainKillTags);
           break;
       }
 
       if(victim.IsReloading)
       {
-        readonTags.AddRange(m_reloadingKillTags);
+        reasonTags.AddRange(m_reloadingKillTags);
       }
 
       // Only AI victims can add flee or surrender tags.
@@ -241,12 +241,12 @@ namespace Boomtown
       {
         if(victim.AIController.Fleeing)
         {
-          readonTags.AddRange(m_fleeKillTags);
+          reasonTags.AddRange(m_fleeKillTags);
         }
 
         if(victim.AIController.Surrendered)
         {
-          readonTags.AddRange(m_surrenderKillTags);
+          reasonTags.AddRange(m_surrenderKillTags);
         }
       }
 
@@ -262,7 +262,7 @@ namespace Boomtown
         during.AddRange(m_farKillTags);
         ++distanceScore;
 
-        if(sqrDistance >= TRANSCONINENTAL_SQR_DISTANCE)
+        if(sqrDistance >= TRANSCONTINENTAL_SQR_DISTANCE)
           SteamAchievements.Unlock(SteamAchievements.TRANSCONTINENTAL);
       }
 
@@ -287,7 +287,7 @@ namespace Boomtown
 
       // If no cause applies and nothing else was added to during, the normal tags keep the draw
       // below from indexing an empty list.
-      if(readonTags.Count == 0 && distanceScore < 2)
+      if(reasonTags.Count == 0 && distanceScore < 2)
       {
         during.AddRange(m_normalKillTags);
       }
@@ -301,8 +301,8 @@ namespace Boomtown
       // Formatted with the current culture, so month names follow the system locale.
       stat.m_time = string.Format("{0:MMMM d, yyyy}", System.DateTime.Now);
       stat.m_location = Frontend.Manifest.m_town;
-      stat.m_tag = readonTags.Count > 0
-        ? readonTags[Random.Range(0, readonTags.Count)]
+      stat.m_tag = reasonTags.Count > 0
+        ? reasonTags[Random.Range(0, reasonTags.Count)]
         : during[Random.Range(0, during.Count)];
 
       m_gameStats.m_kills.Add(stat);
