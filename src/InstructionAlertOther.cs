@@ -12,13 +12,13 @@ namespace Boomtown
         private bool m_executed;
         private void Awake()
         {
-            m_alerterSpawn.OnSpawn += (Character follower) =>
+            m_alerterSpawn.OnSpawn += (Character alerter) =>
             {
-                m_alerter = follower;
+                m_alerter = alerter;
             };
-            m_otherSpawn.OnSpawn += (Character target) =>
+            m_otherSpawn.OnSpawn += (Character other) =>
             {
-                m_other = target;
+                m_other = other;
             };
         }
         /// <summary>
