@@ -597,7 +597,7 @@ namespace Boomtown {
             while (text.alpha < 1f || text.maxVisibleCharacters < length) {
                 yield return new WaitForEndOfFrame();
                 text.alpha += UnityEngine.Time.unscaledDeltaTime * 1f;
-                if (text.alpha > (float)text.maxVisibleCharacters / (float)length) {
+                if (text.alpha > (float)text.maxVisibleCharacters / length) {
                     text.maxVisibleCharacters += 1;
                 }
             }
@@ -635,7 +635,7 @@ namespace Boomtown {
             DialogActions dialogActions = new DialogActions();
             dialogActions.Add("Yes", yesFunc);
             dialogActions.Add("No", noFunc);
-            dialog.Show(title, message, dialogActions, null, null, null, true, null, new Color?(Color.clear), null);
+            dialog.Show(title, message, dialogActions, null, null, null, true, null, Color.clear, null);
         }
 
         private void Clear()
