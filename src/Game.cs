@@ -453,12 +453,10 @@ namespace Boomtown {
 
                 Game.UI.ObjectiveList.Clear();
                 foreach (Objective objective in mission.Objectives) {
-                    // A per-iteration copy is captured for the deferred call. Objectives are
-                    // initialised at the end of the frame, after the event handlers below are
-                    // attached.
-                    Objective objLambda = objective;
+                    // Objectives are initialised at the end of the frame, after the event handlers
+                    // below are attached.
                     StartCoroutine(InvokeNextFrame(() => { 
-                        objLambda.Init();
+                        objective.Init();
                     }));
                     var item = new ListViewIconsItemDescription();
                     item.Icon = Game.UI.ObjectiveList.DefaultItem.Icon.sprite;

@@ -77,8 +77,7 @@ namespace Boomtown
 		{
 			get
 			{
-				int escapeeCount = m_escapees.Count;
-				return m_escapeZone.EscapedCount + " out of " + escapeeCount + " members escaped";
+				return m_escapeZone.EscapedCount + " out of " + m_escapees.Count + " members escaped";
 			}
 		}
 

@@ -169,9 +169,8 @@ namespace Boomtown
                 return Boomtown.Character.Invalid;
             }
             var spawn = m_playerSpawns.Dequeue();
-            Character.Name name = player.m_name;
             Character character = UnityEngine.Object.Instantiate(m_characterPrefab);
-            character.gameObject.name = "Player " + name.First;
+            character.gameObject.name = "Player " + player.m_name.First;
             character.transform.position = spawn.transform.position;
             // Every player uses the "Outlaw" profile, with the save data layered on top.
             character.Init(m_profiles["Outlaw"], player);

@@ -116,7 +116,7 @@ namespace Boomtown
 			m_train = Game.TrainManager.GetTrain();
 			m_train.SetColor(TrainColor.Red);
 			TrainCar passengerCar0 = m_train.AddCar(TrainCar.Type.Passenger);
-			TrainCar passengerCar1 = m_train.AddCar(TrainCar.Type.Passenger);
+			m_train.AddCar(TrainCar.Type.Passenger);
 			m_train.EnableBlocker(false);
 
 			Vector3 pos = passengerCar0.transform.position;
