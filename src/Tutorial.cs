@@ -120,7 +120,6 @@ namespace Boomtown
 			m_train.EnableBlocker(false);
 
 			Vector3 pos = passengerCar0.transform.position;
-			pos = passengerCar0.transform.position;
 			pos.y = 0f;
 			pos += new Vector3( 1f, 0f, 0.5f );
 			m_character.transform.position = pos;
