@@ -8,7 +8,7 @@ namespace Boomtown
         [SerializeField]
         private ThreatLevel m_threatLevel;
         [SerializeField]
-        private bool[] m_players = new bool[4];
+        private bool[] m_players = new bool[Game.MaxPlayerControllers];
         [SerializeField]
         private List<CharacterSpawn> m_otherTargetSpawns = new List<CharacterSpawn>();
         private List<Character> m_otherTargets = new List<Character>();

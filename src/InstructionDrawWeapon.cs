@@ -5,7 +5,7 @@ namespace Boomtown
     public class InstructionDrawWeapon : Instruction
     {
         [SerializeField]
-        private bool[] m_players = new bool[4];
+        private bool[] m_players = new bool[Game.MaxPlayerControllers];
         [SerializeField]
         private List<CharacterSpawn> m_otherTargetSpawns = new List<CharacterSpawn>();
         private List<Character> m_otherTargets = new List<Character>();

@@ -10,7 +10,7 @@ namespace Boomtown
 	public class InstructionGiveSpawnWeapon : Instruction
 	{
 		[SerializeField]
-		private bool[] m_players = new bool[4];
+		private bool[] m_players = new bool[Game.MaxPlayerControllers];
 
 		public override void Execute()
 		{
