@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// JOBS M1, M2, M3, M24: a mission boots from the manifest; leaving tactics mode begins play
+    /// A mission boots from the manifest; leaving tactics mode begins play
     /// and the clock; the gang is selected and ordered and the camera moves; the HUD.
     /// </summary>
     public class MissionStartTests

@@ -10,9 +10,9 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// JOBS M12: objectives, fail conditions and scripted instructions, in the missions as the town
+    /// Objectives, fail conditions and scripted instructions, in the missions as the town
     /// scene lays them out, or with scripts added to the scene as the editor would place them.
-    /// Members are put where the job needs them (walking there is another job's).
+    /// Members are put where the test needs them (walking there is tested elsewhere).
     /// </summary>
     public class ObjectiveTests
     {

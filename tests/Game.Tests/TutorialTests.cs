@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS M19: the tutorial mission "Flashback", from a new campaign.</summary>
+    /// <summary>The tutorial mission "Flashback", from a new campaign.</summary>
     public class TutorialTests
     {
         static Character Founder() { return Boomtown.Game.PlayerInput.GetControlled()[0].GetCharacter(); }
