@@ -150,7 +150,7 @@ namespace Boomtown
             info = "Longest Spree\n<size=+32>" + outlaw.Save.m_stats.m_killSpree + " kills</size>";
             yield return StartCoroutine(RevealInfo(info));
             // accuracy
-            float accuracy = (float)outlaw.Save.m_stats.m_bulletsLanded / (float)Math.Max(1, outlaw.Save.m_stats.m_bulletsFired);
+            float accuracy = (float)outlaw.Save.m_stats.m_bulletsLanded / Math.Max(1, outlaw.Save.m_stats.m_bulletsFired);
             info = "Shooting Accuracy\n<size=+32>" + accuracy.ToString("0%") + "</size>";
             yield return StartCoroutine(RevealInfo(info));
             // damage dealt

@@ -84,11 +84,11 @@ namespace Boomtown {
         public void PointerExit() {
             // Leaving the button keeps the effect visible while this perk is primed or in use by
             // its owner. Both checks compare references.
-            if (Game.PerkManager.HasPrimedPerk && (object)Game.PerkManager.PrimedPerk == m_perk) {
+            if (Game.PerkManager.HasPrimedPerk && Game.PerkManager.PrimedPerk == m_perk) {
                 return;
             }
 
-            if (m_perk.m_owner.IsUsingPerk && (object)m_perk.m_owner.CurrentPerk == m_perk) {
+            if (m_perk.m_owner.IsUsingPerk && m_perk.m_owner.CurrentPerk == m_perk) {
                 return;
             }
 
