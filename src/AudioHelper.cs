@@ -11,7 +11,6 @@ public static class AudioHelper
             return null;
         }
 
-        var clip = clips.Length > 1 ? clips[UnityEngine.Random.Range(0, clips.Length)] : clips[0];
-        return clip;
+        return clips.Length > 1 ? clips[UnityEngine.Random.Range(0, clips.Length)] : clips[0];
     }
 }

@@ -320,8 +320,7 @@ namespace Boomtown
             // Any other value adds no boost. A founder who starts at 15 ends at 25 in the chosen
             // attribute.
             int attrBuff = 10;
-            int index = m_adjective.value;
-            switch(index)
+            switch(m_adjective.value)
             {
                 case 0: m_characterSaves[m_selectedIndex].m_health += attrBuff; break;
                 case 1: m_characterSaves[m_selectedIndex].m_accuracy += attrBuff; break;

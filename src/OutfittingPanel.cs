@@ -177,7 +177,6 @@ namespace Boomtown
         }
         private void LockCharacters()
         {
-            var selected = m_characterList.SelectedItems;
             m_locked = true;
             m_characterList.ForEachComponent(c =>
             {

@@ -42,8 +42,7 @@ namespace Boomtown
                     {
                         // A stopped train shows a countdown only once its departure has been
                         // scheduled; otherwise it reads as stationed.
-                        var departure = Game.TrainManager.IsDepartureScheduled();
-                        if (departure)
+                        if (Game.TrainManager.IsDepartureScheduled())
                         {
                             retVal = "TRAIN IS DEPARTING IN " + TimeManager.ConvertTimeToString(Game.TrainManager.GetDepartureTime());
                         }

@@ -18,8 +18,7 @@ namespace Boomtown
 
         void Update()
         {
-            var esc = Input.GetKeyDown(KeyCode.Escape);
-            if (esc)
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 Close();
             }

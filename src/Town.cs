@@ -184,8 +184,7 @@ namespace Boomtown
         {
             m_nameSlideProgress = Mathf.MoveTowards(m_nameSlideProgress, m_nameSlideDesiredValue, Time.deltaTime * m_nameSlideSpeed);
             // Only the width slides, as a fraction of 256 points; the height stays at 48.
-            var v = new Vector2(m_maskDefaultSize.x * m_nameSlideProgress, m_maskDefaultSize.y);
-            m_nameMask.sizeDelta = v;
+            m_nameMask.sizeDelta = new Vector2(m_maskDefaultSize.x * m_nameSlideProgress, m_maskDefaultSize.y);
             // The text copies the graphic's current render color, so it follows the CrossFadeColor
             // tint.
             m_displayText.color = m_graphic.canvasRenderer.GetColor();

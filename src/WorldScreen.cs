@@ -238,8 +238,7 @@ namespace Boomtown
             float alreadyElapsed = m_selectTownTime * m_zoomProgress;
             float time = m_selectTownTime * (1f - m_zoomProgress);
             m_zoomTimer = Frontend.Time.SetTimer(time, () => {
-                float zoom = m_townZoom;
-                m_map.localScale = new Vector3(zoom, zoom, 1f);
+                m_map.localScale = new Vector3(m_townZoom, m_townZoom, 1f);
                 m_map.position = m_mapDestination;
                 // Completion callback: it snaps to the final progress, scale, position and colour
                 // so frame timing cannot leave the map slightly short.
@@ -261,8 +260,7 @@ namespace Boomtown
             float alreadyElapsed = m_selectTownTime * (1f - m_zoomProgress);
             float time = m_selectTownTime * m_zoomProgress;
             m_zoomTimer = Frontend.Time.SetTimer(time, () => {
-                float zoom = 1f;
-                m_map.localScale = new Vector3(zoom, zoom, 1f);
+                m_map.localScale = new Vector3(1f, 1f, 1f);
                 // m_mapDestination is kept after this, and it is still the lerp target if a
                 // zoom-in is later cut short.
                 m_map.position = m_mapOrigin;
