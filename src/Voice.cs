@@ -84,9 +84,9 @@ namespace Boomtown
             m_audio = GetComponent<AudioSource>();
             m_owner = owner;
 
-            // Same 0.8..1.2 range as the pitch variation constant.
-            m_minPitch = 0.8f;
-            m_maxPitch = 1.2f;
+            // With the 0.2 pitch variation, pitch falls in 0.8..1.2.
+            m_minPitch = 1.0f - m_pitchVariation;
+            m_maxPitch = 1.0f + m_pitchVariation;
         }
 
         public void Play(Type type)
