@@ -41,8 +41,8 @@ namespace Boomtown
             if (m_button != null && m_button.interactable)
             {
                 m_name.fontStyle = value ? FontStyle.Bold : FontStyle.Normal;
-                Color c = !Game.IsPlaying ? Frontend.Colors.LightHighlightText : Boomtown.SpriteRef.CompletedUITextColor;
-                m_name.CrossFadeColor((!value) ? GetTextColor() : c, 0.25f, true, true);
+                Color highlightColor = !Game.IsPlaying ? Frontend.Colors.LightHighlightText : Boomtown.SpriteRef.CompletedUITextColor;
+                m_name.CrossFadeColor((!value) ? GetTextColor() : highlightColor, 0.25f, true, true);
                 if (OnHighlight != null)
                 {
                     OnHighlight(this, value);

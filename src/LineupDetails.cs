@@ -57,21 +57,21 @@ namespace Boomtown
                 m_talentNames[i].text = string.Empty;
                 m_talentNames[i].enabled = false;
             }
-            int min = save.m_cost;
+            int cost = save.m_cost;
             int minNotoriety = save.Assess.MinRecruitNotoriety;
 
             m_bounty.gameObject.SetActive(true);
-            m_bounty.text = string.Format("{0:C0} bounty", min);
+            m_bounty.text = string.Format("{0:C0} bounty", cost);
 
             if (prospect)
             {
                 m_editName.gameObject.SetActive(false);
                 // Money and notoriety only tint their labels; whether Recruit can be pressed comes
                 // from IsRecruitable alone.
-                bool canAfford = Game.Save.m_money >= min;
-                bool canRecruit = Game.Save.Assess.CurrentNotoriety >= minNotoriety;
+                bool canAfford = Game.Save.m_money >= cost;
+                bool hasNotoriety = Game.Save.Assess.CurrentNotoriety >= minNotoriety;
                 m_bounty.color = canAfford ? Frontend.Colors.LightActiveText : Frontend.Colors.LightHighlightText;
-                m_notoriety.color = canRecruit ? Frontend.Colors.LightActiveText : Frontend.Colors.LightHighlightText;
+                m_notoriety.color = hasNotoriety ? Frontend.Colors.LightActiveText : Frontend.Colors.LightHighlightText;
                 m_recruit.gameObject.SetActive(true);
                 m_recruit.interactable = save.IsRecruitable;
                 m_notoriety.gameObject.SetActive(true);

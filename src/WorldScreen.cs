@@ -87,11 +87,11 @@ namespace Boomtown
         {
             m_mapOrigin = m_map.position;
             m_missionSelectPositions = new Dictionary<string, Vector3>();
-            Vector3 shownPosition = m_missionsPanel.transform.localPosition;
+            Vector3 hiddenPosition = m_missionsPanel.transform.localPosition;
             // The authored position counts as "hidden"; "menu" sits 750 units to its left. The
             // slide moves between them.
-            m_missionSelectPositions["hidden"] = shownPosition;
-            m_missionSelectPositions["menu"] = shownPosition + Vector3.left * 750f;
+            m_missionSelectPositions["hidden"] = hiddenPosition;
+            m_missionSelectPositions["menu"] = hiddenPosition + Vector3.left * 750f;
         }
         public override void TransitionIn()
         {
