@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS F4, F5, F9: the campaign map and briefing, the outfitter and launch, the stats view.</summary>
+    /// <summary>The campaign map and briefing, the outfitter and launch, the stats view.</summary>
     public class CampaignMapTests
     {
         /// <summary>

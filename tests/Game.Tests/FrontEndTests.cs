@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS F1, F2, F3, F8: the start, a new campaign, loading and deleting, options; the host's click.</summary>
+    /// <summary>The start, a new campaign, loading and deleting, options; the host's click.</summary>
     public class FrontEndTests
     {
         [Fact]

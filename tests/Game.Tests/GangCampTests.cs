@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS F6, F7: the gang camp (details, recruit, rename, talent tips) and the gang status.</summary>
+    /// <summary>The gang camp (details, recruit, rename, talent tips) and the gang status.</summary>
     public class GangCampTests
     {
         static LineupDetails Details { get { return Host.Program.FindObject("LineupDetails").GetComponent<LineupDetails>(); } }

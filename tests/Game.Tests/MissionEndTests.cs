@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS M13, M14, M15, M16: victory, defeat with restart and quit, pause and help, the campaign's end.</summary>
+    /// <summary>Victory, defeat with restart and quit, pause and help, the campaign's end.</summary>
     public class MissionEndTests
     {
         static float Alpha(string name) { return Host.Program.FindObject(name).GetComponent<CanvasGroup>().alpha; }

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// JOBS M17, M18, M21: mission stats and the kill log in the save, nicknames and their banner,
+    /// Mission stats and the kill log in the save, nicknames and their banner,
     /// Steam achievements, the wanted poster, the music, interface sounds and voice barks.
     /// </summary>
     public class RenownTests
