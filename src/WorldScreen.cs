@@ -76,9 +76,6 @@ namespace Boomtown
         private Vector3 m_mapOrigin;
         private Vector3 m_mapDestination;
         private MissionData m_selectedMission;
-        public WorldScreen()
-        {
-        }
         /// <summary>
         /// Captures the resting map position and the panel's layout position. Both tweens use these
         /// as fixed end points, so this must run before any zoom or slide.
