@@ -76,9 +76,6 @@ namespace Boomtown
         private Vector3 m_mapOrigin;
         private Vector3 m_mapDestination;
         private MissionData m_selectedMission;
-        public WorldScreen()
-        {
-        }
         /// <summary>
         /// Captures the resting map position and the panel's layout position. Both tweens use these
         /// as fixed end points, so this must run before any zoom or slide.
@@ -87,11 +84,11 @@ namespace Boomtown
         {
             m_mapOrigin = m_map.position;
             m_missionSelectPositions = new Dictionary<string, Vector3>();
-            Vector3 shownPosition = m_missionsPanel.transform.localPosition;
+            Vector3 hiddenPosition = m_missionsPanel.transform.localPosition;
             // The authored position counts as "hidden"; "menu" sits 750 units to its left. The
             // slide moves between them.
-            m_missionSelectPositions["hidden"] = shownPosition;
-            m_missionSelectPositions["menu"] = shownPosition + Vector3.left * 750f;
+            m_missionSelectPositions["hidden"] = hiddenPosition;
+            m_missionSelectPositions["menu"] = hiddenPosition + Vector3.left * 750f;
         }
         public override void TransitionIn()
         {
@@ -238,8 +235,7 @@ namespace Boomtown
             float alreadyElapsed = m_selectTownTime * m_zoomProgress;
             float time = m_selectTownTime * (1f - m_zoomProgress);
             m_zoomTimer = Frontend.Time.SetTimer(time, () => {
-                float zoom = m_townZoom;
-                m_map.localScale = new Vector3(zoom, zoom, 1f);
+                m_map.localScale = new Vector3(m_townZoom, m_townZoom, 1f);
                 m_map.position = m_mapDestination;
                 // Completion callback: it snaps to the final progress, scale, position and colour
                 // so frame timing cannot leave the map slightly short.
@@ -261,8 +257,7 @@ namespace Boomtown
             float alreadyElapsed = m_selectTownTime * (1f - m_zoomProgress);
             float time = m_selectTownTime * m_zoomProgress;
             m_zoomTimer = Frontend.Time.SetTimer(time, () => {
-                float zoom = 1f;
-                m_map.localScale = new Vector3(zoom, zoom, 1f);
+                m_map.localScale = new Vector3(1f, 1f, 1f);
                 // m_mapDestination is kept after this, and it is still the lerp target if a
                 // zoom-in is later cut short.
                 m_map.position = m_mapOrigin;
