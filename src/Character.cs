@@ -1271,7 +1271,7 @@ namespace Boomtown
 			return m_visInfo;
 		}
 
-		public ThreatLevel AdjusthreatLevel(ThreatLevel perceived)
+		public ThreatLevel AdjustThreatLevel(ThreatLevel perceived)
 		{
 			if (!HasMaxThreatLevel) {
 				return perceived;

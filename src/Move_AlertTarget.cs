@@ -30,9 +30,9 @@ namespace Boomtown
 				var memory = m_owner.AIController.Threat.GetMemory();
 				foreach (var entry in memory)
 				{
-					// Every remembered threat is raised through AdjusthreatLevel from Fatal before
+					// Every remembered threat is raised through AdjustThreatLevel from Fatal before
 					// being shared, so the alerted character treats it at full severity.
-					entry.Value.ThreatLevel = entry.Key.AdjusthreatLevel(ThreatLevel.Fatal);
+					entry.Value.ThreatLevel = entry.Key.AdjustThreatLevel(ThreatLevel.Fatal);
 					m_owner.GetTarget().AIController.OnSharedAlerted(entry.Key, entry.Value);
 				}
 				

@@ -320,7 +320,7 @@ namespace Boomtown
             {
                 // Aggressive AI treat every seen character as Fatal before the character's own
                 // adjustment.
-                return potentialThreat.AdjusthreatLevel(ThreatLevel.Fatal);
+                return potentialThreat.AdjustThreatLevel(ThreatLevel.Fatal);
             }
 
             ThreatLevel level = ThreatLevel.None;
@@ -357,7 +357,7 @@ namespace Boomtown
                 }
             }
 
-            level = potentialThreat.AdjusthreatLevel(level);
+            level = potentialThreat.AdjustThreatLevel(level);
 
             // Combine with global threat level to make faster and more determined decision making.
             ThreatLevel globalLevel = m_sharedMemory.ContainsKey(potentialThreat) ? m_sharedMemory[potentialThreat].ThreatLevel : ThreatLevel.None;
@@ -491,7 +491,7 @@ namespace Boomtown
 
             // The threat's own adjustment is applied before comparing, so a raise that the threat
             // adjusts down is ignored.
-            level = threat.AdjusthreatLevel(level);
+            level = threat.AdjustThreatLevel(level);
             if (!m_threats.ContainsKey(threat))
             {
                 // If they don't have this threat, add it up.
