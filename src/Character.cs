@@ -959,18 +959,18 @@ namespace Boomtown
 		public float GetDexterityMultiplier()
 		{
 			// Full dexterity halves draw and holster times.
-			return Mathf.Lerp(1f, 0.5f, m_dexterity);
+			return Mathf.Lerp(MIN_DEXTERITY, MAX_DEXTERITY, m_dexterity);
 		}
 
 		public float GetBulletSpread()
 		{
 			// multiplier (smaller is better accuracy)
-			return Mathf.Lerp(2f, 1f, m_accuracy);
+			return Mathf.Lerp(MAX_SPREAD, MIN_SPREAD, m_accuracy);
 		}
 
 		public float GetEvasionChance()
 		{
-			return Mathf.Lerp(0f, 0.5f, m_evasiveness);
+			return Mathf.Lerp(MIN_EVASION, MAX_EVASION, m_evasiveness);
 		}
 
         public Weapon Weapon { get; private set; }
