@@ -367,7 +367,7 @@ namespace Boomtown {
 			elapsed => {
 				float scale = elapsed / fxDuration;
 				// Shrinks the blood pool's Destroyed value from 1 down to 0.2 across the second.
-				m_bloodPoolFX.Destroyed = Mathf.Lerp(1.0f, HOLD_HAND_X, scale);
+				m_bloodPoolFX.Destroyed = Mathf.Lerp(1.0f, 0.2f, scale);
 				Color nextColor = Color.Lerp(Color.white, DEAD_COLOR, scale);
 				m_head.color = nextColor;
 				m_body.color = nextColor;
@@ -439,7 +439,7 @@ namespace Boomtown {
 		public void OnDive( Vector3 diveDirection ) {
 			// A roll plays only when the sideways part of the direction exceeds 0.25; it rolls
 			// the way the dive goes.
-			bool roll = Mathf.Abs(diveDirection.x) > BLOWBACK_TIME;
+			bool roll = Mathf.Abs(diveDirection.x) > 0.25f;
 			bool goingRight = diveDirection.x > 0f;
 			float desiredTilt = goingRight ? -360.0f : 360.0f;
 			// straighten
