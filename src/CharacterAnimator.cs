@@ -452,7 +452,7 @@ namespace Boomtown {
 			elapsed => {
 				// roll
 				if( roll ) {
-					float angle = Mathf.Lerp(0.0f, desiredTilt, (float)elapsed / DIVE_ANIM_SEC);
+					float angle = Mathf.Lerp(0.0f, desiredTilt, elapsed / DIVE_ANIM_SEC);
 					m_spriteTransform.rotation = Quaternion.Euler(90.0f, 0.0f, angle);
 					// Lifts the sprite by half the character's height times |sin(angle/2)|,
 					// peaking at 180 degrees mid-roll and landing at 0 and 360.
@@ -482,7 +482,7 @@ namespace Boomtown {
 			elapsed => {
 				// With a single weapon hand the other hand feeds a bullet, moving out to
 				// FEED_HAND_X; with both hands only the pull-back above applies.
-				float offset = Smooth.Lerp(0.0f, FEED_HAND_X, (float)elapsed / timePerBullet);
+				float offset = Smooth.Lerp(0.0f, FEED_HAND_X, elapsed / timePerBullet);
 				if (m_weaponHand == WeaponHand.Left)
 					m_rightHandOffset.x = offset;
 				else if (m_weaponHand == WeaponHand.Right)
@@ -498,7 +498,7 @@ namespace Boomtown {
 			elapsed => {
 				// Recoil starts at BLOWBACK_DISTANCE opposite the view direction and eases
 				// linearly back to zero, e.g. 0.075 halfway.
-				float offset = (1.0f - ((float)elapsed / BLOWBACK_TIME)) * BLOWBACK_DISTANCE;
+				float offset = (1.0f - (elapsed / BLOWBACK_TIME)) * BLOWBACK_DISTANCE;
 				Vector3 dir = m_owner.GetVisionDirection();
 				Vector2 fireOffset = new Vector2(-dir.x * offset, -dir.z * offset);
 

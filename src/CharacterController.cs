@@ -202,7 +202,7 @@ namespace Boomtown
         {
             // The bubble anchor is two character heights above the feet. Y is flipped because
             // IMGUI measures from the top of the screen and WorldToScreenPoint from the bottom.
-            Vector2 pos = (Vector2)Camera.main.WorldToScreenPoint(transform.position + Vector3.up * Character.Height * 2.0f);
+            Vector2 pos = Camera.main.WorldToScreenPoint(transform.position + Vector3.up * Character.Height * 2.0f);
             pos.y = Camera.main.pixelHeight - pos.y;
 
             if (m_isTalking)
