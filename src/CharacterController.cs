@@ -649,14 +649,14 @@ namespace Boomtown
             }
             if (IsInCover() && m_coverNode != null)
             {
-                CoverNode adjacener = m_coverNode.GetAdjacentNode();
+                CoverNode adjacentNode = m_coverNode.GetAdjacentNode();
                 // Inside window cover, dive straight to the node on the other side and skip the
                 // search.
-                if (adjacener != null && adjacener != m_coverNode && m_coverNode.GetCover().IsWindow)
+                if (adjacentNode != null && adjacentNode != m_coverNode && m_coverNode.GetCover().IsWindow)
                 {
                     LeaveCover();
                     UnclaimCover();
-                    Dive(adjacener);
+                    Dive(adjacentNode);
                     return;
                 }
             }
@@ -676,17 +676,17 @@ namespace Boomtown
                 else
                 {
                     //find the candidate closest to the character
-                    foreach (CoverNode useageNode in coverCandidates)
+                    foreach (CoverNode candidate in coverCandidates)
                     {
                         //get the distance squared from character position to the 'diveto' position
-                        Vector3 age = useageNode.GetUsePosition();
-                        float distance = (age - m_character.GetPosition()).sqrMagnitude;
+                        Vector3 usePosition = candidate.GetUsePosition();
+                        float distance = (usePosition - m_character.GetPosition()).sqrMagnitude;
                         //replace the smallest distance
 
                         if (distance < minDistance)
                         {
                             minDistance = distance;
-                            closestCover = useageNode;
+                            closestCover = candidate;
                         }
                     }
                 }
@@ -809,9 +809,9 @@ namespace Boomtown
         {
             Vector3 ourPosition = GetPosition();
             ourPosition.y = 0;
-            Vector3 useagePosition = node.GetUsePosition();
-            useagePosition.y = 0;
-            Vector3 toUseage = useagePosition - ourPosition;
+            Vector3 usePosition = node.GetUsePosition();
+            usePosition.y = 0;
+            Vector3 toUsePosition = usePosition - ourPosition;
             Cover cover = node.GetCover();
 
             if (cover == null)
@@ -820,7 +820,7 @@ namespace Boomtown
                 return 1.0F;
             }
 
-            Vector3 coverPosition = cover.transform.position - useagePosition;
+            Vector3 coverPosition = cover.transform.position - usePosition;
             coverPosition.y = 0;
             coverPosition.Normalize();
 
@@ -836,16 +836,16 @@ namespace Boomtown
                 Vector3 toThreat = threatPosition - ourPosition;
 
                 //if we are backed up too far, bail out on cover.
-                if (toUseage.sqrMagnitude > toThreat.sqrMagnitude)
+                if (toUsePosition.sqrMagnitude > toThreat.sqrMagnitude)
                 {
                     return -1.0F;
                 }
 
-                Vector3 coverToThreat = threatPosition - useagePosition;
+                Vector3 coverToThreat = threatPosition - usePosition;
                 // The dot product of the cover direction and the threat direction rewards cover
                 // that lies between the node and the threat. The distance ratio favours nearby
                 // cover against distant threats.
-                score += oneOverAmountThreats * cover.GetCoverage(m_character) * 0.01F * Vector3.Dot(coverPosition, coverToThreat.normalized) * toThreat.sqrMagnitude / toUseage.sqrMagnitude;
+                score += oneOverAmountThreats * cover.GetCoverage(m_character) * 0.01F * Vector3.Dot(coverPosition, coverToThreat.normalized) * toThreat.sqrMagnitude / toUsePosition.sqrMagnitude;
             }
 
             return score;
