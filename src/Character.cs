@@ -1329,8 +1329,7 @@ namespace Boomtown
 				// walking, capped at MAX_EVASION. Example: speed 4, walk speed 2 and a 0.2 chance
 				// give 0.4; a stationary mover gives 0.
 				float factor = Mathf.Clamp(GetSpeed() / m_walkSpeed * GetEvasionChance(), 0f, MAX_EVASION);
-				bool result = Random.value <= factor;
-				return result;
+				return Random.value <= factor;
 			}
 			return false;
 		}

@@ -323,8 +323,7 @@ namespace Boomtown {
 
         private CoverNode GetCoverNodeUnderCursor() {
             if (m_colliderUnderCursor != null) {
-                CoverNode c = m_colliderUnderCursor.GetComponent<CoverNode>();
-                return c;
+                return m_colliderUnderCursor.GetComponent<CoverNode>();
             }
             return null;
         }
@@ -931,7 +930,7 @@ namespace Boomtown {
             if (m_isAltHeld) {
                 DeselectController(controller);
             } else {
-                bool wasSelected = SelectController(controller, deselectPrevious);
+                SelectController(controller, deselectPrevious);
                 if (!deselectPrevious) {
                     PlaySelectSFX(controller);
                 }
