@@ -163,9 +163,9 @@ namespace Boomtown {
             m_inspector.SetActive( false );
 
             // Set the color of things.
-            foreach ( var color in m_inspectorRefs.m_colored )
+            foreach ( var image in m_inspectorRefs.m_colored )
             {
-                color.color = GetAssociatedColor();
+                image.color = GetAssociatedColor();
             }
 
             // Figure out occupation.
