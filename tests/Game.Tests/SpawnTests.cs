@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 8: the town's spawns put characters in the mission, and they walk.</summary>
+    /// <summary>The town's spawns put characters in the mission, and they walk.</summary>
     public class SpawnTests
     {
         [Fact]
