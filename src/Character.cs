@@ -959,18 +959,18 @@ namespace Boomtown
 		public float GetDexterityMultiplier()
 		{
 			// Full dexterity halves draw and holster times.
-			return Mathf.Lerp(1f, 0.5f, m_dexterity);
+			return Mathf.Lerp(MIN_DEXTERITY, MAX_DEXTERITY, m_dexterity);
 		}
 
 		public float GetBulletSpread()
 		{
 			// multiplier (smaller is better accuracy)
-			return Mathf.Lerp(2f, 1f, m_accuracy);
+			return Mathf.Lerp(MAX_SPREAD, MIN_SPREAD, m_accuracy);
 		}
 
 		public float GetEvasionChance()
 		{
-			return Mathf.Lerp(0f, 0.5f, m_evasiveness);
+			return Mathf.Lerp(MIN_EVASION, MAX_EVASION, m_evasiveness);
 		}
 
         public Weapon Weapon { get; private set; }
@@ -1271,7 +1271,7 @@ namespace Boomtown
 			return m_visInfo;
 		}
 
-		public ThreatLevel AdjusthreatLevel(ThreatLevel perceived)
+		public ThreatLevel AdjustThreatLevel(ThreatLevel perceived)
 		{
 			if (!HasMaxThreatLevel) {
 				return perceived;
@@ -1329,8 +1329,7 @@ namespace Boomtown
 				// walking, capped at MAX_EVASION. Example: speed 4, walk speed 2 and a 0.2 chance
 				// give 0.4; a stationary mover gives 0.
 				float factor = Mathf.Clamp(GetSpeed() / m_walkSpeed * GetEvasionChance(), 0f, MAX_EVASION);
-				bool result = Random.value <= factor;
-				return result;
+				return Random.value <= factor;
 			}
 			return false;
 		}

@@ -367,7 +367,7 @@ namespace Boomtown {
 			elapsed => {
 				float scale = elapsed / fxDuration;
 				// Shrinks the blood pool's Destroyed value from 1 down to 0.2 across the second.
-				m_bloodPoolFX.Destroyed = Mathf.Lerp(1.0f, HOLD_HAND_X, scale);
+				m_bloodPoolFX.Destroyed = Mathf.Lerp(1.0f, 0.2f, scale);
 				Color nextColor = Color.Lerp(Color.white, DEAD_COLOR, scale);
 				m_head.color = nextColor;
 				m_body.color = nextColor;
@@ -439,7 +439,7 @@ namespace Boomtown {
 		public void OnDive( Vector3 diveDirection ) {
 			// A roll plays only when the sideways part of the direction exceeds 0.25; it rolls
 			// the way the dive goes.
-			bool roll = Mathf.Abs(diveDirection.x) > BLOWBACK_TIME;
+			bool roll = Mathf.Abs(diveDirection.x) > 0.25f;
 			bool goingRight = diveDirection.x > 0f;
 			float desiredTilt = goingRight ? -360.0f : 360.0f;
 			// straighten
@@ -452,7 +452,7 @@ namespace Boomtown {
 			elapsed => {
 				// roll
 				if( roll ) {
-					float angle = Mathf.Lerp(0.0f, desiredTilt, (float)elapsed / DIVE_ANIM_SEC);
+					float angle = Mathf.Lerp(0.0f, desiredTilt, elapsed / DIVE_ANIM_SEC);
 					m_spriteTransform.rotation = Quaternion.Euler(90.0f, 0.0f, angle);
 					// Lifts the sprite by half the character's height times |sin(angle/2)|,
 					// peaking at 180 degrees mid-roll and landing at 0 and 360.
@@ -482,7 +482,7 @@ namespace Boomtown {
 			elapsed => {
 				// With a single weapon hand the other hand feeds a bullet, moving out to
 				// FEED_HAND_X; with both hands only the pull-back above applies.
-				float offset = Smooth.Lerp(0.0f, FEED_HAND_X, (float)elapsed / timePerBullet);
+				float offset = Smooth.Lerp(0.0f, FEED_HAND_X, elapsed / timePerBullet);
 				if (m_weaponHand == WeaponHand.Left)
 					m_rightHandOffset.x = offset;
 				else if (m_weaponHand == WeaponHand.Right)
@@ -498,7 +498,7 @@ namespace Boomtown {
 			elapsed => {
 				// Recoil starts at BLOWBACK_DISTANCE opposite the view direction and eases
 				// linearly back to zero, e.g. 0.075 halfway.
-				float offset = (1.0f - ((float)elapsed / BLOWBACK_TIME)) * BLOWBACK_DISTANCE;
+				float offset = (1.0f - (elapsed / BLOWBACK_TIME)) * BLOWBACK_DISTANCE;
 				Vector3 dir = m_owner.GetVisionDirection();
 				Vector2 fireOffset = new Vector2(-dir.x * offset, -dir.z * offset);
 
