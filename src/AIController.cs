@@ -286,12 +286,12 @@ namespace Boomtown
             var needPlanning = false;
 
             // I/ find which motivation has the tallest amount of... motivation
-            var taller = FindHighestDesire();
+            var highestDesire = FindHighestDesire();
 
             // II/ ask this motivation to provide last known plan that was best suited to resolve it
-            if (taller != null)
+            if (highestDesire != null)
             {
-                var bestPlan = taller.FindBestPlan();
+                var bestPlan = highestDesire.FindBestPlan();
                 if (bestPlan != null)
                 {
                     // III/ update idea of last best plan of the mind and copy it to the acting part
@@ -322,18 +322,18 @@ namespace Boomtown
             if (!needPlanning && m_currentPlan == null)
             {
                 // IV/ if still has nothing to do (most likely idle / scum), ask for some basic tasks
-                var okTilIDie = FindRegimenPlan();
-                if (okTilIDie != null)
+                var regimenPlan = FindRegimenPlan();
+                if (regimenPlan != null)
                 {
                     // The regimen plan is rebuilt only if the name differs, so a running patrol
                     // keeps its progress.
-                    if (m_currentPlan == null || m_currentPlan.Name != okTilIDie.m_name)
+                    if (m_currentPlan == null || m_currentPlan.Name != regimenPlan.m_name)
                     {
                         if (m_currentPlan != null)
                         {
                             m_currentPlan.Interrupt();
                         }
-                        m_currentPlan = new Plan(m_character, okTilIDie);
+                        m_currentPlan = new Plan(m_character, regimenPlan);
                     }
                 }
             }
