@@ -394,12 +394,12 @@ namespace Boomtown
             }
             if (m_memory.Count > 0)
             {
-                List<Character> myths = m_memory.Keys.ToList();
-                foreach (Character myth in myths)
+                List<Character> remembered = m_memory.Keys.ToList();
+                foreach (Character character in remembered)
                 {
-                    if (myth.IsApparentlyDead)
+                    if (character.IsApparentlyDead)
                     {
-                        m_memory.Remove(myth);
+                        m_memory.Remove(character);
                     }
                 }
             }
