@@ -42,9 +42,9 @@ namespace Boomtown {
                                 closestSheriff = sheriff;
                                 break;
                             } else {
-                                float closestDist = Vector3.SqrMagnitude(sheriff.GetPosition() - m_owner.GetPosition());
-                                if (closestDist < closestSqrDist) {
-                                    closestSqrDist = closestDist;
+                                float sqrDist = Vector3.SqrMagnitude(sheriff.GetPosition() - m_owner.GetPosition());
+                                if (sqrDist < closestSqrDist) {
+                                    closestSqrDist = sqrDist;
                                     closestSheriff = sheriff;
                                 }
                             }
