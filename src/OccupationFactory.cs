@@ -9,56 +9,56 @@ namespace Boomtown
     {
         public static void Load(Character character)
         {
-            var obj = character.gameObject;
+            var gameObject = character.gameObject;
             // An occupation without a case gets no controller at all and so no AI behaviour.
             switch (character.m_occupation)
             {
                 case Occupation.Farmer:
                     // Farming is added before the controller so the component exists when the
                     // farmer's moves look it up.
-                    obj.AddComponent<Farming>().Init(Game.Farm);
-                    obj.AddComponent<FarmerController>();
+                    gameObject.AddComponent<Farming>().Init(Game.Farm);
+                    gameObject.AddComponent<FarmerController>();
                     break;
                 case Occupation.Miner:
                     // Mining is added before the controller for the same reason as Farming above.
-                    obj.AddComponent<Mining>();
-                    obj.AddComponent<MinerController>();
+                    gameObject.AddComponent<Mining>();
+                    gameObject.AddComponent<MinerController>();
                     break;
                 case Occupation.Sheriff:
-                    obj.AddComponent<SheriffController>();
+                    gameObject.AddComponent<SheriffController>();
                     break;
                 case Occupation.Outlaw:
-                    obj.AddComponent<OutlawController>();
+                    gameObject.AddComponent<OutlawController>();
                     break;
                 case Occupation.Posse:
-                    obj.AddComponent<PosseController>();
+                    gameObject.AddComponent<PosseController>();
                     break;
                 case Occupation.Marshal:
-                    obj.AddComponent<MarshalController>();
+                    gameObject.AddComponent<MarshalController>();
                     break;
                 case Occupation.Banker:
-                    obj.AddComponent<BankerController>();
+                    gameObject.AddComponent<BankerController>();
                     break;
                 case Occupation.Bartender:
-                    obj.AddComponent<BartenderController>();
+                    gameObject.AddComponent<BartenderController>();
                     break;
                 case Occupation.Madame:
-                    obj.AddComponent<MadameController>();
+                    gameObject.AddComponent<MadameController>();
                     break;
                 case Occupation.Deputy:
-                    obj.AddComponent<DeputyController>();
+                    gameObject.AddComponent<DeputyController>();
                     break;
                 case Occupation.Priest:
-                    obj.AddComponent<PriestController>();
+                    gameObject.AddComponent<PriestController>();
                     break;
                 case Occupation.Apothecary:
-                    obj.AddComponent<ApothecaryController>();
+                    gameObject.AddComponent<ApothecaryController>();
                     break;
                 case Occupation.Merchant:
-                    obj.AddComponent<MerchantController>();
+                    gameObject.AddComponent<MerchantController>();
                     break;
                 case Occupation.Heir:
-                    obj.AddComponent<HeirController>();
+                    gameObject.AddComponent<HeirController>();
                     break;
             }
         }
