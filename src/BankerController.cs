@@ -26,8 +26,7 @@ namespace Boomtown
         protected override PlanData FindRegimenPlan()
         {
             // Always stands; the base regimen plan is never consulted.
-            PlanData plan = BankerController.Idle;
-            return plan;
+            return BankerController.Idle;
         }
 
         public override bool SurrendersFirst

@@ -29,8 +29,7 @@ namespace Boomtown
         protected override PlanData FindRegimenPlan()
         {
             // Always stands; the base regimen plan is never consulted.
-            PlanData plan = BartenderController.Idle;
-            return plan;
+            return BartenderController.Idle;
         }
     }
 }

@@ -52,8 +52,7 @@ namespace Boomtown
 			}
 			else
 			{
-				bool result = depot.TryGetRandomTile(out m_destination);
-				if (result)
+				if (depot.TryGetRandomTile(out m_destination))
 				{
 					Game.Log(Game.DebugCategory.AI, m_owner, "Delivering to empty tile");
 					m_owner.Controller.MoveTo(m_destination.ToWorld());

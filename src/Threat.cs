@@ -346,11 +346,10 @@ namespace Boomtown
                 }
                 else
                 {
-                    float seeDist = m_awarenessSqrDistance;
                     Vector3 heading = m_character.GetPosition() - potentialThreat.GetPosition();
                     // Strict comparison: a character exactly at the awareness radius is not
                     // Suspicious.
-                    if(seeDist > heading.sqrMagnitude)
+                    if(m_awarenessSqrDistance > heading.sqrMagnitude)
                     {
                         level = ThreatLevel.Suspicious;
                     }
