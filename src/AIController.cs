@@ -587,7 +587,7 @@ namespace Boomtown
                                 // character only pursues a last known location within 5 units.
                                 if ((m_character.GetPosition() - threatMemory[target].LastKnownLocation).sqrMagnitude < m_maxPursueSqrDistance)
                                 {
-                                    MoveTo(threatMemory[target].LastKnownLocation, new Action(delegate
+                                    MoveTo(threatMemory[target].LastKnownLocation, delegate
                                     {
                                         var currentTarget = GetTarget();
                                         if (currentTarget != null && !Game.CharacterVisibility.HasLOS(m_character, currentTarget))
@@ -598,7 +598,7 @@ namespace Boomtown
                                             Scan(m_maxAcquireDistance, 3, 20);
                                         }
 
-                                    }), null, 0.1f);
+                                    }, null, 0.1f);
                                     // Returning here keeps the target while the character moves,
                                     // so the next frame checks line of sight again.
                                     return;
