@@ -346,11 +346,10 @@ namespace Boomtown
                 }
                 else
                 {
-                    float seeDist = m_awarenessSqrDistance;
                     Vector3 heading = m_character.GetPosition() - potentialThreat.GetPosition();
                     // Strict comparison: a character exactly at the awareness radius is not
                     // Suspicious.
-                    if(seeDist > heading.sqrMagnitude)
+                    if(m_awarenessSqrDistance > heading.sqrMagnitude)
                     {
                         level = ThreatLevel.Suspicious;
                     }
@@ -394,12 +393,12 @@ namespace Boomtown
             }
             if (m_memory.Count > 0)
             {
-                List<Character> myths = m_memory.Keys.ToList();
-                foreach (Character myth in myths)
+                List<Character> remembered = m_memory.Keys.ToList();
+                foreach (Character character in remembered)
                 {
-                    if (myth.IsApparentlyDead)
+                    if (character.IsApparentlyDead)
                     {
-                        m_memory.Remove(myth);
+                        m_memory.Remove(character);
                     }
                 }
             }
