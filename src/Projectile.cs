@@ -302,7 +302,7 @@ namespace Boomtown
                 }
             }
 
-            return (int)Mathf.RoundToInt(damage);
+            return Mathf.RoundToInt(damage);
         }
 
         private void ResolveHit(RaycastHit hit)

@@ -38,7 +38,7 @@ namespace Boomtown
             weapon.m_autoReload = false;
 
             m_rightWeapon = weapon;
-            m_leftWeapon = GameObject.Instantiate(weapon) as Weapon;
+            m_leftWeapon = GameObject.Instantiate(weapon);
         }
 
         public override void SetOwner(Character owner)
