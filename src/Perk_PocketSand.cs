@@ -38,7 +38,7 @@ namespace Boomtown
             m_effect.transform.rotation = m_owner.GetVisionRotation();
             m_effect.SetActive( true );
             // The set holds each blinded enemy once, so the count below is of distinct characters.
-            HashSet<Character> characters = GetPlayersInside();
+            HashSet<Character> characters = GetEnemiesInside();
             foreach ( Character character in characters )
             {
                 character.Blind( m_duration );
@@ -81,7 +81,7 @@ namespace Boomtown
         /// Living, non-player-owned characters inside the owner's field of view and within 7.5
         /// units; the angle check comes from the visibility system, not the cone preview.
         /// </summary>
-        HashSet<Character> GetPlayersInside()
+        HashSet<Character> GetEnemiesInside()
         {
             HashSet<Character> returnVal = new HashSet<Character>();
             float              sqrRange  = m_range * m_range;
