@@ -74,12 +74,12 @@ namespace Boomtown {
 				angle = TransformAngle(euler.y);
 			}
 
-			Vector3 euler2 = Vector3.zero;
-			euler2.x = 90;
+			Vector3 weaponEuler = Vector3.zero;
+			weaponEuler.x = 90;
 			// Alpha also blends rotation from the holstered pose toward the aim angle, so drawing
 			// swings the weapon into place.
-			euler2.z = Mathf.Lerp(TransformAngle(180), angle, alpha);
-			transform.rotation = Quaternion.Euler(euler2);
+			weaponEuler.z = Mathf.Lerp(TransformAngle(180), angle, alpha);
+			transform.rotation = Quaternion.Euler(weaponEuler);
 
 			// need to offset position in order to properly place weapons behind shoulders
 			transform.localPosition = new Vector3(0, 0, facingUp ? 0.00001f : -0.00001f);
