@@ -18,9 +18,9 @@ namespace Boomtown
 
         public void CreateWindpump(Vector3 position)
         {
-            Windpump prefab = GameObject.Instantiate<Windpump>(m_usablePrefabs.m_windPump);
-            prefab.transform.position = position;
-            m_windpumps.Add(prefab);
+            Windpump windpump = GameObject.Instantiate<Windpump>(m_usablePrefabs.m_windPump);
+            windpump.transform.position = position;
+            m_windpumps.Add(windpump);
         }
 
         /// <summary>

@@ -100,9 +100,9 @@ namespace Boomtown {
 			switch (type) {
 				case ProjectileType.Bullet:
 					GameObject bullet = Instantiate(bulletPrefab);
-					Projectile prefab = bullet.GetComponent<Projectile>();
-					Bullets.Add(prefab);
-					result = prefab;
+					Projectile proj = bullet.GetComponent<Projectile>();
+					Bullets.Add(proj);
+					result = proj;
 					bullet.transform.SetParent(gameObject.transform);
 					bullet.SetActive(false);
 					break;
