@@ -29,8 +29,7 @@ namespace Boomtown
         public virtual bool CanUse()
         {
             Character user;
-            bool result = m_userId.Get(out user);
-            return !result || user.IsDead;
+            return !m_userId.Get(out user) || user.IsDead;
         }
 
         public Character GetUser()
