@@ -8,7 +8,7 @@ namespace Boomtown
 {
     public class AreaManager
     {
-        private List<Cell> m_buldings = new List<Cell>();
+        private List<Cell> m_buildings = new List<Cell>();
 
         private GridDungeonModel m_dungeon;
 
@@ -34,7 +34,7 @@ namespace Boomtown
                 // Get all the cells that have a room in it
                 foreach (var cell in cells)
                 {
-                    m_buldings.Add(cell);
+                    m_buildings.Add(cell);
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace Boomtown
 
             var shortestSqrtDir = float.MaxValue;
 
-            foreach (var building in m_buldings)
+            foreach (var building in m_buildings)
             {
                 // Cell centers are converted to world space with a cell size of one unit.
                 var buildingPos = MathUtils.GridToWorld(Vector3.one, building.Center);
