@@ -47,20 +47,20 @@ namespace Boomtown
         {
             var closestBuildingPos = Vector3.zero;
 
-            var shortestSqrtDir = float.MaxValue;
+            var shortestSqrDistance = float.MaxValue;
 
             foreach (var building in m_buildings)
             {
                 // Cell centers are converted to world space with a cell size of one unit.
                 var buildingPos = MathUtils.GridToWorld(Vector3.one, building.Center);
 
-                var sqrDir =(position - buildingPos).sqrMagnitude;
+                var sqrDistance =(position - buildingPos).sqrMagnitude;
 
-                if (sqrDir < shortestSqrtDir)
+                if (sqrDistance < shortestSqrDistance)
                 {
                     closestBuildingPos = buildingPos;
 
-                    shortestSqrtDir = sqrDir;
+                    shortestSqrDistance = sqrDistance;
                 }
             }
 
