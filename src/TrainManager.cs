@@ -64,9 +64,9 @@ namespace Boomtown
         private void SpawnTrain()
         {
             Vector3 position = m_railroad.GetTrainSpawn();
-            GameObject obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Train/Train"), position, Quaternion.identity);
-            obj.name = "Train";
-            m_train = obj.GetComponent<Train>();
+            GameObject trainObject = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Train/Train"), position, Quaternion.identity);
+            trainObject.name = "Train";
+            m_train = trainObject.GetComponent<Train>();
 
             if (m_railroad.m_trainCars != null)
             {
