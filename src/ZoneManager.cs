@@ -78,10 +78,10 @@ namespace Boomtown
         /// </summary>
         /// <param name="item"></param>
         public void SortItemToZone(Item item) {
-            Tile npcTilePosition = Tile.WorldToTile(item.GetWorldPosition());
+            Tile itemTilePosition = Tile.WorldToTile(item.GetWorldPosition());
             Zone zone;
             // Items off every zone keep their existing m_zone rather than having it cleared.
-            if (GetZoneOnTile(npcTilePosition, out zone)) {
+            if (GetZoneOnTile(itemTilePosition, out zone)) {
                 item.m_zone = zone;
             }
         }
