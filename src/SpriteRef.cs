@@ -68,7 +68,7 @@ namespace Boomtown
     /// </summary>
     private void Awake()
     {
-      if ((Object) SpriteRef.m_instance == (Object) null)
+      if (SpriteRef.m_instance == null)
         SpriteRef.m_instance = this;
     }
 
