@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS M22 the developer menu, M23 appearances.</summary>
+    /// <summary>The developer menu, and appearances.</summary>
     public class DeveloperAndLooksTests
     {
         static Character Founder() { return Boomtown.Game.PlayerInput.GetControlled()[0].GetCharacter(); }

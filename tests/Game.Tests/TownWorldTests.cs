@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS M8-M11: securing buildings, money, recruiting in a mission, trains.</summary>
+    /// <summary>Securing buildings, money, recruiting in a mission, trains.</summary>
     public class TownWorldTests
     {
         /// <summary>

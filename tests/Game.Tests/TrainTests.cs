@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 9: a scheduled train runs its whole round through TrainManager.</summary>
+    /// <summary>A scheduled train runs its whole round through TrainManager.</summary>
     public class TrainTests
     {
         [Fact]
