@@ -8,7 +8,7 @@ namespace Boomtown
 {
     public class AreaManager
     {
-        private List<Cell> m_buldings = new List<Cell>();
+        private List<Cell> m_buildings = new List<Cell>();
 
         private GridDungeonModel m_dungeon;
 
@@ -34,7 +34,7 @@ namespace Boomtown
                 // Get all the cells that have a room in it
                 foreach (var cell in cells)
                 {
-                    m_buldings.Add(cell);
+                    m_buildings.Add(cell);
                 }
             }
         }
@@ -47,20 +47,20 @@ namespace Boomtown
         {
             var closestBuildingPos = Vector3.zero;
 
-            var shortestSqrtDir = float.MaxValue;
+            var shortestSqrDistance = float.MaxValue;
 
-            foreach (var building in m_buldings)
+            foreach (var building in m_buildings)
             {
                 // Cell centers are converted to world space with a cell size of one unit.
                 var buildingPos = MathUtils.GridToWorld(Vector3.one, building.Center);
 
-                var sqrDir =(position - buildingPos).sqrMagnitude;
+                var sqrDistance =(position - buildingPos).sqrMagnitude;
 
-                if (sqrDir < shortestSqrtDir)
+                if (sqrDistance < shortestSqrDistance)
                 {
                     closestBuildingPos = buildingPos;
 
-                    shortestSqrtDir = sqrDir;
+                    shortestSqrDistance = sqrDistance;
                 }
             }
 
