@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issues 6 and 11: the campaign's save and its rules, and the campaign's data.</summary>
+    /// <summary>The campaign's save and its rules, and the campaign's data.</summary>
     public class CampaignSaveTests
     {
         static CharacterSave Outlaw(Boomtown.Character.Gender gender)

@@ -7,7 +7,7 @@ using G = Boomtown.Game;
 namespace Game.Tests
 {
     /// <summary>
-    /// JOBS M4 gunfights, M5 cover and breakables, M6 talents, in "Rivalry Shootout" (Rattle
+    /// Gunfights, cover and breakables, talents, in "Rivalry Shootout" (Rattle
     /// Crossing). Members spawn by the station (44, 6), (46, 6); the marshal at (52, 8) walks north.
     /// Each test seeds the random numbers, so its spread, evasion and choices repeat.
     /// </summary>

@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// JOBS M7 (townsfolk: routines, perception, shared threats, shots, fights, civilians) and M20
-    /// (sight: line of sight, field of view, fog of war), in a mission begun from the manifest.
+    /// Townsfolk (routines, perception, shared threats, shots, fights, civilians) and sight
+    /// (line of sight, field of view, fog of war), in a mission begun from the manifest.
     /// </summary>
     public class TownsfolkTests
     {
